@@ -1,0 +1,10 @@
+namespace Quarevel.Forms.CustomizedTitleBars
+{
+  /// <summary>
+  /// How an image is placed in its area.
+  /// </summary>
+  public enum ImageSizeMode
+  {
+    Centered, Stretched, Tiled
+  }
+}
