@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using Quarevel.Misc;
 using System.Runtime.CompilerServices;
-using Quarevel.Misc.InteropPMStructs;
+using static Quarevel.Misc.InteropPMStructs;
 
 namespace AldeFen
 {

@@ -13,7 +13,6 @@ namespace AldeFen.Processing
 	using Quarevel.Utils;
 	using Quarevel.Misc;
 	using AldeFen.Processing.Settings;
-	using Quarevel.Misc.Processing;
 
 	public class MultiBracketController : IDisposable
 	{
@@ -285,7 +284,7 @@ namespace AldeFen.Processing
 		private HdrGenerator modelGenerator;
 		private List<BracketedSet> sets;
 
-		private Quarevel.Misc.PhotoImage[] allInputPhotos;
+		private PhotoImage[] allInputPhotos;
 		private string[] photoNames;
 		private volatile List<PhotoImage> resultPhotos;
 

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Threading;
 using Quarevel.Misc;
 using Quarevel.Misc.Exceptions;
-using Quarevel.Misc.QuarevelCallbacks;
+using static Quarevel.Misc.QuarevelCallbacks;
 using AldeFen.Processing.Settings;
 using Quarevel.Utils;
 

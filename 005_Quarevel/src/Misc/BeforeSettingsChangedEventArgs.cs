@@ -1,0 +1,11 @@
+using System.ComponentModel;
+
+namespace Quarevel.Misc
+{
+    /// <summary>
+    /// Lets a listener veto a change of settings before it is made (Cancel).
+    /// </summary>
+    public class BeforeSettingsChangedEventArgs : CancelEventArgs
+    {
+    }
+}
