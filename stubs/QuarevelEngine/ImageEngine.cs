@@ -1,36 +1,54 @@
 // Stand-in for the native image libraries and their processing server: ProcessingServerHandler
-// hands every InteropPM operation here by name. Only the operations a job reaches are written,
-// each computing a plain result from its input.
+// hands every InteropPM operation here by name. Each operation is a public static method
+// `object name(object[] args)` of a class in this namespace, named as InteropPM names the
+// operation; only the operations a job reaches are written, each computing a plain result from
+// its input.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace Quarevel.Engine
 {
-    public static partial class ImageEngine
+    public static class ImageEngine
     {
-        private delegate object Operation(object[] args);
-
-        private static readonly Dictionary<string, Operation> operations = new Dictionary<string, Operation>();
-
-        private static void Register(string name, Operation operation)
-        {
-            operations[name] = operation;
-        }
+        private static Dictionary<string, MethodInfo> operations;
 
         public static object Call(string name, object[] args)
         {
-            Operation operation;
-            lock (operations)
+            MethodInfo operation;
+            lock (typeof(ImageEngine))
             {
-                if (operations.Count == 0)
-                    RegisterAll();
+                if (operations == null)
+                    operations = FindOperations();
                 operations.TryGetValue(name, out operation);
             }
             if (operation == null)
                 throw new NotSupportedException("The image engine stand-in has no operation '" + name + "'.");
-            return operation(args);
+            try
+            {
+                return operation.Invoke(null, new object[] { args });
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
         }
 
-        static partial void RegisterAll();
+        private static Dictionary<string, MethodInfo> FindOperations()
+        {
+            var found = new Dictionary<string, MethodInfo>();
+            foreach (Type type in typeof(ImageEngine).Assembly.GetTypes())
+            {
+                if (type.Namespace != typeof(ImageEngine).Namespace || type == typeof(ImageEngine))
+                    continue;
+                foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.Static))
+                {
+                    ParameterInfo[] parameters = method.GetParameters();
+                    if (method.ReturnType == typeof(object) && parameters.Length == 1 && parameters[0].ParameterType == typeof(object[]))
+                        found[method.Name] = method;
+                }
+            }
+            return found;
+        }
     }
 }
