@@ -163,7 +163,7 @@ namespace AldeFen.Processing
 			base.PostProcess();
 
 			if (RedoWatermark)
-                InputPhoto.Qwertyuiop();
+                InputPhoto.ApplyUnregisteredWatermark();
         }
 
         public override void Dispose()

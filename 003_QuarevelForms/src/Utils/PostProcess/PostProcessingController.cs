@@ -486,7 +486,7 @@ namespace Quarevel.Forms.Utils.PostProcess
             
             if (redoWatermark)
             {
-                parent.Photo.Qwertyuiop();
+                parent.Photo.ApplyUnregisteredWatermark();
                 parent.DisplayImage.Invoke((MethodInvoker)delegate
                 {
                     parent.DisplayImage.Refresh(true);

@@ -1,0 +1,2 @@
+// The forms name their base class QuarevelForm from every namespace of Quarevel.Forms.
+global using Quarevel.Forms.Base;
