@@ -666,7 +666,7 @@ namespace Quarevel.Forms.Blending
 				MiscUtils.TraceMsg("***************************prev={0}", this.blenderPreview);
 				MiscUtils.TraceMsg("***************************frm={0}", this.blendingForm);
 				MiscUtils.TraceMsg("***************************prev={0}", this.blenderPreview);
-				this.blenderPreview.CurrentSettings.SaveAsSticky();
+				this.blenderPreview.CurrentSettings.SaveSticky();
 				// Only the Bracketed method makes the preview blender reload its images on the
 				// next run.
 				this.blenderPreview.LoadImagesRequired = (this.blendingForm.CurrentMethod == EBlendingType.Bracketed);

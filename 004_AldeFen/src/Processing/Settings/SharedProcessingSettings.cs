@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Quarevel.Misc;
+using Quarevel.Utils;
 
 namespace AldeFen.Processing.Settings
 {
