@@ -132,15 +132,15 @@ namespace AldeFen
                     continue;
                 }
 
-                Utils.MiscUtils.TraceMsg("Finding set on {0}", img.FileName);
-                Utils.MiscUtils.TraceMsg("***Elapsed for read image: {0}", (DateTime.Now - start).TotalMilliseconds / 1000.0f);
+                Quarevel.Utils.MiscUtils.TraceMsg("Finding set on {0}", img.FileName);
+                Quarevel.Utils.MiscUtils.TraceMsg("***Elapsed for read image: {0}", (DateTime.Now - start).TotalMilliseconds / 1000.0f);
                 totalReadTime += (DateTime.Now - start);
 
                 start = DateTime.Now;
                 if (img.ImageFormat != Misc.EImageFormatType.FIF_UNKNOWN && img.ExifBuffer != null)
                 {
                     ExifInfo info = img.Info.ExifInfo;
-                    Utils.MiscUtils.TraceMsg("-- {0}: {1}", img.ShortFileName, info);
+                    Quarevel.Utils.MiscUtils.TraceMsg("-- {0}: {1}", img.ShortFileName, info);
 
                     // Shots without exposure, aperture or a capture time cannot be placed in a
                     // bracket and are left out of every set.
@@ -156,7 +156,7 @@ namespace AldeFen
                             // into 1 s.
                             DateTime thisTime = info.Timestamp.AddSeconds(-info.Exposure);
                             TimeSpan delta = thisTime.Subtract(lastTime);
-                            Utils.MiscUtils.TraceMsg("-- Time from last one: {0}", delta.TotalSeconds);
+                            Quarevel.Utils.MiscUtils.TraceMsg("-- Time from last one: {0}", delta.TotalSeconds);
 
                             // The limit used is chosen by whether the incoming image is RAW, not
                             // the previous one.
@@ -168,37 +168,37 @@ namespace AldeFen
                                 lastImage.ImageFormat != img.ImageFormat ||
                                 ContainsLog2Exposure(tmpSet, info.Log2ExposureValue))
                             {
-                                Utils.MiscUtils.TraceMsg("-- End of set.  Reason:");
+                                Quarevel.Utils.MiscUtils.TraceMsg("-- End of set.  Reason:");
 
                                 // This branch only picks the trace message; it uses the non-RAW
                                 // limit and no Math.Abs, so a RAW or negative gap can end the set
                                 // yet be logged under a later reason.
                                 if (delta.TotalSeconds > maxTimeDifference)
                                 {
-                                    Utils.MiscUtils.TraceMsg("-- Time between photos too long: {0}", delta.TotalSeconds);
+                                    Quarevel.Utils.MiscUtils.TraceMsg("-- Time between photos too long: {0}", delta.TotalSeconds);
                                 }
                                 else if (tmpSet.Count >= maxImages)
                                 {
-                                    Utils.MiscUtils.TraceMsg("-- Too many photos in set: already have {0}", tmpSet.Count);
+                                    Quarevel.Utils.MiscUtils.TraceMsg("-- Too many photos in set: already have {0}", tmpSet.Count);
                                 }
                                 else if (lastImage.ImageFormat != img.ImageFormat)
                                 {
-                                    Utils.MiscUtils.TraceMsg("-- Format switch: old format: {0}, new format: {1}", lastImage.ImageFormat, img.ImageFormat);
+                                    Quarevel.Utils.MiscUtils.TraceMsg("-- Format switch: old format: {0}, new format: {1}", lastImage.ImageFormat, img.ImageFormat);
                                 }
                                 else
                                 {
-                                    Utils.MiscUtils.TraceMsg("-- Set already contains log2 exposure similar to {0}", info.Log2ExposureValue);
+                                    Quarevel.Utils.MiscUtils.TraceMsg("-- Set already contains log2 exposure similar to {0}", info.Log2ExposureValue);
                                 }
 
                                 /// "flush" the existing tmp set to a sorted set
                                 if (IsBracketedSet(tmpSet))
                                 {
                                     fullSet.Add(tmpSet.ToArray(typeof(PhotoImage)));
-                                    Utils.MiscUtils.TraceMsg("-- Adding set of length " + tmpSet.Count);
+                                    Quarevel.Utils.MiscUtils.TraceMsg("-- Adding set of length " + tmpSet.Count);
                                 }
                                 else
                                 {
-                                    Utils.MiscUtils.TraceMsg("-- Set length {0}: Not a set.", tmpSet.Count);
+                                    Quarevel.Utils.MiscUtils.TraceMsg("-- Set length {0}: Not a set.", tmpSet.Count);
                                 }
 
                                 // The run is cleared whether or not it made a set, and the image
@@ -211,11 +211,11 @@ namespace AldeFen
                     }
                 }
 
-                Utils.MiscUtils.TraceMsg("***Elapsed for sorting: {0}", (DateTime.Now - start).TotalMilliseconds / 1000.0f);
+                Quarevel.Utils.MiscUtils.TraceMsg("***Elapsed for sorting: {0}", (DateTime.Now - start).TotalMilliseconds / 1000.0f);
                 totalSortTime += (DateTime.Now - start);
             }
 
-            Utils.MiscUtils.TraceMsg("***Total Elapsed reading image : {0}\n***Total Elapsed sorting : {1}\n",
+            Quarevel.Utils.MiscUtils.TraceMsg("***Total Elapsed reading image : {0}\n***Total Elapsed sorting : {1}\n",
                 totalReadTime.TotalMilliseconds / 1000.0f,
                 totalSortTime.TotalMilliseconds / 1000.0f);
 
@@ -223,7 +223,7 @@ namespace AldeFen
             if (IsBracketedSet(tmpSet))
             {
                 fullSet.Add(tmpSet.ToArray(typeof(PhotoImage)));
-                Utils.MiscUtils.TraceMsg("-- Adding set of length " + tmpSet.Count);
+                Quarevel.Utils.MiscUtils.TraceMsg("-- Adding set of length " + tmpSet.Count);
             }
 
             return (PhotoImage[][])fullSet.ToArray(typeof(PhotoImage[]));

@@ -1290,7 +1290,7 @@ namespace AldeFen
 					// CA and noise reduction work on gamma-encoded data. A linear buffer is lifted
 					// to gamma 2.2 here and brought back by the inverse step below. The two
 					// conditions must stay identical, or the data ends up with a different gamma.
-					if (LoadRAWWithoutGammaCorrection && (RegistryAccess.RawCorrectCA || RegistryAccess.RawReduceNoise != EReduceNoiseStrength.ReduceNoiseStrengthNone))
+					if (LoadRAWWithoutGammaCorrection && (RegistryAccess.RawCorrectCA || RegistryAccess.RawReduceNoise != ENoiseReductionType.None))
 						// Apply gamma 2.2 prior to noise/CA removal
 						InteropPM.adjustImageLevels(RegistryAccess.NumberOfProcessorsToUse, Width, Height, 
 							                        SamplesPerPixel, 1 /*mt*/, 1/*simd*/, RowStride, RowStride, BitsPerSample, BitsPerSample, 
@@ -1303,7 +1303,7 @@ namespace AldeFen
 						// 16 is passed whatever the current BitsPerSample is.
 						this.ReduceCA(16);
 					}
-					if (RegistryAccess.RawReduceNoise != EReduceNoiseStrength.ReduceNoiseStrengthNone)
+					if (RegistryAccess.RawReduceNoise != ENoiseReductionType.None)
 					{
 						if (progNotifier != null)
 							progNotifier.SetProgress(LocalText.TextTxtReduceNoise, 0, 1);
@@ -1312,7 +1312,7 @@ namespace AldeFen
 
 					// Un-gamma after noise/CA removal
 					if (LoadRAWWithoutGammaCorrection == true &&
-						(RegistryAccess.RawCorrectCA || RegistryAccess.RawReduceNoise != EReduceNoiseStrength.ReduceNoiseStrengthNone))
+						(RegistryAccess.RawCorrectCA || RegistryAccess.RawReduceNoise != ENoiseReductionType.None))
 						InteropPM.adjustImageLevels(RegistryAccess.NumberOfProcessorsToUse, Width, 
 							                        Height, SamplesPerPixel, 1 /*mt*/, 1/*simd*/, RowStride, 
 							                        RowStride, BitsPerSample, BitsPerSample, 1 /*gamma*/, 

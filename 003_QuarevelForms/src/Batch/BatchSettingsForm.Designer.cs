@@ -5,6 +5,7 @@ namespace Quarevel.Forms.Batch {
 	using Quarevel.Forms.HdrGeneration;
 	using Misc;
 	using Utils;
+	using Quarevel.Utils;
 	using System;
 	using System.Collections.Generic;
 	using System.Drawing;

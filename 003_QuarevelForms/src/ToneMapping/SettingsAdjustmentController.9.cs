@@ -13,7 +13,6 @@ using Quarevel.Product.Names;
 using Quarevel.Ui.Misc;
 using Quarevel.Configuration;
 using Quarevel.Misc.FileFormatSupport;
-using Quarevel.Utils.Image;
 using System.Threading;
 
 namespace Quarevel.Forms.ToneMapping
