@@ -11,37 +11,15 @@ namespace Quarevel.Misc
         {
             private const string Section = "SingleFileConversion";
 
-            public static string SourcePath
-            {
-                get { return GetString(Section, "SourcePath", Environment.GetFolderPath(Environment.SpecialFolder.MyPictures)); }
-                set { SetString(Section, "SourcePath", value); }
-            }
-
-            public static string DestinationPath
-            {
-                get { return GetString(Section, "DestinationPath", Environment.GetFolderPath(Environment.SpecialFolder.MyPictures)); }
-                set { SetString(Section, "DestinationPath", value); }
-            }
+            public static string SourcePath { get { return GetString(Section, "SourcePath", Environment.GetFolderPath(Environment.SpecialFolder.MyPictures)); } set { SetString(Section, "SourcePath", value); } }
+            public static string DestinationPath { get { return GetString(Section, "DestinationPath", Environment.GetFolderPath(Environment.SpecialFolder.MyPictures)); } set { SetString(Section, "DestinationPath", value); } }
 
             /// <summary>Index of the output format of tone mapping, plus one.</summary>
-            public static int ToneMapOutputFormat
-            {
-                get { return GetInt(Section, "ToneMapOutputFormat", 1); }
-                set { SetInt(Section, "ToneMapOutputFormat", value); }
-            }
+            public static int ToneMapOutputFormat { get { return GetInt(Section, "ToneMapOutputFormat", 1); } set { SetInt(Section, "ToneMapOutputFormat", value); } }
 
             /// <summary>Index of the output format of raw conversion, plus one.</summary>
-            public static int ConvertRAWOutputFormat
-            {
-                get { return GetInt(Section, "ConvertRAWOutputFormat", 1); }
-                set { SetInt(Section, "ConvertRAWOutputFormat", value); }
-            }
-
-            public static int JpegQuality
-            {
-                get { return GetInt(Section, "JpegQuality", 95); }
-                set { SetInt(Section, "JpegQuality", value); }
-            }
+            public static int ConvertRAWOutputFormat { get { return GetInt(Section, "ConvertRAWOutputFormat", 1); } set { SetInt(Section, "ConvertRAWOutputFormat", value); } }
+            public static int JpegQuality { get { return GetInt(Section, "JpegQuality", 95); } set { SetInt(Section, "JpegQuality", value); } }
         }
     }
 }

@@ -147,25 +147,17 @@ namespace Quarevel.Misc
         #region Machine and program
 
         public static bool IsPlatform64Bits { get { return Environment.Is64BitProcess; } }
-
         public static int RunningPlatformBits { get { return IntPtr.Size * 8; } }
 
         private static bool IsWindowsNT { get { return Environment.OSVersion.Platform == PlatformID.Win32NT; } }
 
         public static bool IsXpOrLower { get { return IsWindowsNT && Environment.OSVersion.Version.Major < 6; } }
-
         public static bool IsVista { get { return IsWindowsNT && Environment.OSVersion.Version.Major == 6 && Environment.OSVersion.Version.Minor == 0; } }
-
         public static bool IsVistaOrGreater { get { return !IsXpOrLower; } }
-
         public static int NumberOfProcessors { get { return Environment.ProcessorCount; } }
 
         /// <summary>Threads the processing may use: the stored count, within 1 and the processor count.</summary>
-        public static int NumberOfProcessorsToUse
-        {
-            get { return Math.Max(1, Math.Min(NumberOfProcessors, GetInt(null, "NumberOfProcessorsToUse", NumberOfProcessors))); }
-            set { SetInt(null, "NumberOfProcessorsToUse", value); }
-        }
+        public static int NumberOfProcessorsToUse { get { return Math.Max(1, Math.Min(NumberOfProcessors, GetInt(null, "NumberOfProcessorsToUse", NumberOfProcessors))); } set { SetInt(null, "NumberOfProcessorsToUse", value); } }
 
         /// <summary>Bytes of physical memory free now.</summary>
         public static ulong PhysicalMemoryAvailable
@@ -307,457 +299,121 @@ namespace Quarevel.Misc
         }
 
         /// <summary>The folder of the user's XMP settings files (the user's presets); it exists once read.</summary>
-        public static string XmpSettingsPath
-        {
-            get { return GetDirectory("XmpSettingsPath", Path.Combine(UserDataPath, "Presets")); }
-            set { SetString(null, "XmpSettingsPath", value); }
-        }
+        public static string XmpSettingsPath { get { return GetDirectory("XmpSettingsPath", Path.Combine(UserDataPath, "Presets")); } set { SetString(null, "XmpSettingsPath", value); } }
 
         /// <summary>A settings file whose path contains this folder is a user preset.</summary>
         public static string CustomPresetsPath { get { return XmpSettingsPath; } }
-
-        public static string LastOpenDirectory
-        {
-            get { return GetString(null, "LastOpenDirectory", Environment.GetFolderPath(Environment.SpecialFolder.MyPictures)); }
-            set { SetString(null, "LastOpenDirectory", value); }
-        }
-
-        public static string LastUsedDirectory
-        {
-            get { return GetString(null, "LastUsedDirectory", Environment.GetFolderPath(Environment.SpecialFolder.MyPictures)); }
-            set { SetString(null, "LastUsedDirectory", value); }
-        }
+        public static string LastOpenDirectory { get { return GetString(null, "LastOpenDirectory", Environment.GetFolderPath(Environment.SpecialFolder.MyPictures)); } set { SetString(null, "LastOpenDirectory", value); } }
+        public static string LastUsedDirectory { get { return GetString(null, "LastUsedDirectory", Environment.GetFolderPath(Environment.SpecialFolder.MyPictures)); } set { SetString(null, "LastUsedDirectory", value); } }
 
         #endregion
 
         #region Modes and look
 
-        public static bool IsUnifiedMode
-        {
-            get { return GetBool(null, "IsUnifiedMode", true); }
-            set { SetBool(null, "IsUnifiedMode", value); }
-        }
-
-        public static bool IsPhotogrammetryMode
-        {
-            get { return GetBool(null, "IsPhotogrammetryMode", false); }
-            set { SetBool(null, "IsPhotogrammetryMode", value); }
-        }
-
-        public static bool IsRealEstateMode
-        {
-            get { return GetBool(null, "IsRealEstateMode", false); }
-            set { SetBool(null, "IsRealEstateMode", value); }
-        }
-
-        public static bool UseLightUISkin
-        {
-            get { return GetBool(null, "UseLightUISkin", false); }
-            set { SetBool(null, "UseLightUISkin", value); }
-        }
-
-        public static bool UsesVirtualMonitor
-        {
-            get { return GetBool(null, "UsesVirtualMonitor", false); }
-            set { SetBool(null, "UsesVirtualMonitor", value); }
-        }
-
-        public static bool UseMemoryManager
-        {
-            get { return GetBool(null, "UseMemoryManager", false); }
-            set { SetBool(null, "UseMemoryManager", value); }
-        }
-
-        public static bool ShowNewFeaturesDialog
-        {
-            get { return GetBool(null, "ShowNewFeaturesDialog", true); }
-            set { SetBool(null, "ShowNewFeaturesDialog", value); }
-        }
-
-        public static bool ShowUpgradeOfferDialog
-        {
-            get { return GetBool(null, "ShowUpgradeOfferDialog", true); }
-            set { SetBool(null, "ShowUpgradeOfferDialog", value); }
-        }
-
-        public static EDragOption DragOption
-        {
-            get { return GetEnum(null, "DragOption", EDragOption.Open); }
-            set { SetEnum(null, "DragOption", value); }
-        }
-
-        public static bool DragShowDialog
-        {
-            get { return GetBool(null, "DragShowDialog", true); }
-            set { SetBool(null, "DragShowDialog", value); }
-        }
+        public static bool IsUnifiedMode { get { return GetBool(null, "IsUnifiedMode", true); } set { SetBool(null, "IsUnifiedMode", value); } }
+        public static bool IsPhotogrammetryMode { get { return GetBool(null, "IsPhotogrammetryMode", false); } set { SetBool(null, "IsPhotogrammetryMode", value); } }
+        public static bool IsRealEstateMode { get { return GetBool(null, "IsRealEstateMode", false); } set { SetBool(null, "IsRealEstateMode", value); } }
+        public static bool UseLightUISkin { get { return GetBool(null, "UseLightUISkin", false); } set { SetBool(null, "UseLightUISkin", value); } }
+        public static bool UsesVirtualMonitor { get { return GetBool(null, "UsesVirtualMonitor", false); } set { SetBool(null, "UsesVirtualMonitor", value); } }
+        public static bool UseMemoryManager { get { return GetBool(null, "UseMemoryManager", false); } set { SetBool(null, "UseMemoryManager", value); } }
+        public static bool ShowNewFeaturesDialog { get { return GetBool(null, "ShowNewFeaturesDialog", true); } set { SetBool(null, "ShowNewFeaturesDialog", value); } }
+        public static bool ShowUpgradeOfferDialog { get { return GetBool(null, "ShowUpgradeOfferDialog", true); } set { SetBool(null, "ShowUpgradeOfferDialog", value); } }
+        public static EDragOption DragOption { get { return GetEnum(null, "DragOption", EDragOption.Open); } set { SetEnum(null, "DragOption", value); } }
+        public static bool DragShowDialog { get { return GetBool(null, "DragShowDialog", true); } set { SetBool(null, "DragShowDialog", value); } }
 
         #endregion
 
         #region Registration
 
-        public static string RegistrationKey
-        {
-            get { return GetString("Registration", "Key", string.Empty); }
-            set { SetString("Registration", "Key", value); }
-        }
-
-        public static string RegistrationUserID
-        {
-            get { return GetString("Registration", "UserID", string.Empty); }
-            set { SetString("Registration", "UserID", value); }
-        }
-
-        public static string RegistrationKeyPMP
-        {
-            get { return GetString("Registration", "KeyPMP", string.Empty); }
-            set { SetString("Registration", "KeyPMP", value); }
-        }
-
-        public static string RegistrationUserIDPMP
-        {
-            get { return GetString("Registration", "UserIDPMP", string.Empty); }
-            set { SetString("Registration", "UserIDPMP", value); }
-        }
+        public static string RegistrationKey { get { return GetString("Registration", "Key", string.Empty); } set { SetString("Registration", "Key", value); } }
+        public static string RegistrationUserID { get { return GetString("Registration", "UserID", string.Empty); } set { SetString("Registration", "UserID", value); } }
+        public static string RegistrationKeyPMP { get { return GetString("Registration", "KeyPMP", string.Empty); } set { SetString("Registration", "KeyPMP", value); } }
+        public static string RegistrationUserIDPMP { get { return GetString("Registration", "UserIDPMP", string.Empty); } set { SetString("Registration", "UserIDPMP", value); } }
 
         #endregion
 
         #region Raw conversion and HDR generation
 
-        public static bool AllowRAWFusion
-        {
-            get { return GetBool(null, "AllowRAWFusion", true); }
-            set { SetBool(null, "AllowRAWFusion", value); }
-        }
-
-        public static bool ConsiderTiffAsRaw
-        {
-            get { return GetBool(null, "ConsiderTiffAsRaw", false); }
-            set { SetBool(null, "ConsiderTiffAsRaw", value); }
-        }
-
-        public static EDemosaicingQuality DemosaicingQuality
-        {
-            get { return GetEnum(null, "DemosaicingQuality", EDemosaicingQuality.AHD); }
-            set { SetEnum(null, "DemosaicingQuality", value); }
-        }
-
-        public static EColorProfile DefaultColorProfile
-        {
-            get { return GetEnum(null, "DefaultColorProfile", EColorProfile.profileSRGB); }
-            set { SetEnum(null, "DefaultColorProfile", value); }
-        }
+        public static bool AllowRAWFusion { get { return GetBool(null, "AllowRAWFusion", true); } set { SetBool(null, "AllowRAWFusion", value); } }
+        public static bool ConsiderTiffAsRaw { get { return GetBool(null, "ConsiderTiffAsRaw", false); } set { SetBool(null, "ConsiderTiffAsRaw", value); } }
+        public static EDemosaicingQuality DemosaicingQuality { get { return GetEnum(null, "DemosaicingQuality", EDemosaicingQuality.AHD); } set { SetEnum(null, "DemosaicingQuality", value); } }
+        public static EColorProfile DefaultColorProfile { get { return GetEnum(null, "DefaultColorProfile", EColorProfile.profileSRGB); } set { SetEnum(null, "DefaultColorProfile", value); } }
 
         /// <summary>The stored white balance, an EWhiteBalance number.</summary>
-        public static int DefaultWhiteBalance
-        {
-            get { return GetInt(null, "DefaultWhiteBalance", (int)EWhiteBalance.AsShot); }
-            set { SetInt(null, "DefaultWhiteBalance", value); }
-        }
-
+        public static int DefaultWhiteBalance { get { return GetInt(null, "DefaultWhiteBalance", (int)EWhiteBalance.AsShot); } set { SetInt(null, "DefaultWhiteBalance", value); } }
         public static EWhiteBalance DefaultWhiteBalanceEnum { get { return (EWhiteBalance)DefaultWhiteBalance; } }
 
         /// <summary>Kelvin of the custom white balance.</summary>
-        public static int DefaultWhiteBalanceCustomTemperature
-        {
-            get { return GetInt(null, "DefaultWhiteBalanceCustomTemperature", 5500); }
-            set { SetInt(null, "DefaultWhiteBalanceCustomTemperature", value); }
-        }
-
-        public static EColorProfile HdrGenerationDefaultColorProfile
-        {
-            get { return GetEnum("GenerateHDR", "ColorProfile", EColorProfile.profileSRGB); }
-            set { SetEnum("GenerateHDR", "ColorProfile", value); }
-        }
-
-        public static EWhiteBalance HdrGenerationWhiteBalanceEnum
-        {
-            get { return GetEnum("GenerateHDR", "WhiteBalance", EWhiteBalance.AsShot); }
-            set { SetEnum("GenerateHDR", "WhiteBalance", value); }
-        }
-
-        public static int HdrGenerationWhiteBalanceCustomTemperature
-        {
-            get { return GetInt("GenerateHDR", "WhiteBalanceCustomTemperature", 5500); }
-            set { SetInt("GenerateHDR", "WhiteBalanceCustomTemperature", value); }
-        }
-
-        public static bool RawCorrectCA
-        {
-            get { return GetBool(null, "RawCorrectCA", false); }
-            set { SetBool(null, "RawCorrectCA", value); }
-        }
-
-        public static ENoiseReductionType RawReduceNoise
-        {
-            get { return GetEnum(null, "RawReduceNoise", ENoiseReductionType.None); }
-            set { SetEnum(null, "RawReduceNoise", value); }
-        }
-
-        public static int RawReduceNoiseStrenth
-        {
-            get { return GetInt(null, "RawReduceNoiseStrength", 100); }
-            set { SetInt(null, "RawReduceNoiseStrength", value); }
-        }
-
-        public static bool ShowIntermed32BitHDRImage
-        {
-            get { return GetBool(null, "ShowIntermed32BitHDRImage", true); }
-            set { SetBool(null, "ShowIntermed32BitHDRImage", value); }
-        }
+        public static int DefaultWhiteBalanceCustomTemperature { get { return GetInt(null, "DefaultWhiteBalanceCustomTemperature", 5500); } set { SetInt(null, "DefaultWhiteBalanceCustomTemperature", value); } }
+        public static EColorProfile HdrGenerationDefaultColorProfile { get { return GetEnum("GenerateHDR", "ColorProfile", EColorProfile.profileSRGB); } set { SetEnum("GenerateHDR", "ColorProfile", value); } }
+        public static EWhiteBalance HdrGenerationWhiteBalanceEnum { get { return GetEnum("GenerateHDR", "WhiteBalance", EWhiteBalance.AsShot); } set { SetEnum("GenerateHDR", "WhiteBalance", value); } }
+        public static int HdrGenerationWhiteBalanceCustomTemperature { get { return GetInt("GenerateHDR", "WhiteBalanceCustomTemperature", 5500); } set { SetInt("GenerateHDR", "WhiteBalanceCustomTemperature", value); } }
+        public static bool RawCorrectCA { get { return GetBool(null, "RawCorrectCA", false); } set { SetBool(null, "RawCorrectCA", value); } }
+        public static ENoiseReductionType RawReduceNoise { get { return GetEnum(null, "RawReduceNoise", ENoiseReductionType.None); } set { SetEnum(null, "RawReduceNoise", value); } }
+        public static int RawReduceNoiseStrenth { get { return GetInt(null, "RawReduceNoiseStrength", 100); } set { SetInt(null, "RawReduceNoiseStrength", value); } }
+        public static bool ShowIntermed32BitHDRImage { get { return GetBool(null, "ShowIntermed32BitHDRImage", true); } set { SetBool(null, "ShowIntermed32BitHDRImage", value); } }
 
         #endregion
 
         #region Tone mapping and fusion
 
-        public static bool UsePreviousSettings
-        {
-            get { return GetBool(null, "UsePreviousSettings", false); }
-            set { SetBool(null, "UsePreviousSettings", value); }
-        }
+        public static bool UsePreviousSettings { get { return GetBool(null, "UsePreviousSettings", false); } set { SetBool(null, "UsePreviousSettings", value); } }
 
         /// <summary>Number of the last tone-mapping (EToneMappingMethod) or fusion (EBlendingType) method.</summary>
-        public static int LastMethodUsed
-        {
-            get { return GetInt(null, "LastMethodUsed", (int)EToneMappingMethod.DetailsEnhancer); }
-            set { SetInt(null, "LastMethodUsed", value); }
-        }
-
-        public static string LastSettingsUsed
-        {
-            get { return GetString(null, "LastSettingsUsed", string.Empty); }
-            set { SetString(null, "LastSettingsUsed", value); }
-        }
-
-        public static EBlendingType BlendingType
-        {
-            get { return GetEnum(null, "BlendingType", EBlendingType.Realistic); }
-            set { SetEnum(null, "BlendingType", value); }
-        }
-
-        public static bool SlidersAreRealtime
-        {
-            get { return GetBool(null, "SlidersAreRealtime", true); }
-            set { SetBool(null, "SlidersAreRealtime", value); }
-        }
-
-        public static bool ShouldRenderThumbnails
-        {
-            get { return GetBool(null, "ShouldRenderThumbnails", true); }
-            set { SetBool(null, "ShouldRenderThumbnails", value); }
-        }
-
-        public static EPresetThumbOrientation PresetThumbOrientation
-        {
-            get { return GetEnum(null, "PresetThumbOrientation", EPresetThumbOrientation.Auto); }
-            set { SetEnum(null, "PresetThumbOrientation", value); }
-        }
-
-        public static bool PreviewSizeFitToWindow
-        {
-            get { return GetBool(null, "PreviewSizeFitToWindow", true); }
-            set { SetBool(null, "PreviewSizeFitToWindow", value); }
-        }
-
-        public static int ToneMappingPreviewZoomLevel
-        {
-            get { return GetInt(null, "ToneMappingPreviewZoomLevel", 0); }
-            set { SetInt(null, "ToneMappingPreviewZoomLevel", value); }
-        }
-
-        public static EToneMappingPreviewSizeType ToneMappingLandscapePreviewSizeType
-        {
-            get { return GetEnum(null, "ToneMappingLandscapePreviewSizeType", EToneMappingPreviewSizeType.Regular); }
-            set { SetEnum(null, "ToneMappingLandscapePreviewSizeType", value); }
-        }
-
-        public static EToneMappingPreviewSizeType ToneMappingPortraitPreviewSizeType
-        {
-            get { return GetEnum(null, "ToneMappingPortraitPreviewSizeType", EToneMappingPreviewSizeType.Regular); }
-            set { SetEnum(null, "ToneMappingPortraitPreviewSizeType", value); }
-        }
-
-        public static int ToneMappingLandscapePreviewZoomPercent
-        {
-            get { return GetInt(null, "ToneMappingLandscapePreviewZoomPercent", 100); }
-            set { SetInt(null, "ToneMappingLandscapePreviewZoomPercent", value); }
-        }
-
-        public static int ToneMappingPortraitPreviewZoomPercent
-        {
-            get { return GetInt(null, "ToneMappingPortraitPreviewZoomPercent", 100); }
-            set { SetInt(null, "ToneMappingPortraitPreviewZoomPercent", value); }
-        }
-
-        public static bool ShowHistogram
-        {
-            get { return GetBool(null, "ShowHistogram", false); }
-            set { SetBool(null, "ShowHistogram", value); }
-        }
-
-        public static bool ShowBlendingHistogram
-        {
-            get { return GetBool(null, "ShowBlendingHistogram", false); }
-            set { SetBool(null, "ShowBlendingHistogram", value); }
-        }
-
-        public static bool ShowSettingsBlending
-        {
-            get { return GetBool(null, "ShowSettingsBlending", true); }
-            set { SetBool(null, "ShowSettingsBlending", value); }
-        }
+        public static int LastMethodUsed { get { return GetInt(null, "LastMethodUsed", (int)EToneMappingMethod.DetailsEnhancer); } set { SetInt(null, "LastMethodUsed", value); } }
+        public static string LastSettingsUsed { get { return GetString(null, "LastSettingsUsed", string.Empty); } set { SetString(null, "LastSettingsUsed", value); } }
+        public static EBlendingType BlendingType { get { return GetEnum(null, "BlendingType", EBlendingType.Realistic); } set { SetEnum(null, "BlendingType", value); } }
+        public static bool SlidersAreRealtime { get { return GetBool(null, "SlidersAreRealtime", true); } set { SetBool(null, "SlidersAreRealtime", value); } }
+        public static bool ShouldRenderThumbnails { get { return GetBool(null, "ShouldRenderThumbnails", true); } set { SetBool(null, "ShouldRenderThumbnails", value); } }
+        public static EPresetThumbOrientation PresetThumbOrientation { get { return GetEnum(null, "PresetThumbOrientation", EPresetThumbOrientation.Auto); } set { SetEnum(null, "PresetThumbOrientation", value); } }
+        public static bool PreviewSizeFitToWindow { get { return GetBool(null, "PreviewSizeFitToWindow", true); } set { SetBool(null, "PreviewSizeFitToWindow", value); } }
+        public static int ToneMappingPreviewZoomLevel { get { return GetInt(null, "ToneMappingPreviewZoomLevel", 0); } set { SetInt(null, "ToneMappingPreviewZoomLevel", value); } }
+        public static EToneMappingPreviewSizeType ToneMappingLandscapePreviewSizeType { get { return GetEnum(null, "ToneMappingLandscapePreviewSizeType", EToneMappingPreviewSizeType.Regular); } set { SetEnum(null, "ToneMappingLandscapePreviewSizeType", value); } }
+        public static EToneMappingPreviewSizeType ToneMappingPortraitPreviewSizeType { get { return GetEnum(null, "ToneMappingPortraitPreviewSizeType", EToneMappingPreviewSizeType.Regular); } set { SetEnum(null, "ToneMappingPortraitPreviewSizeType", value); } }
+        public static int ToneMappingLandscapePreviewZoomPercent { get { return GetInt(null, "ToneMappingLandscapePreviewZoomPercent", 100); } set { SetInt(null, "ToneMappingLandscapePreviewZoomPercent", value); } }
+        public static int ToneMappingPortraitPreviewZoomPercent { get { return GetInt(null, "ToneMappingPortraitPreviewZoomPercent", 100); } set { SetInt(null, "ToneMappingPortraitPreviewZoomPercent", value); } }
+        public static bool ShowHistogram { get { return GetBool(null, "ShowHistogram", false); } set { SetBool(null, "ShowHistogram", value); } }
+        public static bool ShowBlendingHistogram { get { return GetBool(null, "ShowBlendingHistogram", false); } set { SetBool(null, "ShowBlendingHistogram", value); } }
+        public static bool ShowSettingsBlending { get { return GetBool(null, "ShowSettingsBlending", true); } set { SetBool(null, "ShowSettingsBlending", value); } }
 
         /// <summary>True once the user has opened or closed the blending section.</summary>
         public static bool HasShowSettingsBlending { get { return GetValue(null, "ShowSettingsBlending") != null; } }
-
-        public static bool ShowSettingsHelp
-        {
-            get { return GetBool(null, "ShowSettingsHelp", true); }
-            set { SetBool(null, "ShowSettingsHelp", value); }
-        }
-
+        public static bool ShowSettingsHelp { get { return GetBool(null, "ShowSettingsHelp", true); } set { SetBool(null, "ShowSettingsHelp", value); } }
         public static bool HasShowSettingsHelp { get { return GetValue(null, "ShowSettingsHelp") != null; } }
-
-        public static bool BrushToolDetectEdges
-        {
-            get { return GetBool("BrushTool", "DetectEdges", true); }
-            set { SetBool("BrushTool", "DetectEdges", value); }
-        }
-
-        public static bool BrushToolHelpExpanded
-        {
-            get { return GetBool("BrushTool", "HelpExpanded", true); }
-            set { SetBool("BrushTool", "HelpExpanded", value); }
-        }
-
-        public static int BrushToolSize
-        {
-            get { return GetInt("BrushTool", "Size", 50); }
-            set { SetInt("BrushTool", "Size", value); }
-        }
-
-        public static float BrushToolOpacity
-        {
-            get { return GetFloat("BrushTool", "Opacity", 100f); }
-            set { SetFloat("BrushTool", "Opacity", value); }
-        }
-
-        public static float BrushToolSoftness
-        {
-            get { return GetFloat("BrushTool", "Softness", 0f); }
-            set { SetFloat("BrushTool", "Softness", value); }
-        }
-
-        public static float BrushToolSensitivity
-        {
-            get { return GetFloat("BrushTool", "Sensitivity", 50f); }
-            set { SetFloat("BrushTool", "Sensitivity", value); }
-        }
-
-        public static int BrushToolSelectedToolIndex
-        {
-            get { return GetInt("BrushTool", "SelectedToolIndex", 0); }
-            set { SetInt("BrushTool", "SelectedToolIndex", value); }
-        }
+        public static bool BrushToolDetectEdges { get { return GetBool("BrushTool", "DetectEdges", true); } set { SetBool("BrushTool", "DetectEdges", value); } }
+        public static bool BrushToolHelpExpanded { get { return GetBool("BrushTool", "HelpExpanded", true); } set { SetBool("BrushTool", "HelpExpanded", value); } }
+        public static int BrushToolSize { get { return GetInt("BrushTool", "Size", 50); } set { SetInt("BrushTool", "Size", value); } }
+        public static float BrushToolOpacity { get { return GetFloat("BrushTool", "Opacity", 100f); } set { SetFloat("BrushTool", "Opacity", value); } }
+        public static float BrushToolSoftness { get { return GetFloat("BrushTool", "Softness", 0f); } set { SetFloat("BrushTool", "Softness", value); } }
+        public static float BrushToolSensitivity { get { return GetFloat("BrushTool", "Sensitivity", 50f); } set { SetFloat("BrushTool", "Sensitivity", value); } }
+        public static int BrushToolSelectedToolIndex { get { return GetInt("BrushTool", "SelectedToolIndex", 0); } set { SetInt("BrushTool", "SelectedToolIndex", value); } }
 
         #endregion
 
         #region Finishing touch
 
-        public static bool ShowPostProcessAdjustments
-        {
-            get { return GetBool(null, "ShowPostProcessAdjustments", true); }
-            set { SetBool(null, "ShowPostProcessAdjustments", value); }
-        }
-
-        public static bool SkipPostProcessAdjustmentsForPSPlugin
-        {
-            get { return GetBool(null, "SkipPostProcessAdjustmentsForPSPlugin", false); }
-            set { SetBool(null, "SkipPostProcessAdjustmentsForPSPlugin", value); }
-        }
-
-        public static int PostProcessSelectedTab
-        {
-            get { return GetInt("PostProcess", "SelectedTab", 0); }
-            set { SetInt("PostProcess", "SelectedTab", value); }
-        }
-
-        public static bool PostProcessContrastSettingsDisclosed
-        {
-            get { return GetBool("PostProcess", "ContrastSettingsDisclosed", false); }
-            set { SetBool("PostProcess", "ContrastSettingsDisclosed", value); }
-        }
-
-        public static bool PostProcessSharpeningSettingsDisclosed
-        {
-            get { return GetBool("PostProcess", "SharpeningSettingsDisclosed", false); }
-            set { SetBool("PostProcess", "SharpeningSettingsDisclosed", value); }
-        }
-
-        public static int CropRatioSelectedIndex
-        {
-            get { return GetInt("PostProcess", "CropRatioSelectedIndex", 0); }
-            set { SetInt("PostProcess", "CropRatioSelectedIndex", value); }
-        }
-
-        public static bool PreprocessMoreOptionsExpanded
-        {
-            get { return GetBool(null, "PreprocessMoreOptionsExpanded", false); }
-            set { SetBool(null, "PreprocessMoreOptionsExpanded", value); }
-        }
+        public static bool ShowPostProcessAdjustments { get { return GetBool(null, "ShowPostProcessAdjustments", true); } set { SetBool(null, "ShowPostProcessAdjustments", value); } }
+        public static bool SkipPostProcessAdjustmentsForPSPlugin { get { return GetBool(null, "SkipPostProcessAdjustmentsForPSPlugin", false); } set { SetBool(null, "SkipPostProcessAdjustmentsForPSPlugin", value); } }
+        public static int PostProcessSelectedTab { get { return GetInt("PostProcess", "SelectedTab", 0); } set { SetInt("PostProcess", "SelectedTab", value); } }
+        public static bool PostProcessContrastSettingsDisclosed { get { return GetBool("PostProcess", "ContrastSettingsDisclosed", false); } set { SetBool("PostProcess", "ContrastSettingsDisclosed", value); } }
+        public static bool PostProcessSharpeningSettingsDisclosed { get { return GetBool("PostProcess", "SharpeningSettingsDisclosed", false); } set { SetBool("PostProcess", "SharpeningSettingsDisclosed", value); } }
+        public static int CropRatioSelectedIndex { get { return GetInt("PostProcess", "CropRatioSelectedIndex", 0); } set { SetInt("PostProcess", "CropRatioSelectedIndex", value); } }
+        public static bool PreprocessMoreOptionsExpanded { get { return GetBool(null, "PreprocessMoreOptionsExpanded", false); } set { SetBool(null, "PreprocessMoreOptionsExpanded", value); } }
 
         #endregion
 
         #region Saving
 
-        public static int JpegQuality
-        {
-            get { return GetInt(null, "JpegQuality", 95); }
-            set { SetInt(null, "JpegQuality", value); }
-        }
-
-        public static int FilterIndex16bitFormat
-        {
-            get { return GetInt(null, "FilterIndex16bitFormat", 1); }
-            set { SetInt(null, "FilterIndex16bitFormat", value); }
-        }
+        public static int JpegQuality { get { return GetInt(null, "JpegQuality", 95); } set { SetInt(null, "JpegQuality", value); } }
+        public static int FilterIndex16bitFormat { get { return GetInt(null, "FilterIndex16bitFormat", 1); } set { SetInt(null, "FilterIndex16bitFormat", value); } }
 
         /// <summary>An IPTC keyword written into saved photos; empty for none.</summary>
-        public static string TagKeyword
-        {
-            get { return GetString(null, "TagKeyword", string.Empty); }
-            set { SetString(null, "TagKeyword", value); }
-        }
-
-        public static EBracketDefaultNamingType BracketDefaultNameType
-        {
-            get { return GetEnum(null, "BracketDefaultNameType", EBracketDefaultNamingType.CombinedFilename); }
-            set { SetEnum(null, "BracketDefaultNameType", value); }
-        }
-
-        public static bool PhotoNamingAppendSuffix
-        {
-            get { return GetBool("PhotoNaming", "AppendSuffix", true); }
-            set { SetBool("PhotoNaming", "AppendSuffix", value); }
-        }
-
-        public static EDefaultNameSuffixType PhotoNamingSuffixType
-        {
-            get { return GetEnum("PhotoNaming", "SuffixType", EDefaultNameSuffixType.Default); }
-            set { SetEnum("PhotoNaming", "SuffixType", value); }
-        }
-
-        public static string PhotoNamingCustomSuffix
-        {
-            get { return GetString("PhotoNaming", "CustomSuffix", "_processed"); }
-            set { SetString("PhotoNaming", "CustomSuffix", value); }
-        }
-
-        public static bool EnableBatchSingleFileConvStickySettings
-        {
-            get { return GetBool(null, "EnableBatchSingleFileConvStickySettings", true); }
-            set { SetBool(null, "EnableBatchSingleFileConvStickySettings", value); }
-        }
+        public static string TagKeyword { get { return GetString(null, "TagKeyword", string.Empty); } set { SetString(null, "TagKeyword", value); } }
+        public static EBracketDefaultNamingType BracketDefaultNameType { get { return GetEnum(null, "BracketDefaultNameType", EBracketDefaultNamingType.CombinedFilename); } set { SetEnum(null, "BracketDefaultNameType", value); } }
+        public static bool PhotoNamingAppendSuffix { get { return GetBool("PhotoNaming", "AppendSuffix", true); } set { SetBool("PhotoNaming", "AppendSuffix", value); } }
+        public static EDefaultNameSuffixType PhotoNamingSuffixType { get { return GetEnum("PhotoNaming", "SuffixType", EDefaultNameSuffixType.Default); } set { SetEnum("PhotoNaming", "SuffixType", value); } }
+        public static string PhotoNamingCustomSuffix { get { return GetString("PhotoNaming", "CustomSuffix", "_processed"); } set { SetString("PhotoNaming", "CustomSuffix", value); } }
+        public static bool EnableBatchSingleFileConvStickySettings { get { return GetBool(null, "EnableBatchSingleFileConvStickySettings", true); } set { SetBool(null, "EnableBatchSingleFileConvStickySettings", value); } }
 
         #endregion
     }
