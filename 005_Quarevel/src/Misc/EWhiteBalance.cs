@@ -1,18 +1,19 @@
 namespace Quarevel.Misc
 {
     /// <summary>
-    /// White balance of a raw conversion.
+    /// White balance of a raw conversion. A preset's value is its colour temperature in kelvin;
+    /// the negative values and zero are the modes without a fixed temperature.
     /// </summary>
     public enum EWhiteBalance
     {
-        Undefined = -1,
-        AsCamera = 0, AsShot = AsCamera, As_Shot = AsCamera, Cameras = AsCamera,
-        Auto = 1, AutoWhiteBalance = Auto,
-        Daylight = 2, Sunny = Daylight,
-        Cloudy = 3,
-        Shade = 4,
-        Tungsten = 5,
-        Fluorescent = 6,
-        Custom = 7,
+        Undefined = -3,
+        Custom = -2,
+        AsCamera = -1, AsShot = AsCamera, As_Shot = AsCamera, Cameras = AsCamera,
+        Auto = 0, AutoWhiteBalance = Auto,
+        Tungsten = 3200,
+        Fluorescent = 4000,
+        Daylight = 5500, Sunny = Daylight,
+        Cloudy = 6500,
+        Shade = 7500,
     }
 }
