@@ -25,7 +25,9 @@ namespace AldeFen
             PMERE = 310,
             PME = -10,
             TMP = -20,
-
+            eUnknown = Unknown,
+            eFreeLicense = -30,
+            eTrialLicense = -40,
         }
 
         const string PathQuarevelLightRegistration = @"SOFTWARE\RallaNo\QuarevelLight\Registration";
@@ -198,6 +200,14 @@ namespace AldeFen
         public static ELicenseType GetQuarevelProLicenseType(string licKey)
         {
             return GetQuarevelProLicenseType(null, licKey);
+        }
+
+        /// <summary>
+        /// No key type is known for Pro 8 (see HasRegisteredQuarevelPro8), so no key is one.
+        /// </summary>
+        public static bool IsQuarevelPro8License(string licKey)
+        {
+            return false;
         }
 
         public static bool IsQuarevelPro7License(string licKey)

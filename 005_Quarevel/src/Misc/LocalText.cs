@@ -202,6 +202,9 @@ namespace Quarevel.Misc
         public static string TextCmbTmVeryHigh { get { return GetText("TextCmbTmVeryHigh"); } }
         public static string TextCmbTmVeryLow { get { return GetText("TextCmbTmVeryLow"); } }
         public static string TextCmbWbAsshot { get { return GetText("TextCmbWbAsshot"); } }
+        public static string TextMsgRegInvalidKey { get { return GetText("TextMsgRegInvalidKey"); } }
+        public static string TextMsgRegKeyOfAnotherVersion { get { return GetText("TextMsgRegKeyOfAnotherVersion"); } }
+        public static string TextBtnCancel { get { return GetText("TextBtnCancel"); } }
         public static string TextCmbWbAuto { get { return GetText("TextCmbWbAuto"); } }
         public static string TextCmbWbCloudy { get { return GetText("TextCmbWbCloudy"); } }
         public static string TextCmbWbCustom { get { return GetText("TextCmbWbCustom"); } }
