@@ -5,6 +5,7 @@ namespace Quarevel.Misc
     /// </summary>
     public enum EHelpLink
     {
+        Main,
         NewFeaturesSingleResource,
         HelpDialog_Selection_Brush_Color,
         HelpDialog_Selection_Brush_Grayscale,
