@@ -295,7 +295,7 @@ namespace Quarevel.Engine
             }
             baseLayer = null;
             float low = black > 0 ? Percentile(histogram, pixels, black) : 0f;
-            float high = Math.Max(0.5f, white > 0 ? Percentile(histogram, pixels, 100f - white) : maxMapped);
+            float high = Math.Max(0.3f, white > 0 ? Percentile(histogram, pixels, 100f - white) : maxMapped);
             if (high <= low)
                 high = low + 1e-6f;
             if (!Report(callback, 0.7f))
