@@ -16,7 +16,7 @@ using Quarevel.Forms.Notifications;
 
 using QuarevelForm = Quarevel.Forms.Base.QuarevelForm;
 using AldeFen;
-using AldeFen.InteropWrapper;
+using static AldeFen.InteropWrapper;
 using AldeFen.Processing;
 using AldeFen.Processing.Settings;
 using AldeFen.Processing.Bracketing;

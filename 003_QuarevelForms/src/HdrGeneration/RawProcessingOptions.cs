@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 using ZaltaNix;
 using AldeFen;
-using AldeFen.InteropWrapper;
+using static AldeFen.InteropWrapper;
 using AldeFen.Processing.Settings;
 using Quarevel.Misc;
 
