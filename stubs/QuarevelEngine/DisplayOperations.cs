@@ -320,7 +320,7 @@ namespace Quarevel.Engine
         public static object rot_ldr(object[] a)
         {
             int angle = (int)a[0], bytes = (int)a[1] / 8, w = (int)a[2], h = (int)a[3], spp = (int)a[5];
-            return Rotate(angle, (PBuffer)a[7], w, h, (long)(int)a[4] * bytes, spp * bytes, (PBuffer)a[8], (long)(int)a[6] * bytes);
+            return Rotate(angle, (PBuffer)a[7], 0, w, h, (long)(int)a[4] * bytes, spp * bytes, (PBuffer)a[8], 0, (long)(int)a[6] * bytes);
         }
 
         /// <summary>rot_hdr(angle, w, h, in, out): turns an RGBE image clockwise.</summary>
@@ -328,19 +328,27 @@ namespace Quarevel.Engine
         {
             int angle = (int)a[0], w = (int)a[1], h = (int)a[2];
             bool swap = angle == 90 || angle == 270;
-            return Rotate(angle, (PBuffer)a[3], w, h, (long)w * 4, 4, (PBuffer)a[4], (long)(swap ? h : w) * 4);
+            return Rotate(angle, (PBuffer)a[3], 0, w, h, (long)w * 4, 4, (PBuffer)a[4], 0, (long)(swap ? h : w) * 4);
         }
 
-        private static unsafe int Rotate(int angle, PBuffer source, int w, int h, long inStride, int pixelBytes, PBuffer dest, long outStride)
+        /// <summary>pm_rotate(angle, w, h, spp, bps, in, inOffset, out, outOffset): turns a flat image clockwise.</summary>
+        public static object pm_rotate(object[] a)
+        {
+            int angle = (int)a[0], w = (int)a[1], h = (int)a[2], pixelBytes = (int)a[3] * ((int)a[4] / 8);
+            bool swap = angle == 90 || angle == 270;
+            return Rotate(angle, (PBuffer)a[5], (long)a[6], w, h, (long)w * pixelBytes, pixelBytes, (PBuffer)a[7], (long)a[8], (long)(swap ? h : w) * pixelBytes);
+        }
+
+        private static unsafe int Rotate(int angle, PBuffer source, long inOffset, int w, int h, long inStride, int pixelBytes, PBuffer dest, long outOffset, long outStride)
         {
             angle = ((angle % 360) + 360) % 360;
             if (angle % 90 != 0)
                 return -1;
             bool swap = angle == 90 || angle == 270;
             int outW = swap ? h : w, outH = swap ? w : h;
-            if (!EngineMemory.Fits(source, 0, inStride, h, (long)w * pixelBytes) || !EngineMemory.Fits(dest, 0, outStride, outH, (long)outW * pixelBytes))
+            if (!EngineMemory.Fits(source, inOffset, inStride, h, (long)w * pixelBytes) || !EngineMemory.Fits(dest, outOffset, outStride, outH, (long)outW * pixelBytes))
                 return -3;
-            byte* s0 = EngineMemory.At(source, 0), d0 = EngineMemory.At(dest, 0);
+            byte* s0 = EngineMemory.At(source, inOffset), d0 = EngineMemory.At(dest, outOffset);
             for (int y = 0; y < h; y++)
             {
                 byte* s = s0 + y * inStride;
@@ -360,6 +368,103 @@ namespace Quarevel.Engine
                 }
             }
             return 1;
+        }
+
+        /// <summary>copyImageRows(rows, copyBytes, srcRowBytes, destRowBytes, src, dest): copies the first copyBytes of each row.</summary>
+        public static object copyImageRows(object[] a)
+        {
+            int rows = (int)a[0];
+            long copyBytes = (int)a[1], srcStride = (int)a[2], destStride = (int)a[3];
+            PBuffer source = (PBuffer)a[4], dest = (PBuffer)a[5];
+            if (!EngineMemory.Fits(source, 0, srcStride, rows, copyBytes) || !EngineMemory.Fits(dest, 0, destStride, rows, copyBytes))
+                return -3;
+            unsafe
+            {
+                for (int y = 0; y < rows; y++)
+                    EngineMemory.Move(EngineMemory.At(source, y * srcStride), EngineMemory.At(dest, y * destStride), copyBytes);
+            }
+            return 1;
+        }
+
+        /// <summary>memBlocksEqual(b1, b2, bytes): 1 when the first bytes of both buffers are equal, else 0.</summary>
+        public static object memBlocksEqual(object[] a)
+        {
+            PBuffer first = (PBuffer)a[0], second = (PBuffer)a[1];
+            long bytes = (long)a[2];
+            if (!EngineMemory.Fits(first, 0, 0, 1, bytes) || !EngineMemory.Fits(second, 0, 0, 1, bytes))
+                return 0;
+            unsafe
+            {
+                byte* p = EngineMemory.At(first, 0), q = EngineMemory.At(second, 0);
+                for (long i = 0; i < bytes; i++)
+                    if (p[i] != q[i])
+                        return 0;
+            }
+            return 1;
+        }
+
+        /// <summary>hdrMinMax(w, h, image, offset, pixDim): smallest, largest and average luminance of an RGBE image.</summary>
+        public static object hdrMinMax(object[] a)
+        {
+            int w = (int)a[0], h = (int)a[1];
+            PBuffer image = (PBuffer)a[2];
+            long offset = (long)a[3], pixels = (long)w * h;
+            float[] pixDim = (float[])a[4];
+            if (pixels <= 0 || pixDim == null || pixDim.Length < 3 || !EngineMemory.Fits(image, offset, 0, 1, pixels * 4))
+                return -1;
+            float min = float.MaxValue, max = 0, r, g, b;
+            double sum = 0;
+            unsafe
+            {
+                byte* p = EngineMemory.At(image, offset);
+                for (long i = 0; i < pixels; i++)
+                {
+                    RgbeCodec.Decode(p + i * 4, out r, out g, out b);
+                    float luminance = 0.2126f * r + 0.7152f * g + 0.0722f * b;
+                    min = Math.Min(min, luminance);
+                    max = Math.Max(max, luminance);
+                    sum += luminance;
+                }
+            }
+            pixDim[0] = min;
+            pixDim[1] = max;
+            pixDim[2] = (float)(sum / pixels);
+            return 1;
+        }
+
+        /// <summary>
+        /// rgbe_rep(w, h, rowStride, pixelAverage, rgbe, out): an 8-bit B,G,R view of an RGBE
+        /// image, the average brought to middle grey, gamma 2.2, rows rowStride samples apart.
+        /// </summary>
+        public static object rgbe_rep(object[] a)
+        {
+            int w = (int)a[0], h = (int)a[1], rowStride = (int)a[2];
+            float average = (float)a[3];
+            PBuffer source = (PBuffer)a[4], dest = (PBuffer)a[5];
+            if (!EngineMemory.Fits(source, 0, (long)w * 4, h, (long)w * 4) || !EngineMemory.Fits(dest, 0, rowStride, h, (long)w * 3))
+                return -3;
+            float scale = average > 0 ? 0.18f / average : 1f, r, g, b;
+            unsafe
+            {
+                byte* s = EngineMemory.At(source, 0);
+                for (int y = 0; y < h; y++)
+                {
+                    byte* d = EngineMemory.At(dest, (long)y * rowStride);
+                    for (int x = 0; x < w; x++, s += 4, d += 3)
+                    {
+                        RgbeCodec.Decode(s, out r, out g, out b);
+                        d[0] = Display(b * scale);
+                        d[1] = Display(g * scale);
+                        d[2] = Display(r * scale);
+                    }
+                }
+            }
+            return 1;
+        }
+
+        private static byte Display(float value)
+        {
+            return value <= 0 ? (byte)0 : value >= 1 ? (byte)255 : (byte)(Math.Pow(value, 1 / 2.2) * 255 + 0.5);
         }
 
         private static unsafe int Resample(PBuffer source, long inOffset, int inW, int inH, long inRowStride, int spp, int inBytes,

@@ -1,7 +1,7 @@
-// Stand-in for the file writers of the native image libraries: JPEG through System.Drawing,
-// 8/16-bit and 32-bit float TIFF, plain Radiance RGBE, raw buffers, and IPTC keywords. The
-// LDR writers take R,G,B pixels; the save info array holds width, height, spp, bps, x and y
-// dpi, ICC length and, in 7, the flag that forces 8-bit output.
+// Stand-in for the file writers of the native image libraries: JPEG through System.Drawing
+// (with its ICC profile and IPTC block), 8/16-bit and 32-bit float TIFF, plain Radiance RGBE and
+// raw buffers. The LDR writers take R,G,B pixels; the save info array holds width, height, spp,
+// bps, x and y dpi, ICC length and, in 7, the flag that forces 8-bit output.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -56,12 +56,63 @@ namespace Quarevel.Engine
                     bitmap.SetResolution(info[4], info[5]);
                 ImageCodecInfo codec = Array.Find(ImageCodecInfo.GetImageEncoders(), c => c.FormatID == ImageFormat.Jpeg.Guid);
                 using (EncoderParameters parameters = new EncoderParameters(1))
+                using (MemoryStream encoded = new MemoryStream())
                 {
                     parameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)Math.Max(0, Math.Min(100, quality)));
-                    bitmap.Save(fileName, codec, parameters);
+                    bitmap.Save(encoded, codec, parameters);
+                    WriteJpegWithSegments(fileName, encoded.ToArray(), Part((byte[])args[4], info[6]), Part((byte[])args[8], (int)args[7]));
                 }
             }
             return 1;
+        }
+
+        /// <summary>Writes the JPEG with the ICC profile (APP2 chunks) and the IPTC block (APP13) after its start marker.</summary>
+        private static void WriteJpegWithSegments(string fileName, byte[] jpeg, byte[] profile, byte[] iptc)
+        {
+            using (FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write))
+            {
+                stream.Write(jpeg, 0, 2);
+                if (profile != null)
+                {
+                    const int chunkSize = 65519;
+                    int chunks = (profile.Length + chunkSize - 1) / chunkSize;
+                    for (int i = 0; i < chunks; i++)
+                    {
+                        int length = Math.Min(chunkSize, profile.Length - i * chunkSize);
+                        byte[] head = new byte[14];
+                        Encoding.ASCII.GetBytes("ICC_PROFILE").CopyTo(head, 0);
+                        head[12] = (byte)(i + 1);
+                        head[13] = (byte)chunks;
+                        WriteSegment(stream, 0xE2, head, profile, i * chunkSize, length);
+                    }
+                }
+                if (iptc != null)
+                {
+                    byte[] head = new byte[26];
+                    Encoding.ASCII.GetBytes("Photoshop 3.0\08BIM").CopyTo(head, 0);
+                    head[18] = 0x04;
+                    head[19] = 0x04;
+                    head[22] = (byte)(iptc.Length >> 24);
+                    head[23] = (byte)(iptc.Length >> 16);
+                    head[24] = (byte)(iptc.Length >> 8);
+                    head[25] = (byte)iptc.Length;
+                    byte[] data = new byte[(iptc.Length + 1) & ~1];
+                    iptc.CopyTo(data, 0);
+                    WriteSegment(stream, 0xED, head, data, 0, data.Length);
+                }
+                stream.Write(jpeg, 2, jpeg.Length - 2);
+            }
+        }
+
+        private static void WriteSegment(Stream stream, int marker, byte[] head, byte[] data, int offset, int length)
+        {
+            int size = 2 + head.Length + length;
+            stream.WriteByte(0xFF);
+            stream.WriteByte((byte)marker);
+            stream.WriteByte((byte)(size >> 8));
+            stream.WriteByte((byte)size);
+            stream.Write(head, 0, head.Length);
+            stream.Write(data, offset, length);
         }
 
         /// <summary>
@@ -216,42 +267,6 @@ namespace Quarevel.Engine
                 }
             }
             return 1;
-        }
-
-        /// <summary>
-        /// add_iptc_keyword(lenIn, iptcIn, lenKeyword, keyword, iptcOut): appends a keyword
-        /// (record 2, dataset 25) to an IPTC block, starting an empty block with its record
-        /// version; the new length.
-        /// </summary>
-        public static object add_iptc_keyword(object[] args)
-        {
-            int lenIn = (int)args[0];
-            byte[] iptcIn = (byte[])args[1];
-            byte[] keyword = Encoding.GetEncoding(28591).GetBytes((string)args[3]);
-            byte[] iptcOut = (byte[])args[4];
-            int pos = 0;
-            if (lenIn <= 0)
-            {
-                byte[] version = { 0x1C, 0x02, 0x00, 0x00, 0x02, 0x00, 0x04 };
-                if (iptcOut.Length < version.Length + 5 + keyword.Length)
-                    return -1;
-                version.CopyTo(iptcOut, 0);
-                pos = version.Length;
-            }
-            else
-            {
-                if (iptcOut.Length < lenIn + 5 + keyword.Length)
-                    return -1;
-                Array.Copy(iptcIn, iptcOut, lenIn);
-                pos = lenIn;
-            }
-            iptcOut[pos++] = 0x1C;
-            iptcOut[pos++] = 0x02;
-            iptcOut[pos++] = 25;
-            iptcOut[pos++] = (byte)(keyword.Length >> 8);
-            iptcOut[pos++] = (byte)keyword.Length;
-            keyword.CopyTo(iptcOut, pos);
-            return pos + keyword.Length;
         }
     }
 }
