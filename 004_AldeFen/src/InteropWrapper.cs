@@ -183,7 +183,7 @@ namespace AldeFen
         public static PBuffer ReadTiffFile(bool isBatch, string fileName, int w, int h, int rowStride, int spp, int bytesPerSample)
         {
             PBuffer buffer = MemoryManager.AllocOptimal(QuarevelLib.GetImageBufferSize(isBatch, w, h, rowStride, spp, bytesPerSample));
-            return ReadInto(buffer, () => ReadTiffFile(isBatch, fileName, w, h, rowStride, spp, bytesPerSample, buffer, offset: 0));
+            return ReadInto(buffer, () => ReadTiffFile(isBatch, fileName, w, h, rowStride, spp, bytesPerSample, buffer, 0));
         }
 
         /// <summary>
@@ -417,21 +417,22 @@ namespace AldeFen
         }
 
         /// <summary>
-        /// Aligns the images by translation. Without crop the images keep their size, pinned to
-        /// the edges. Returns the resulting dimensions (width, height first), or null on failure.
+        /// Aligns the images by translation. With pinToEdge 1 (no cropping) the images keep their
+        /// size, pinned to the edges. Returns the resulting dimensions (width, height first), or
+        /// null on failure.
         /// </summary>
-        public static int[] AlignImagesTranslation(float maxShift, bool crop, int nbImages, int w, int h, int spp, int bps, PBuffer imagesBuffer, QuarevelCallbacks.ProgressCallback callback)
+        public static int[] AlignImagesTranslation(float maxShift, int pinToEdge, int nbImages, int w, int h, int spp, int bps, PBuffer imagesBuffer, QuarevelCallbacks.ProgressCallback callback)
         {
             int[] dimRes = new int[8];
-            InteropPM.setPinToEdge(crop ? 0 : 1);
+            InteropPM.setPinToEdge(pinToEdge);
             return InteropPM.tr_align(maxShift, nbImages, w, h, spp, bps, dimRes, imagesBuffer, callback) > 0 ? dimRes : null;
         }
 
         /// <summary>Aligns the images by translation and rotation; the fast way leaves out the perspective correction.</summary>
-        public static int[] AlignImagesRotation(int nbProc, bool crop, int shiftMaxX, int shiftMaxY, bool fast, int nbImages, int w, int h, int spp, int bps, PBuffer imagesBuffer, QuarevelCallbacks.ProgressCallback callback)
+        public static int[] AlignImagesRotation(int nbProc, int pinToEdge, int shiftMaxX, int shiftMaxY, bool fast, int nbImages, int w, int h, int spp, int bps, PBuffer imagesBuffer, QuarevelCallbacks.ProgressCallback callback)
         {
             int[] dimRes = new int[8];
-            InteropPM.setPinToEdge(crop ? 0 : 1);
+            InteropPM.setPinToEdge(pinToEdge);
             return InteropPM.rt_align(nbProc, shiftMaxX, shiftMaxY, fast ? 0 : 1, nbImages, w, h, spp, bps, dimRes, imagesBuffer, callback) > 0 ? dimRes : null;
         }
 
