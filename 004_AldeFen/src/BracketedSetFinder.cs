@@ -137,7 +137,7 @@ namespace AldeFen
                 totalReadTime += (DateTime.Now - start);
 
                 start = DateTime.Now;
-                if (img.ImageFormat != Misc.EImageFormatType.FIF_UNKNOWN && img.ExifBuffer != null)
+                if (img.ImageFormat != Quarevel.Misc.EImageFormatType.FIF_UNKNOWN && img.ExifBuffer != null)
                 {
                     ExifInfo info = img.Info.ExifInfo;
                     Quarevel.Utils.MiscUtils.TraceMsg("-- {0}: {1}", img.ShortFileName, info);

@@ -563,8 +563,8 @@ namespace AldeFen.Processing
 							int[] photoList = null;
 							byte[][] maskList = null;
 							int maskCount;
-							bool result = InteropWrapper.GetGhostMaskBitmaps(GhostingMaskFile, (int)w, (int)h, out maskCount, out photoList, out maskList);
-							if (result) // successfully read ghosting mask info
+							bool maskRead = InteropWrapper.GetGhostMaskBitmaps(GhostingMaskFile, (int)w, (int)h, out maskCount, out photoList, out maskList);
+							if (maskRead) // successfully read ghosting mask info
 							{
 								MiscUtils.TraceMsg("HdrGenerator: Ghost mask file {0} read", GhostingMaskFile);
 								CoordGhostedRects = maskList;

@@ -38,6 +38,12 @@ namespace Quarevel.Misc
             return size < 80000 ? AllocManaged(typeof(byte), size) : AllocMem(size);
         }
 
+        /// <summary>As AllocOptimal; a shareable buffer is always native memory.</summary>
+        public static PBuffer AllocOptimal(long size, bool shareable)
+        {
+            return shareable ? AllocMem(size) : AllocOptimal(size);
+        }
+
         public static PBuffer AllocManaged(Type elementType, long size)
         {
             return PBuffer.Allocate(size, true, elementType);

@@ -21,6 +21,9 @@ namespace Quarevel.Misc
         public long Length { get; private set; }
         public long FullLength { get { return Length; } }
         public bool IsManaged { get { return managed != null; } }
+        /// <summary>Native or shared memory, whose address can be handed on as it is.</summary>
+        public bool Shareable { get { return managed == null; } }
+        public object ManagedArray { get { return GetByteArray(); } }
         public IntPtr Address { get; private set; }
         public Type ElementType { get; private set; }
 
