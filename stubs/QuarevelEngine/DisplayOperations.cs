@@ -1,7 +1,7 @@
 // Stand-in for the display and preview calls of the native image libraries: resizing, cropping,
 // turning, copying and converting image rows. Row strides count samples; 16-bit samples are
 // little-endian; an HDR image (document type 0, or 32 bits) is RGBE, four bytes a pixel, rows
-// not padded. Ghost masks (1 bit a sample) hold one bit a pixel, row after row, lowest bit first.
+// not padded. Ghost masks (1 bit a sample) hold one bit a pixel, row after row, highest bit first.
 using System;
 using Quarevel.Misc;
 
@@ -553,11 +553,11 @@ namespace Quarevel.Engine
                 {
                     int sx = x0 + (int)(x * stepX);
                     long ib = inBit + (long)sy * inW + sx, ob = outBit + (long)y * outW + x;
-                    bool set = sx >= 0 && sx < inW && sy >= 0 && sy < inH && (s[ib >> 3] & (1 << (int)(ib & 7))) != 0;
+                    bool set = sx >= 0 && sx < inW && sy >= 0 && sy < inH && (s[ib >> 3] & (0x80 >> (int)(ib & 7))) != 0;
                     if (set)
-                        d[ob >> 3] |= (byte)(1 << (int)(ob & 7));
+                        d[ob >> 3] |= (byte)(0x80 >> (int)(ob & 7));
                     else
-                        d[ob >> 3] &= (byte)~(1 << (int)(ob & 7));
+                        d[ob >> 3] &= (byte)~(0x80 >> (int)(ob & 7));
                 }
             }
             return 1;
