@@ -88,42 +88,12 @@ namespace Quarevel.Engine
 
         public static void DecodeRgbe(byte* p, out float r, out float g, out float b)
         {
-            if (p[3] == 0)
-            {
-                r = g = b = 0f;
-                return;
-            }
-            float f = (float)Math.Pow(2.0, p[3] - 136);
-            r = (p[0] + 0.5f) * f;
-            g = (p[1] + 0.5f) * f;
-            b = (p[2] + 0.5f) * f;
+            RgbeCodec.Decode(p, out r, out g, out b);
         }
 
         public static void EncodeRgbe(float r, float g, float b, byte* p)
         {
-            float v = Math.Max(r, Math.Max(g, b));
-            if (!(v > 1e-32f) || float.IsInfinity(v))
-            {
-                p[0] = p[1] = p[2] = p[3] = 0;
-                return;
-            }
-            int e = (int)Math.Floor(Math.Log(v, 2.0)) + 1;
-            double scale = Math.Pow(2.0, -e);
-            if (v * scale >= 1.0)
-            {
-                e++;
-                scale *= 0.5;
-            }
-            else if (v * scale < 0.5)
-            {
-                e--;
-                scale *= 2.0;
-            }
-            scale *= 256.0;
-            p[0] = (byte)Math.Min(255.0, Math.Max(0f, r) * scale);
-            p[1] = (byte)Math.Min(255.0, Math.Max(0f, g) * scale);
-            p[2] = (byte)Math.Min(255.0, Math.Max(0f, b) * scale);
-            p[3] = (byte)Math.Max(0, Math.Min(255, e + 128));
+            RgbeCodec.Encode(r, g, b, p);
         }
 
         /// <summary>Luminance of an RGB pixel, or of a BGR one when bgr is set.</summary>
