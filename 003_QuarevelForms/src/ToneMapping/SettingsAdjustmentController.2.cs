@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Threading;
 using AldeFen;
-using AldeFen.Exif.XMP;
+using Imaging = AldeFen;
 using AldeFen.Processing;
 using Quarevel.Forms;
 using Quarevel.Misc;
@@ -233,7 +233,7 @@ namespace Quarevel.Forms.ToneMapping
             // control.
             if (this.defaultDimension.IsEmpty)
             {
-                this.defaultDimension = modelImage.Size.GetProportionalSize(previewForm.DisplayImage.Size);
+                this.defaultDimension = QuarevelLib.GetProportionalSize(modelImage.Size, previewForm.DisplayImage.Size);
                 this.initPreviewDimension = this.defaultDimension;
                 SetMaxAndMinZoomLevels();
             }

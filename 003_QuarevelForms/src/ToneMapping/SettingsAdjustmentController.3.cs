@@ -4,12 +4,10 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using ZaltaNix;
-using Quarevel.Forms.LocalAdjustments;
 using AldeFen;
 using AldeFen.Processing;
 using AldeFen.Processing.Settings;
 using Quarevel.Misc;
-using Quarevel.Properties;
 
 namespace Quarevel.Forms.ToneMapping
 {
@@ -33,9 +31,9 @@ namespace Quarevel.Forms.ToneMapping
 				// The preview is rendered on a new thread so the UI thread stays responsive.
 				// isManualChange is reset right after Start, whether or not the thread has run
 				// yet.
-				Thread thread = new Thread(delegate
+				Thread thread = new Thread(delegate()
 				{
-					ToneMapPreview(realtime: true, applyBlendingOnly: true);
+					ToneMapPreview(doSaveSettings: true, onlyReplacement: true);
 				});
 				thread.Start();
 				isManualChange = false;
@@ -118,9 +116,9 @@ namespace Quarevel.Forms.ToneMapping
 				{
 					SetWaitingCursor(true);
 				}
-				Thread thread = new Thread(delegate
+				Thread thread = new Thread(delegate()
 				{
-					ToneMapPreview(realtime: true, applyBlendingOnly: true);
+					ToneMapPreview(doSaveSettings: true, onlyReplacement: true);
 				});
 				thread.Start();
 				isManualChange = false;
@@ -164,7 +162,7 @@ namespace Quarevel.Forms.ToneMapping
 			}
 			prevColorSettings = null;
 			isInBrushMode = (isInColorMode = false);
-			tmForm.SetBrushModeEnability(enable: false, colorMode: false);
+			tmForm.SetBrushModeEnability(isBrushMode: false, isColorMode: false);
 			previewForm.EnableZoomButtons = true;
 			previewForm.BrushModeChanged(bShow: false, lassoMode: false, colorMode: false, null);
 			presetForm.SetControlsEnability(enableButtons: true);
@@ -234,7 +232,7 @@ namespace Quarevel.Forms.ToneMapping
 			SetWaitingCursor(false);
 			brushToolForm.Show();
 			brushToolForm.SetControlsEnability(false, false, previewForm.HasSelectiveAdjustment);
-			tmForm.SetBrushModeEnability(enable: true, isColorMode);
+			tmForm.SetBrushModeEnability(isBrushMode: true, isColorMode);
 			// Brush display is on only when not in lasso mode. The local adjustment starts from
 			// the settings captured before any lasso defaults were applied.
 			previewForm.BrushModeChanged(!brushToolForm.IsLassoMode, brushToolForm.IsLassoMode, isColorMode, isColorMode ? sharedProcessingSettings.GetColorSettings() : sharedProcessingSettings.GetBlendingSettings());
@@ -337,7 +335,7 @@ namespace Quarevel.Forms.ToneMapping
 			pnlSettings.BackColor = QuarevelConstants.ColorBackDark;
 			pnlThumbs.BackColor = QuarevelConstants.ColorBackDark;
 			pnlPreview.BackColor = QuarevelConstants.ColorBackDarker;
-			tmForm.UpdateControlsSizeAndVisibility(dockingChanged: true);
+			tmForm.UpdateControlsSizeAndVisibility(allowExpand: true);
 			presetForm.UpdateControlsSize();
 			previewForm.SetDispImageSizeToFitPreview();
 			previewForm.ProcessCmdKeyEvent += PreviewFormProcessCmdKey;
@@ -400,7 +398,7 @@ namespace Quarevel.Forms.ToneMapping
 
 		private void HandleSettingsPanelSizeChanged(object sender, EventArgs e)
 		{
-			tmForm.UpdateControlsSizeAndVisibility(dockingChanged: false);
+			tmForm.UpdateControlsSizeAndVisibility(allowExpand: false);
 		}
 
 		private void HandlePresetThumbsSizeChanged(object sender, EventArgs e)
@@ -417,7 +415,7 @@ namespace Quarevel.Forms.ToneMapping
 			allowGUIcalls = true;
 			previewForm.DisplayRefresh = false;
 			previewForm.EnableZoomButtons = true;
-			tmForm.EnableSettings(enable: true);
+			tmForm.EnableSettings(value: true);
 			previewForm.SetPhoto(previewLdr.GetNewRef(), previewFactor);
 			((DisplayableImageControl)previewForm.DisplayImage).ZoomFactor = previewFactor;
 			if (histoForm != null)
@@ -435,7 +433,7 @@ namespace Quarevel.Forms.ToneMapping
 		{
 			previewForm.DisplayRefresh = false;
 			previewForm.EnableZoomButtons = false;
-			tmForm.EnableSettings(enable: false);
+			tmForm.EnableSettings(value: false);
 			allowGUIcalls = false;
 			int currentSubMethodIndex = tmForm.CurrentSubMethodIndex;
 			if (IsToneMapping)
@@ -521,9 +519,9 @@ namespace Quarevel.Forms.ToneMapping
 			{
 				SetWaitingCursor(true);
 			}
-			Thread thread = new Thread(delegate
+			Thread thread = new Thread(delegate()
 			{
-				ToneMapPreview(realtime: true, applyBlendingOnly);
+				ToneMapPreview(doSaveSettings: true, onlyReplacement: applyBlendingOnly);
 			});
 			thread.Start();
 			isManualChange = false;

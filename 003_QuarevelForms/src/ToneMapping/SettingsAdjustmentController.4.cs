@@ -3,11 +3,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using Quarevel.Misc;
 using Quarevel.Utils;
-using Quarevel.Forms.Generic;
 using ZaltaNix;
-using Quarevel.Core;
 using Quarevel.Misc.Exceptions;
-using AldeFen.Processing.Enhancers;
 using AldeFen;
 
 namespace Quarevel.Forms.ToneMapping

@@ -4,18 +4,13 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Quarevel.Misc;
-using Quarevel.IO;
-using Quarevel.Misc.ObjectState;
 using AldeFen;
 using Quarevel.Forms;
 using Quarevel.Forms.Utils;
-using Quarevel.Forms.Controls;
 using Quarevel.Utils;
 using AldeFen.Processing;
 using AldeFen.Processing.Settings;
 using Quarevel.Forms.ToneMapping;
-using Quarevel.Forms.Init;
-using Quarevel.Forms.Panels;
 
 namespace Quarevel.Forms.ToneMapping
 {
@@ -95,7 +90,7 @@ namespace Quarevel.Forms.ToneMapping
 				{
                     // The row stride passed for 32-bit data is width*spp, not RowStride, which
                     // matches the packed layout assumed above.
-                    InteropPM.ExtractBasePreview(nBitsSample, modelImage.Width, modelImage.Height, spp, nBitsSample == 32 ? modelImage.Width * spp : modelImage.RowStride, w, h, 0, modelImage.ImageBuffer, 0, null /*fracOffsetLtRb*/, previewBigBuffer);
+                    InteropPM.ExtractBasePreview(nBitsSample, modelImage.Width, modelImage.Height, spp, nBitsSample == 32 ? modelImage.Width * spp : modelImage.RowStride, w, h, 0, modelImage.ImageBuffer, 0, null /*fracOffsetLtRb*/, previewBigBuffer, 0);
 
     				// Only buffers with fewer than 32 bits per sample are padded out to the
     				// aligned row stride.
@@ -151,7 +146,7 @@ namespace Quarevel.Forms.ToneMapping
 				                PBuffer extractedBuf = MemoryManager.AllocOptimal((long)(w*spp*h));
 				                // 16-bit sources get the flag set to 1, which differs from the
 				                // earlier 32-bit-safe extraction call.
-				                InteropPM.ExtractBasePreview(nBitsSample, modelImage.Width, modelImage.Height, spp, modelImage.RowStride, w, h, (nBitsSample == 16 ? 1 : 0), modelImage.ImageBuffer, 0, null /*fracOffsetLtRb*/, extractedBuf);
+				                InteropPM.ExtractBasePreview(nBitsSample, modelImage.Width, modelImage.Height, spp, modelImage.RowStride, w, h, (nBitsSample == 16 ? 1 : 0), modelImage.ImageBuffer, 0, null /*fracOffsetLtRb*/, extractedBuf, 0);
 
 				                // If w*spp is not aligned, the packed rows are copied into a
 				                // buffer with padded rows. The packed buffer is disposed and

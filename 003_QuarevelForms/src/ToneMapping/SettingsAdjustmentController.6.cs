@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using ZaltaNix;
 using Quarevel.Forms.Batch;
 using AldeFen;
-using AldeFen.Efuseimage;
 using AldeFen.Processing;
 using AldeFen.Processing.Settings;
 using Quarevel.Misc;

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using AldeFen;
+using Imaging = AldeFen;
 using Quarevel.Misc;
 using Quarevel.Utils;
 
@@ -933,7 +934,7 @@ namespace Quarevel.Forms.ToneMapping
 			else
 				form.Photo.SourceImageFileForMetaData = parent.OutputProcessor.InputPhoto.SourceImageFileForMetaData ?? parent.OutputProcessor.InputPhoto.FileName;
 
-			this.automationHandler.AutoSaveFile(form, this.ControllerName, new MethodInvoker((() =>
+			this.automationHandler.AutoSaveFile(form, ControllerName, new MethodInvoker((() =>
 			{
 				form.SetLabel();
 				form.IsModified = false;

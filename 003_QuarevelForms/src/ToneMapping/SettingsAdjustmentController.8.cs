@@ -16,7 +16,7 @@ using AldeFen;
 using Quarevel.Forms.ToneMapping;
 using Quarevel.Utils;
 
-using Quarevel.Misc.Localization;
+using Quarevel.Forms.Utils;
 
 
 namespace Quarevel.Forms.ToneMapping

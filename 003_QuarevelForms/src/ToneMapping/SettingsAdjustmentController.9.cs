@@ -7,12 +7,6 @@ using AldeFen.Processing.Settings;
 using System.Drawing;
 using Quarevel.Misc;
 using Quarevel.Misc.Exceptions;
-using AldeFen.Processing.PreProcessing;
-using Quarevel.Forms.ToneMapping.Slideshow;
-using Quarevel.Product.Names;
-using Quarevel.Ui.Misc;
-using Quarevel.Configuration;
-using Quarevel.Misc.FileFormatSupport;
 using System.Threading;
 
 namespace Quarevel.Forms.ToneMapping

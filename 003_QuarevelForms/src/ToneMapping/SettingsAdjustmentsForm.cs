@@ -1636,7 +1636,7 @@ namespace Quarevel.Forms.ToneMapping
                 return;
             }
 
-            Quarevel.Forms.Utils.DebugForm.WriteMessage("In Form.SelectedSubMethodChanged");
+            MiscUtils.TraceInDebugForm("In Form.SelectedSubMethodChanged");
             // The combo can re-raise the event for the same index. Nothing is recomputed unless
             // the index really moved.
             if (previousSelection == cbxSubMethod.SelectedIndex)	// no change was made
@@ -1682,7 +1682,7 @@ namespace Quarevel.Forms.ToneMapping
         /// </summary>
         private void ToneMappingSettingsChanged(bool manual)
         {
-            Quarevel.Forms.Utils.DebugForm.WriteMessage("In Form.ToneMappingSettingsChanged");
+            MiscUtils.TraceInDebugForm("In Form.ToneMappingSettingsChanged");
             isSettingsChanging = false;
             UnRegisterSettingsChangedHook();
             if (!isBrushMode)
@@ -1743,7 +1743,7 @@ namespace Quarevel.Forms.ToneMapping
         /// </summary>
         public void ChangeSettings (XmpSettings newSetting, bool unRegisterSettingsHook)
         {
-            Quarevel.Forms.Utils.DebugForm.WriteMessage("In Form.ChangeSettings");
+            MiscUtils.TraceInDebugForm("In Form.ChangeSettings");
             try
             {
                 if (unRegisterSettingsHook)

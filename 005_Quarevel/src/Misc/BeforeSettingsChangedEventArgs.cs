@@ -7,5 +7,6 @@ namespace Quarevel.Misc
     /// </summary>
     public class BeforeSettingsChangedEventArgs : CancelEventArgs
     {
+        public SettingsChangedType EventType { get; set; }
     }
 }

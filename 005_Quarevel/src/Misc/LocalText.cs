@@ -140,6 +140,7 @@ namespace Quarevel.Misc
         public static string TextBatchPluginTitlePreview { get { return GetText("TextBatchPluginTitlePreview"); } }
         public static string TextBatchPluginTooltipChooseExistingPreset { get { return GetText("TextBatchPluginTooltipChooseExistingPreset"); } }
         public static string TextBatchPluginTooltipChooseNewPreset { get { return GetText("TextBatchPluginTooltipChooseNewPreset"); } }
+        public static string TextBatchPreviewApplyToAll { get { return GetText("TextBatchPreviewApplyToAll"); } }
         public static string TextBatchPreviewBracketsAutoLoaded { get { return GetText("TextBatchPreviewBracketsAutoLoaded"); } }
         public static string TextBatchPreviewDialogParagraph1 { get { return GetText("TextBatchPreviewDialogParagraph1"); } }
         public static string TextBatchPreviewDialogParagraph2 { get { return GetText("TextBatchPreviewDialogParagraph2"); } }
@@ -366,6 +367,7 @@ namespace Quarevel.Misc
         public static string TextNoiseReductionNormalUnderex { get { return GetText("TextNoiseReductionNormalUnderex"); } }
         public static string TextNoiseReductionUnderexOnly { get { return GetText("TextNoiseReductionUnderexOnly"); } }
         public static string TextNumberWords { get { return GetText("TextNumberWords"); } }
+        public static string TextPresetThumbnailsBuiltin { get { return GetText("TextPresetThumbnailsBuiltin"); } }
         public static string TextPresetThumbnailsFusionAuto { get { return GetText("TextPresetThumbnailsFusionAuto"); } }
         public static string TextPresetThumbnailsPhotogrammetryAverage { get { return GetText("TextPresetThumbnailsPhotogrammetryAverage"); } }
         public static string TextPresetThumbnailsPhotogrammetryCompressorDefault { get { return GetText("TextPresetThumbnailsPhotogrammetryCompressorDefault"); } }
@@ -380,6 +382,11 @@ namespace Quarevel.Misc
         public static string TextPresetThumbnailsPhotogrammetryOptimizerVibrant { get { return GetText("TextPresetThumbnailsPhotogrammetryOptimizerVibrant"); } }
         public static string TextPresetThumbnailsPhotogrammetryRealisticInterior2 { get { return GetText("TextPresetThumbnailsPhotogrammetryRealisticInterior2"); } }
         public static string TextPresetThumbnailsPhotogrammetryToneBalancerDefault { get { return GetText("TextPresetThumbnailsPhotogrammetryToneBalancerDefault"); } }
+        public static string TextPresetThumbnailsUser { get { return GetText("TextPresetThumbnailsUser"); } }
+        public static string TextPreviewFit { get { return GetText("TextPreviewFit"); } }
+        public static string TextPreviewRefresh { get { return GetText("TextPreviewRefresh"); } }
+        public static string TextPreviewShowOriginal { get { return GetText("TextPreviewShowOriginal"); } }
+        public static string TextPreviewSplitView { get { return GetText("TextPreviewSplitView"); } }
         public static string TextReducingNoiseOnImage { get { return GetText("TextReducingNoiseOnImage"); } }
         public static string TextResultFusionOnePresetWarning { get { return GetText("TextResultFusionOnePresetWarning"); } }
         public static string TextSF_LabelReset { get { return GetText("TextSF_LabelReset"); } }
@@ -419,6 +426,10 @@ namespace Quarevel.Misc
         public static string TextTooltipSaveInXmpHdr { get { return GetText("TextTooltipSaveInXmpHdr"); } }
         public static string TextTooltipSaveInXmpPreset { get { return GetText("TextTooltipSaveInXmpPreset"); } }
         public static string TextTooltipSkipHdrProcessing { get { return GetText("TextTooltipSkipHdrProcessing"); } }
+        public static string TextTrialExpiredText { get { return GetText("TextTrialExpiredText"); } }
+        public static string TextTrialRegisterButton { get { return GetText("TextTrialRegisterButton"); } }
+        public static string TextTrialText { get { return GetText("TextTrialText"); } }
+        public static string TextTrialTitle { get { return GetText("TextTrialTitle"); } }
         public static string TextTxtAlign { get { return GetText("TextTxtAlign"); } }
         public static string TextTxtAve { get { return GetText("TextTxtAve"); } }
         public static string TextTxtCombiHdr { get { return GetText("TextTxtCombiHdr"); } }
