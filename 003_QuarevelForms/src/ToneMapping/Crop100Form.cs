@@ -57,11 +57,11 @@ namespace Quarevel.Forms.ToneMapping
         /// <summary>Tone maps the part pixRect of the source image (in its pixels) with settings.</summary>
         public void CropTo(Rectangle pixRect, XmpSettings settings)
         {
-            float[] parameters = settings.GetParams();
+            XmpSettings copy = settings.GetCopy();
             Render(() =>
             {
                 toneMapper.InputPhoto = Crop(pixRect);
-                toneMapper.CurrentSettings.SetParams(parameters);
+                toneMapper.CurrentSettings.ApplySettings(copy);
                 toneMapper.HasSameParams = false;
                 return toneMapper;
             });

@@ -46,6 +46,7 @@ namespace Quarevel.Forms.ToneMapping
         private volatile bool stopCalc;
         private FileSystemWatcher watcher;
         private int currentTab;
+        private bool showCategories;
         private int thumbSize = 120;
         private bool isVertical = true;
         private Rectangle settingsBounds;
@@ -228,7 +229,7 @@ namespace Quarevel.Forms.ToneMapping
             int index = selected != null ? cbxCategory.Items.IndexOf(selected) : 0;
             cbxCategory.SelectedIndex = Math.Max(0, index);
             cbxCategory.SelectedIndexChanged += CategoryChanged;
-            cbxCategory.Visible = currentTab == TabUser;
+            showCategories = cbxCategory.Visible = currentTab == TabUser;
         }
 
         private void StartCalcThumbnailsThread()
@@ -286,7 +287,7 @@ namespace Quarevel.Forms.ToneMapping
                     {
                         if (mapper == null)
                             return null;
-                        mapper.CurrentSettings.SetParams(settings.GetParams());
+                        mapper.CurrentSettings.ApplySettings(settings);
                         mapper.HasSameParams = false;
                         processor = mapper;
                     }
@@ -535,6 +536,8 @@ namespace Quarevel.Forms.ToneMapping
         /// <summary>Fits the tab bar and the thumbnails to the window, or to the panel holding them.</summary>
         public void UpdateControlsSize()
         {
+            if (pnlThumbs == null)
+                return;
             Control host = pnlThumbs.Parent ?? this;
             Size size = host.ClientSize;
             int tabWidth = Math.Max(40, (size.Width - 40) / 2);
@@ -542,7 +545,7 @@ namespace Quarevel.Forms.ToneMapping
             btnUser.SetBounds(tabWidth, 2, tabWidth - 4, BarHeight - 4);
             btnZoom.SetBounds(size.Width - 36, 2, 32, BarHeight - 4);
             int top = BarHeight;
-            if (cbxCategory.Visible)
+            if (showCategories)
             {
                 cbxCategory.SetBounds(2, top, size.Width - 4, BarHeight - 4);
                 top += BarHeight;

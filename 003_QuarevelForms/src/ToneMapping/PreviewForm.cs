@@ -229,10 +229,7 @@ namespace Quarevel.Forms.ToneMapping
         {
             KCheckBox other = toggle == chkOriginal ? chkSplit : chkOriginal;
             if (toggle.Checked && other.Checked)
-            {
                 other.Checked = false;
-                return;
-            }
             if (handler == null)
                 return;
             PreviewTypeChangedEventArgs args = new PreviewTypeChangedEventArgs();
@@ -655,11 +652,17 @@ namespace Quarevel.Forms.ToneMapping
             }
         }
 
-        /// <summary>The smoothed colours of the base preview (3 bytes a pixel), which the edge-aware brush compares.</summary>
+        /// <summary>The smoothed colours of the base preview (3 bytes a pixel), which the edge-aware brush compares; the form keeps its own reference.</summary>
         public PBuffer SmoothColorImage
         {
             get { return smoothColorImage; }
-            set { smoothColorImage = value; }
+            set
+            {
+                PBuffer old = smoothColorImage;
+                smoothColorImage = PBuffer.GetNewRef(value);
+                if (old != null)
+                    old.Dispose();
+            }
         }
 
         public void SetBlendingOpacity(int opacity)
@@ -1227,6 +1230,8 @@ namespace Quarevel.Forms.ToneMapping
                     map.Dispose();
                 if (magnetMask != null)
                     magnetMask.Dispose();
+                if (smoothColorImage != null)
+                    smoothColorImage.Dispose();
                 if (displayImage.Photo != null)
                     displayImage.Photo.Dispose();
                 toolTip.Dispose();
