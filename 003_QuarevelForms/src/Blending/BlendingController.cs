@@ -126,7 +126,7 @@ namespace Quarevel.Forms.Blending
 							return;
 						}
 
-						loadedSourceImages = chooser.SelectedPhotos;
+						loadedSourceImages = chooser.FinalSourcePhotos;
 						if (loadedSourceImages == null)
 						{
 							// Only the local parameter is replaced here. this.files still holds

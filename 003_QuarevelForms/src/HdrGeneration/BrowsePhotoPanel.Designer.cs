@@ -6,7 +6,6 @@ using Quarevel.Forms.HdrGeneration;
 using Quarevel.Misc;
 using ZaltaNix;
 using Quarevel.Forms.Notifications;
-using Quarevel.Base;
 using Quarevel.Utils;
 
 namespace Quarevel.Forms.HdrGeneration

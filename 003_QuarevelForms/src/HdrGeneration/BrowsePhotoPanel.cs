@@ -6,11 +6,8 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using Quarevel.Utils;
 using ZaltaNix;
-using Quarevel.Properties;
 using Quarevel.Misc;
 using Quarevel.Forms.Notifications;
-using Quarevel.FrontEnd;
-using Quarevel.Base;
 
 namespace Quarevel.Forms.HdrGeneration
 {

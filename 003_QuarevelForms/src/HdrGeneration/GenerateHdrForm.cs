@@ -6,10 +6,7 @@ using System.Windows.Forms;
 
 using Quarevel.Utils;
 using ZaltaNix;
-using ZaltaNix.Image;
-using ZaltaNix.LevelMeter;
 using ZaltaNix.Utils;
-using ZaltaNix.ImageEditing;
 
 using Quarevel.Misc;
 using Quarevel.Forms.Notifications;
@@ -19,8 +16,6 @@ using AldeFen;
 using static AldeFen.InteropWrapper;
 using AldeFen.Processing;
 using AldeFen.Processing.Settings;
-using AldeFen.Processing.Bracketing;
-using AldeFen.ColorManagement;
 
 
 namespace Quarevel.Forms.HdrGeneration {

@@ -202,6 +202,15 @@ namespace Quarevel.Misc
         public static string TextCmbTmVeryHigh { get { return GetText("TextCmbTmVeryHigh"); } }
         public static string TextCmbTmVeryLow { get { return GetText("TextCmbTmVeryLow"); } }
         public static string TextCmbWbAsshot { get { return GetText("TextCmbWbAsshot"); } }
+        public static string TextEntryEVFormSameExposure { get { return GetText("TextEntryEVFormSameExposure"); } }
+        public static string TextEntryEVFormSetSpacing { get { return GetText("TextEntryEVFormSetSpacing"); } }
+        public static string TextEntryEVFormTitle { get { return GetText("TextEntryEVFormTitle"); } }
+        public static string TextGhostingSelectionHelp { get { return GetText("TextGhostingSelectionHelp"); } }
+        public static string TextGhostingSelectionHelpAutomatic { get { return GetText("TextGhostingSelectionHelpAutomatic"); } }
+        public static string TextGhostingSelectionRemoveRegion { get { return GetText("TextGhostingSelectionRemoveRegion"); } }
+        public static string TextGhostingSelectionSaveMask { get { return GetText("TextGhostingSelectionSaveMask"); } }
+        public static string TextGhostingSelectionSaveMaskFailed { get { return GetText("TextGhostingSelectionSaveMaskFailed"); } }
+        public static string TextGhostingSelectionTitle { get { return GetText("TextGhostingSelectionTitle"); } }
         public static string TextMsgRegInvalidKey { get { return GetText("TextMsgRegInvalidKey"); } }
         public static string TextMsgRegKeyOfAnotherVersion { get { return GetText("TextMsgRegKeyOfAnotherVersion"); } }
         public static string TextBtnCancel { get { return GetText("TextBtnCancel"); } }
@@ -369,6 +378,7 @@ namespace Quarevel.Misc
         public static string TextNoiseReductionNormalUnderex { get { return GetText("TextNoiseReductionNormalUnderex"); } }
         public static string TextNoiseReductionUnderexOnly { get { return GetText("TextNoiseReductionUnderexOnly"); } }
         public static string TextNumberWords { get { return GetText("TextNumberWords"); } }
+        public static string TextOkButtonText { get { return GetText("TextOkButtonText"); } }
         public static string TextPresetThumbnailsFusionAuto { get { return GetText("TextPresetThumbnailsFusionAuto"); } }
         public static string TextPresetThumbnailsPhotogrammetryAverage { get { return GetText("TextPresetThumbnailsPhotogrammetryAverage"); } }
         public static string TextPresetThumbnailsPhotogrammetryCompressorDefault { get { return GetText("TextPresetThumbnailsPhotogrammetryCompressorDefault"); } }
@@ -390,6 +400,8 @@ namespace Quarevel.Misc
         public static string TextSectionShowOptions { get { return GetText("TextSectionShowOptions"); } }
         public static string TextSelectionToolBrush { get { return GetText("TextSelectionToolBrush"); } }
         public static string TextSelectionToolLasso { get { return GetText("TextSelectionToolLasso"); } }
+        public static string TextSourceChooserAddPhotos { get { return GetText("TextSourceChooserAddPhotos"); } }
+        public static string TextSourceChooserTitle { get { return GetText("TextSourceChooserTitle"); } }
         public static string TextTiff16BitLabel { get { return GetText("TextTiff16BitLabel"); } }
         public static string TextTiff8BitLabel { get { return GetText("TextTiff8BitLabel"); } }
         public static string TextTitleNotifDeghostingWithRE { get { return GetText("TextTitleNotifDeghostingWithRE"); } }
@@ -451,6 +463,12 @@ namespace Quarevel.Misc
         public static string TextUnknownFileFormat { get { return GetText("TextUnknownFileFormat"); } }
         public static string TextUpdateNotNeeded { get { return GetText("TextUpdateNotNeeded"); } }
         public static string TextUpdateUpToDate { get { return GetText("TextUpdateUpToDate"); } }
+        public static string TextWhiteBalanceFormApplyTo { get { return GetText("TextWhiteBalanceFormApplyTo"); } }
+        public static string TextWhiteBalanceFormNormal { get { return GetText("TextWhiteBalanceFormNormal"); } }
+        public static string TextWhiteBalanceFormOverExposed { get { return GetText("TextWhiteBalanceFormOverExposed"); } }
+        public static string TextWhiteBalanceFormTemperature { get { return GetText("TextWhiteBalanceFormTemperature"); } }
+        public static string TextWhiteBalanceFormTitle { get { return GetText("TextWhiteBalanceFormTitle"); } }
+        public static string TextWhiteBalanceFormUnderExposed { get { return GetText("TextWhiteBalanceFormUnderExposed"); } }
         public static string TextWhiteBalanceMultipleItem { get { return GetText("TextWhiteBalanceMultipleItem"); } }
         public static string TooltipAlignCrop { get { return GetText("TooltipAlignCrop"); } }
         public static string TooltipCheckAlign { get { return GetText("TooltipCheckAlign"); } }
