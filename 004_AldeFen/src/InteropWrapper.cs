@@ -438,7 +438,7 @@ namespace AldeFen
 
         /// <summary>
         /// Reads a ghost mask file and draws each of its paths, scaled from the view to w x h, as
-        /// a bit mask (one bit a pixel, row after row, lowest bit first).
+        /// a bit mask (one bit a pixel, row after row, high bit first).
         /// </summary>
         public static bool GetGhostMaskBitmaps(string fileName, int w, int h, out int maskCount, out int[] photoList, out byte[][] maskList)
         {
@@ -492,7 +492,7 @@ namespace AldeFen
                     for (int x = x0; x <= x1; x++)
                     {
                         long bit = (long)y * w + x;
-                        mask[bit >> 3] |= (byte)(1 << (int)(bit & 7));
+                        mask[bit >> 3] |= (byte)(0x80 >> (int)(bit & 7));
                     }
                 }
             }
