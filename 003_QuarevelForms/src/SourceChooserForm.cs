@@ -77,36 +77,47 @@ namespace Quarevel.Forms
 			}
 		}
 
-		/// <summary>Adds the files not listed yet and reloads the list with all of them.</summary>
+		/// <summary>
+		/// Adds the files not listed yet and reloads the list with all of them. When they cannot
+		/// be loaded, the list goes back to the files it had.
+		/// </summary>
 		public void AddImageFiles(string[] paths)
 		{
+			List<string> previousFiles = new List<string>(fileNames);
 			foreach (string path in paths)
 			{
 				if (!fileNames.Exists(name => string.Equals(name, path, StringComparison.OrdinalIgnoreCase)))
 					fileNames.Add(path);
 			}
-			if (fileNames.Count == 0)
+			if (fileNames.Count == previousFiles.Count)
 				return;
 
-			ESourceChooserFormCase state;
+			bool loaded = LoadFiles();
+			if (!loaded)
+			{
+				fileNames.Clear();
+				fileNames.AddRange(previousFiles);
+				loaded = fileNames.Count > 0 && LoadFiles();
+			}
+			ShowList(loaded);
+		}
+
+		private bool LoadFiles()
+		{
 			try
 			{
 				Cursor = Cursors.WaitCursor;
-				state = photosList.LoadPhotos(fileNames.ToArray());
+				return photosList.LoadPhotos(fileNames.ToArray()) != ESourceChooserFormCase.STATE_INVALID_DATA;
 			}
 			catch (Exception e)
 			{
-				state = ESourceChooserFormCase.STATE_INVALID_DATA;
 				MessageBox.Show(this, string.Format(LocalText.TextMsgErrLoadThumb, e.Message), Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return false;
 			}
 			finally
 			{
 				Cursor = Cursors.Default;
 			}
-
-			if (state == ESourceChooserFormCase.STATE_INVALID_DATA)
-				fileNames.Clear();
-			ShowList(state != ESourceChooserFormCase.STATE_INVALID_DATA);
 		}
 
 		private void ShowList(bool loaded)
