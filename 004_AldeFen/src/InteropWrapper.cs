@@ -438,7 +438,7 @@ namespace AldeFen
 
         /// <summary>
         /// Reads a ghost mask file and draws each of its paths, scaled from the view to w x h, as
-        /// a bit mask (one bit a pixel, row after row, high bit first).
+        /// a bit mask (one bit a pixel, row after row, highest bit first).
         /// </summary>
         public static bool GetGhostMaskBitmaps(string fileName, int w, int h, out int maskCount, out int[] photoList, out byte[][] maskList)
         {

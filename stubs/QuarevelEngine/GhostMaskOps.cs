@@ -1,15 +1,14 @@
-// Stand-in for the native image libraries: the ghost mask files of selective de-ghosting and the
-// merging of mask bits. A mask file holds the view size its paths were drawn on and, for each
-// path, the photo it is taken from and its points: little-endian 32-bit integers, view width,
-// view height, path count, then per path its photo index, point count and x, y of each point.
+// Stand-in for the native image libraries: the ghost mask files of selective de-ghosting. A mask
+// file holds the view size its paths were drawn on and, for each path, the photo it is taken from
+// and its points: little-endian 32-bit integers, view width, view height, path count, then per
+// path its photo index, point count and x, y of each point.
 using System;
 using System.IO;
-using Quarevel.Misc;
 using static Quarevel.Engine.ProcessingPixels;
 
 namespace Quarevel.Engine
 {
-    public static unsafe class GhostMaskOps
+    public static class GhostMaskOps
     {
         /// <summary>
         /// write_ghost_mask(filename, viewWidth, viewHeight, numberOfPaths, indexPhotoForPath,
@@ -100,18 +99,6 @@ namespace Quarevel.Engine
             {
                 return -1;
             }
-        }
-
-        /// <summary>mergeBlocksWithOr(bytes, srcMask, srcOffset, destMask, destOffset): ORs bytes bytes of srcMask into destMask.</summary>
-        public static object mergeBlocksWithOr(object[] args)
-        {
-            int bytes = Int(args[0]);
-            byte[] source = (byte[])args[1];
-            long sourceOffset = Long(args[2]);
-            byte* destination = At((PBuffer)args[3], Long(args[4]), bytes);
-            for (int i = 0; i < bytes; i++)
-                destination[i] |= source[sourceOffset + i];
-            return 0;
         }
     }
 }
