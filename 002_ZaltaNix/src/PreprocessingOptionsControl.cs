@@ -6,7 +6,7 @@ using System.Drawing;
 
 using Quarevel.Misc;
 using AldeFen;
-using AldeFen.InteropWrapper;
+using static AldeFen.InteropWrapper;
 using ZaltaNix.Utils;
 
 namespace ZaltaNix

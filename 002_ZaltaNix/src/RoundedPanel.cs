@@ -4,7 +4,6 @@ namespace ZaltaNix
 	using System.Drawing;
 	using System.Windows.Forms;
 	using Quarevel.Misc;
-	using Quarevel.Misc.GifDecoder;
 	using Quarevel.Utils;
 	#region RoundedPanel
 	public class RoundedPanel : System.Windows.Forms.Panel, IQuarevelControl

@@ -16,7 +16,6 @@ using Quarevel.Misc;
 using ZaltaNix;
 using ZaltaNix.Utils;
 using Quarevel.Utils;
-using ZaltaNix.ToolStrips;
 using Quarevel.Forms.BracketManagment;
 using Quarevel.Forms.Notifications;
 using Quarevel.Forms.ToneMapping;

@@ -10,6 +10,7 @@ using Quarevel.Misc;
 using System.IO;
 using Quarevel.Utils;
 using AldeFen.Processing.Settings;
+using Controls = ZaltaNix;
 
 namespace Quarevel.Forms.Batch
 {

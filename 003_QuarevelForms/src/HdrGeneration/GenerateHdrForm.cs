@@ -6,10 +6,7 @@ using System.Windows.Forms;
 
 using Quarevel.Utils;
 using ZaltaNix;
-using ZaltaNix.Image;
-using ZaltaNix.LevelMeter;
 using ZaltaNix.Utils;
-using ZaltaNix.ImageEditing;
 
 using Quarevel.Misc;
 using Quarevel.Forms.Notifications;

@@ -9,7 +9,7 @@ using Quarevel.Misc.ObjectState;
 using AldeFen;
 using Quarevel.Forms;
 using Quarevel.Forms.Utils;
-using Quarevel.Forms.Controls;
+using ZaltaNix;
 using Quarevel.Utils;
 using AldeFen.Processing;
 using AldeFen.Processing.Settings;
