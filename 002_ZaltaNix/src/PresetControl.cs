@@ -225,16 +225,17 @@ namespace ZaltaNix
                 history.RemoveRedoHistory();
         }
 
-        public void Undo()
+        /// <summary>
+        /// Goes back to the settings before the current ones, and returns them.
+        /// </summary>
+        public XmpSettings Undo()
         {
-            if (CanUndo)
-                history.Undo();
+            return CanUndo ? history.Undo() : CurrentSetting;
         }
 
-        public void Redo()
+        public XmpSettings Redo()
         {
-            if (CanRedo)
-                history.Redo();
+            return CanRedo ? history.Redo() : CurrentSetting;
         }
 
         /// <summary>
@@ -309,6 +310,14 @@ namespace ZaltaNix
                 menu.Items.Add("Save preset...", null, SaveClicked);
             if (allowDelete)
                 menu.Items.Add("Delete preset", null, DeleteClicked).Enabled = SelectedFileName != null;
+        }
+
+        /// <summary>
+        /// The name of the chosen preset, as listed.
+        /// </summary>
+        public string SelectedItemText
+        {
+            get { return cbxPresets.SelectedItem != null ? cbxPresets.SelectedItem.ToString() : string.Empty; }
         }
 
         private string SelectedFileName

@@ -10,7 +10,7 @@ namespace ZaltaNix.Blending
     /// </summary>
     public class IntensiveSlidersControl : ProcessingSettingsControl
     {
-        private readonly BlendingSettings currentSettings = new BlendingSettings(EBlendingType.Intensive);
+        private BlendingSettings currentSettings = new BlendingSettings(EBlendingType.Intensive);
         private readonly KSlider sldStrength;
         private readonly KSlider sldColorSaturation;
         private readonly KSlider sldRadius;
@@ -24,9 +24,17 @@ namespace ZaltaNix.Blending
             sldRadius = AddSlider("Radius", 1, 100, currentSettings.IntensiveRadius, 1, false);
         }
 
+        /// <summary>
+        /// Setting it shows the given settings on the sliders, which then edit them.
+        /// </summary>
         public BlendingSettings CurrentSettings
         {
             get { return currentSettings; }
+            set
+            {
+                currentSettings = value;
+                SetSliderValues();
+            }
         }
 
         protected internal override SharedProcessingSettings SharedSettings

@@ -13,7 +13,7 @@ namespace ZaltaNix.Blending
     /// </summary>
     public class RealisticSlidersControl : ProcessingSettingsControl
     {
-        private readonly BlendingSettings currentSettings = new BlendingSettings(EBlendingType.Realistic);
+        private BlendingSettings currentSettings = new BlendingSettings(EBlendingType.Realistic);
         private readonly KSlider sldStrength;
         private readonly KSlider sldHighlights;
         private readonly KSlider sldShadows;
@@ -47,9 +47,17 @@ namespace ZaltaNix.Blending
             return value == null ? 0f : Convert.ToSingle(value);
         }
 
+        /// <summary>
+        /// Setting it shows the given settings on the sliders, which then edit them.
+        /// </summary>
         public BlendingSettings CurrentSettings
         {
             get { return currentSettings; }
+            set
+            {
+                currentSettings = value;
+                SetSliderValues();
+            }
         }
 
         protected internal override SharedProcessingSettings SharedSettings

@@ -15,7 +15,7 @@ namespace ZaltaNix.ToneMapping
     public class ToneMappingControl : ProcessingSettingsControl
     {
         private readonly EToneMappingMethod method;
-        private readonly ToneMappingSettings currentSettings;
+        private ToneMappingSettings currentSettings;
         private readonly ToneMappingSettings defaultSettings;
         private readonly Dictionary<KSlider, string> sliderParams = new Dictionary<KSlider, string>();
         private readonly KCheckBox chkPano;
@@ -42,9 +42,17 @@ namespace ZaltaNix.ToneMapping
             get { return method; }
         }
 
+        /// <summary>
+        /// Setting it shows the given settings on the sliders, which then edit them.
+        /// </summary>
         public ToneMappingSettings CurrentSettings
         {
             get { return currentSettings; }
+            set
+            {
+                currentSettings = value;
+                SetSliderValues();
+            }
         }
 
         protected internal override SharedProcessingSettings SharedSettings

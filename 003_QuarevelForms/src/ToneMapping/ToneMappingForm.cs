@@ -1253,7 +1253,7 @@ namespace Quarevel.Forms.ToneMapping
 		}
 		private void SetToolTips()
 		{
-			ToolTip ttp = ToneMappingControl.ToolTipInstance;
+			ToolTip ttp = CurrentToneMappingControl.ToolTipInstance;
 
 			ttp.SetToolTip(btnUndo, LocalText.TooltipCmdUndo);
 			ttp.SetToolTip(btnRedo, LocalText.TooltipCmdRedo);
@@ -1304,7 +1304,7 @@ namespace Quarevel.Forms.ToneMapping
 
 			// Tooltips only feed the help panel through GetToolTip; they are never shown as
 			// popups.
-			ToneMappingControl.ToolTipInstance.Active = false;
+			CurrentToneMappingControl.ToolTipInstance.Active = false;
 			SetToolTipEnability();
 			progressBar.Visible = false;
 		}
@@ -1496,7 +1496,7 @@ namespace Quarevel.Forms.ToneMapping
 		{
 			if (dclHelp.Expanded)
 			{
-				string newHelpText = ToneMappingControl.ToolTipInstance.GetToolTip((Control)sender);
+				string newHelpText = CurrentToneMappingControl.ToolTipInstance.GetToolTip((Control)sender);
 				if (newHelpText.Trim().Length > 0)
 				{
 					Size newSize = GetLabelSize(lblHelp, newHelpText);
