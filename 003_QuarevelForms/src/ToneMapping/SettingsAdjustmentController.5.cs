@@ -7,6 +7,7 @@ using Quarevel.Misc;
 using AldeFen;
 using Quarevel.Forms;
 using Quarevel.Forms.Utils;
+using ZaltaNix;
 using Quarevel.Utils;
 using AldeFen.Processing;
 using AldeFen.Processing.Settings;
