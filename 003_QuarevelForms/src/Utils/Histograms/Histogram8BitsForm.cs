@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using ZaltaNix;
 using AldeFen;
 using Quarevel.Misc;
-using ApplicationFramework;
 
 namespace Quarevel.Forms.Utils.Histograms
 {

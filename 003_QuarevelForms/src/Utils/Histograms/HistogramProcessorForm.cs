@@ -8,7 +8,6 @@ using ZaltaNix;
 using AldeFen;
 using AldeFen.Processing;
 using Quarevel.Misc;
-using ApplicationFramework;
 
 namespace Quarevel.Forms.Utils.Histograms
 {

@@ -1,0 +1,11 @@
+using System;
+
+namespace Quarevel.Misc
+{
+    /// <summary>
+    /// A control was scaled (for the screen's DPI).
+    /// </summary>
+    public class ControlScaledEventArgs : EventArgs
+    {
+    }
+}
