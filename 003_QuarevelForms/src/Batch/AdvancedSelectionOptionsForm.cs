@@ -9,7 +9,7 @@ using Quarevel.Utils;
 
 namespace Quarevel.Forms.Batch
 {
-    public class AdvancedSelectionOptionsForm : Quarevel.Misc.QuarevelForm
+    public class AdvancedSelectionOptionsForm : QuarevelForm
     {
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -663,7 +663,7 @@ namespace Quarevel.Forms.Batch
             Int32 index = dgrSettings.CurrentRow.Index;
             CustomSettings settings = (CustomSettings)dataTable.Rows[index][colSettings];
             Int32 methodNumber = settings.ProcessingMethod;
-            SharedProcessingSettings s = settings.Settings;
+            SharedProcessingSettings s = (SharedProcessingSettings)settings.Settings;
             BatchProcessingSettingsForm form = null;
             switch (methodNumber)
             {

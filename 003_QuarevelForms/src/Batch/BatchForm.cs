@@ -11,13 +11,10 @@ using AldeFen;
 using AldeFen.Processing;
 using AldeFen.Processing.Batch;
 using AldeFen.Processing.Settings;
-using AldeFen.Processing.ToneMapping;
 using Quarevel.Misc;
 using ZaltaNix;
 using ZaltaNix.Utils;
 using Quarevel.Utils;
-using ZaltaNix.ToolStrips;
-using Quarevel.Forms.BracketManagment;
 using Quarevel.Forms.Notifications;
 using Quarevel.Forms.ToneMapping;
 

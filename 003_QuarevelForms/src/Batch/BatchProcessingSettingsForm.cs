@@ -10,6 +10,7 @@ using Quarevel.Misc;
 using System.IO;
 using Quarevel.Utils;
 using AldeFen.Processing.Settings;
+using Controls = ZaltaNix;
 
 namespace Quarevel.Forms.Batch
 {
@@ -65,7 +66,7 @@ namespace Quarevel.Forms.Batch
         }
 
         /// <summary>
-        /// Method numbers below 10 are read as EToneMappingMethod values, 10 and above as
+        /// Method numbers below EBlendingType.Adjust are read as EToneMappingMethod values, the others as
         /// EBlendingType values; the same threshold picks the last PresetControl argument. A number
         /// matching no case leaves ctrlProcessing null and the later setup throws.
         /// </summary>
@@ -75,7 +76,7 @@ namespace Quarevel.Forms.Batch
 
             // Save and delete are enabled here and switched off again once construction is done,
             // so any setup in between runs with them on.
-            ctrlPreset = new PresetControl(methodNumber, null, false, methodNumber >= 10);
+            ctrlPreset = new PresetControl(methodNumber, null, false, methodNumber >= (int)EBlendingType.Adjust);
             ctrlPreset.AllowDelete = true;
             ctrlPreset.AllowExposureFusion = false;
             ctrlPreset.AllowSave = true;
@@ -90,7 +91,7 @@ namespace Quarevel.Forms.Batch
             dclBlendingSettings.ExpandedChanged += SectionExpandedChanged;
 
             string settingsTypeText = "";
-            if (methodNumber < 10)
+            if (methodNumber < (int)EBlendingType.Adjust)
             {
                 switch ((EToneMappingMethod)methodNumber)
                 {

@@ -11,7 +11,7 @@ namespace Quarevel.Forms.Batch {
 	using System.Drawing;
 	using System.Windows.Forms;
 	using System.IO;
-	using Imaging;
+	using AldeFen;
 	using Misc;
 
 	public class BatchSettingsForm : QuarevelForm {

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Quarevel.Misc;
+using Controls = ZaltaNix;
 
 
 namespace Quarevel.Forms.Batch

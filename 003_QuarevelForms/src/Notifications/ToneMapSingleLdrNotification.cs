@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Reflection;
 using Quarevel.Utils;
 using ZaltaNix;
-using Quarevel.FrontEnd;
 using Quarevel.Misc;
 
 namespace Quarevel.Forms.Notifications

@@ -100,10 +100,10 @@ namespace AldeFen.Processing
 
             // The preview is capped at 3000 pixels wide with the aspect ratio kept, e.g. 6000x4000
             // gives 3000x2000.
-            if(3000 >= Width)
-                lowResSize = new Size(Width, Height);
+            if(3000 >= w)
+                lowResSize = new Size(w, h);
             else
-                lowResSize = new Size(3000, (int)(3000f * Height/Width));
+                lowResSize = new Size(3000, (int)(3000f * h/w));
 
             lowResImagesBuffer = GetPreviewBigBuffer(lowResSize, false);
 

@@ -22,7 +22,10 @@ namespace AldeFen.Processing.Batch
             CustomPreset,
             
             ///<summary> Settings are not a preset </summary>
-            CustomSettings
+            CustomSettings,
+
+            // The forms name the same three types these ways.
+            Preset = BuiltInPreset, BuiltinPreset = BuiltInPreset, UserPreset = CustomPreset, Custom = CustomSettings,
         }
 
         /// <summary>
