@@ -1,0 +1,66 @@
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Threading;
+using AldeFen.Processing.Batch;
+using AldeFen.Processing.Settings;
+using Quarevel.Misc;
+using Xunit;
+
+namespace QuarevelPro.Tests
+{
+    public class ConverterTests
+    {
+        [Fact]
+        public void PhotoIsToneMappedUnderItsNameWithTheSuffixAndWatermarkRemovalIsRefused()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "converter-test");
+            if (Directory.Exists(dir))
+                Directory.Delete(dir, true);
+            Directory.CreateDirectory(dir);
+            string photo = Path.Combine(dir, "IMG_2.jpg");
+            using (Bitmap bitmap = new Bitmap(64, 48))
+            {
+                for (int y = 0; y < 48; y++)
+                    for (int x = 0; x < 64; x++)
+                        bitmap.SetPixel(x, y, Color.FromArgb(x * 4, y * 5, 128));
+                bitmap.Save(photo, ImageFormat.Jpeg);
+            }
+
+            Converter converter = new Converter();
+            converter.ConversionType = EConvertType.Raw2Ldr;
+            converter.InputImages = new[] { photo };
+            converter.OutputPath = Path.Combine(dir, "out");
+            converter.OutputImageFormat = EImageFormatType.Jpeg;
+            converter.OutputImageBitDepth = 8;
+            converter.DetailsEnhance = true;
+            converter.DetailsEnhancerSettings = new ToneMappingSettings(EToneMappingMethod.DetailsEnhancer);
+            converter.DetailsEnhancerSettings.SetDefault();
+            converter.Suffix = "_done";
+            converter.IncludeSuffix = false;
+            Run(converter);
+            string output = Path.Combine(dir, "out", "IMG_2_done.jpg");
+            Assert.Equal(new[] { output }, converter.OutputImages);
+            using (Bitmap result = new Bitmap(output))
+                Assert.Equal(new Size(64, 48), result.Size);
+
+            // The stand-in refuses every key, so no registration allows taking the mark off.
+            converter.ConversionType = EConvertType.Phm2Watermark;
+            converter.InputImages = new[] { output };
+            Run(converter);
+            Assert.Empty(converter.OutputImages);
+        }
+
+        private static void Run(Converter converter)
+        {
+            using (ManualResetEvent finished = new ManualResetEvent(false))
+            {
+                QuarevelEvents.BatchFinishedHandler done = cancelled => finished.Set();
+                converter.BatchFinished += done;
+                converter.StartBatch();
+                Assert.True(finished.WaitOne(60000));
+                converter.BatchFinished -= done;
+            }
+        }
+    }
+}
