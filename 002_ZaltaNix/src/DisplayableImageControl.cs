@@ -55,6 +55,14 @@ namespace ZaltaNix
             set { SetPhotoImage(value); }
         }
 
+        /// <summary>Redraws; with reloadImage the picture is made again from the photo's pixels.</summary>
+        public void Refresh(bool reloadImage)
+        {
+            if (reloadImage)
+                SetPhotoImage(photo);
+            Refresh();
+        }
+
         public void SetPhotoImage(PhotoImage newPhoto)
         {
             if (bitmap != null)

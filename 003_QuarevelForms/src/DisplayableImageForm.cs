@@ -119,7 +119,7 @@ namespace Quarevel.Forms
         public event EventHandler PrepareToSaveBeforeClosing;
         public event EventHandler SaveBeforeClosingCancelled;
 
-        public void AttachToParent()
+        public override void AttachToParent()
         {
             if (MdiParent == null && MainForm.Instance != null)
                 MdiParent = MainForm.Instance;

@@ -1,26 +1,286 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
+
+using AldeFen;
+using AldeFen.Processing;
+using Quarevel.Forms.Batch;
+using Quarevel.Forms.Batch.SingleFile;
+using Quarevel.Forms.Blending;
+using Quarevel.Forms.HdrGeneration;
+using Quarevel.Forms.Notifications;
+using Quarevel.Forms.ToneMapping;
+using Quarevel.Forms.Utils;
+using Quarevel.Forms.Utils.Histograms;
+using Quarevel.Forms.Utils.PostProcess;
+using Quarevel.Misc;
+using Quarevel.Utils;
 
 namespace Quarevel.Forms
 {
     /// <summary>
-    /// The program's MDI main window. Every image window is one of its children.
+    /// The program's MDI main window. Every image window is one of its children; its menu starts
+    /// each flow of the program, and files dropped on it are opened or merged.
     /// </summary>
     public class MainForm : Form
     {
         public static MainForm Instance { get; private set; }
 
-        private readonly string[] startArguments;
+        public ToolStripMenuItem menuViewPresetThumbnails;
+        public ToolStripMenuItem menuViewTogglePresets;
+
+        private readonly MenuStrip menu;
+        private readonly AutomationClientHandler automationHandler;
+        private ImageInfoForm imageInfoForm;
 
         public MainForm(string[] args)
         {
             Instance = this;
-            startArguments = args ?? new string[0];
-            Text = "Quarevel Pro";
+            args = args ?? new string[0];
+            Text = LocalText.GetApplicationNameWithFullVersion(false);
             IsMdiContainer = true;
             ClientSize = new Size(1024, 700);
             StartPosition = FormStartPosition.CenterScreen;
+            AllowDrop = true;
+            PhotoOpenDialog = new PhotoOpenDialog();
+            menu = BuildMenu();
+            MainMenuStrip = menu;
+            Controls.Add(menu);
+
+            if (args.Contains("-fromClient"))
+            {
+                automationHandler = new AutomationClientHandler();
+                automationHandler.ToneMapRequested += (sender, e) => StartHdrGeneration(e.Args, ExternalInputType.OPEN_WITH_20PLUS, automationHandler);
+                automationHandler.QuitRequested += (sender, e) => Close();
+                automationHandler.Start();
+            }
+            else
+            {
+                string[] files = args.Where(File.Exists).ToArray();
+                if (files.Length > 0)
+                    Shown += (sender, e) => OpenImages(files);
+            }
+        }
+
+        public PhotoOpenDialog PhotoOpenDialog { get; private set; }
+
+        public HistogramBlendingForm BlendingHistogram { get; set; }
+
+        public HistogramToneMappingForm HistogramTM { get; set; }
+
+        public int MenuHeight { get { return menu.Height; } }
+
+        public Size RealClientSize { get { return RealClientRectangle.Size; } }
+
+        /// <summary>The MDI client area, below the menu.</summary>
+        public Rectangle RealClientRectangle
+        {
+            get { return new Rectangle(0, MenuHeight, ClientSize.Width, ClientSize.Height - MenuHeight); }
+        }
+
+        public FormWindowState CustomWindowState { get { return WindowState; } }
+
+        public float DpiRatioX
+        {
+            get { using (Graphics g = CreateGraphics()) return g.DpiX / 96f; }
+        }
+
+        public DisplayableImageForm CurrentDisplayedImage { get { return ActiveMdiChild as DisplayableImageForm; } }
+
+        public PhotoImage[] GetChildrenPhotos()
+        {
+            return MdiChildren.OfType<DisplayableImageForm>().Select(f => f.Photo).ToArray();
+        }
+
+        /// <summary>Enables the main window's commands; a changed image is marked as modified.</summary>
+        public void SetControlsEnability(bool enabled, bool imageChanged)
+        {
+            menu.Enabled = enabled;
+            if (imageChanged && CurrentDisplayedImage != null)
+                CurrentDisplayedImage.IsModified = true;
+        }
+
+        public void SetWaitingCursor()
+        {
+            Cursor = Cursors.WaitCursor;
+        }
+
+        public void SetNormalCursor()
+        {
+            Cursor = Cursors.Default;
+        }
+
+        public void ShowErrorMessage(string message)
+        {
+            MessageBox.Show(this, message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+
+        public void ShowCrashMessage(string message)
+        {
+            ShowCrashErrorMessage(message);
+        }
+
+        /// <summary>An error with its details, in a window whose text the user can copy.</summary>
+        public static void ShowCrashErrorMessage(string message)
+        {
+            using (var notification = new ErrorNotification())
+            {
+                notification.ErrorText = message;
+                notification.ShowDialog(Instance);
+            }
+        }
+
+        public static void ShowErrorMessageNotification(string message)
+        {
+            Instance.ShowErrorMessage(message);
+        }
+
+        /// <summary>Tone maps (or fuses) the HDR image of an image window.</summary>
+        public void ToneMapHdr(DisplayableImageForm hdrForm, AutomationClientHandler handler, MultiBracketController bracketController)
+        {
+            new SettingsAdjustmentController(hdrForm, handler, bracketController);
+        }
+
+        public void OpenImages(string[] files)
+        {
+            foreach (string file in files)
+            {
+                try
+                {
+                    var photo = new PhotoImage(file);
+                    var form = new DisplayableImageForm(photo, file, this, false);
+                    form.Show();
+                }
+                catch (Exception e)
+                {
+                    ShowErrorMessage(string.Format(LocalText.TextMsgErrOpenFile, file, e.Message));
+                }
+            }
+        }
+
+        protected override void OnDragEnter(DragEventArgs e)
+        {
+            base.OnDragEnter(e);
+            if (e.Data.GetDataPresent(DataFormats.FileDrop))
+                e.Effect = DragDropEffects.Copy;
+        }
+
+        protected override void OnDragDrop(DragEventArgs e)
+        {
+            base.OnDragDrop(e);
+            var files = e.Data.GetData(DataFormats.FileDrop) as string[];
+            if (files == null || files.Length == 0)
+                return;
+            switch (DraggedFileNotification.GetDragOption())
+            {
+                case EDragOption.Open:
+                    OpenImages(files);
+                    break;
+                case EDragOption.Generate:
+                    StartHdrGeneration(files, ExternalInputType.DRAGNDROP, null);
+                    break;
+            }
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            if (automationHandler != null)
+                automationHandler.Dispose();
+            base.OnFormClosed(e);
+        }
+
+        private void StartHdrGeneration(string[] files, ExternalInputType inputType, AutomationClientHandler handler)
+        {
+            try
+            {
+                new HdrController(files, inputType, handler, null);
+            }
+            catch (Exception e)
+            {
+                if (handler != null)
+                    handler.EventOccurred(this, new AutomationEventArgs("HdrGeneration", "FAIL", e.Message));
+                else
+                    ShowErrorMessage(e.Message);
+            }
+        }
+
+        private void GenerateHdrClick(object sender, EventArgs e)
+        {
+            string[] files = PhotoOpenDialog.OpenFiles(this);
+            if (files != null && files.Length > 0)
+                StartHdrGeneration(files, ExternalInputType.OPEN_WITH_20PLUS, null);
+        }
+
+        private void OpenClick(object sender, EventArgs e)
+        {
+            string[] files = PhotoOpenDialog.OpenFiles(this);
+            if (files != null)
+                OpenImages(files);
+        }
+
+        private void WithImage(Action<DisplayableImageForm> action)
+        {
+            DisplayableImageForm form = CurrentDisplayedImage;
+            if (form != null)
+                action(form);
+        }
+
+        private MenuStrip BuildMenu()
+        {
+            var strip = new MenuStrip();
+            strip.Items.Add(Menu(LocalText.TextMainMenuFile,
+                Item(LocalText.TextMainMenuOpen, OpenClick),
+                Item(LocalText.TextMainMenuSaveAs, (s, e) => WithImage(f => f.SaveAs())),
+                Item(LocalText.TextMainMenuClose, (s, e) => WithImage(f => f.Close())),
+                Item(LocalText.TextMainMenuExit, (s, e) => Close())));
+            strip.Items.Add(Menu(LocalText.TextMainMenuProcess,
+                Item(LocalText.TextMainMenuGenerateHdr, GenerateHdrClick),
+                Item(LocalText.TextMainMenuToneMap, (s, e) => WithImage(f => ToneMapHdr(f, null, null))),
+                Item(LocalText.TextMainMenuBlend, (s, e) => new BlendingController()),
+                Item(LocalText.TextMainMenuFinishingTouch, (s, e) => WithImage(f => f.NeedPostProcess = true)),
+                Item(LocalText.TextMainMenuBatch, (s, e) => new BatchForm().Show(this)),
+                Item(LocalText.TextMainMenuSingleFile, (s, e) => new ConversionForm().Show(this))));
+            menuViewPresetThumbnails = Item(LocalText.TextMainMenuPresetThumbnails, null);
+            menuViewTogglePresets = Item(LocalText.TextMainMenuTogglePresets, null);
+            strip.Items.Add(Menu(LocalText.TextMainMenuView,
+                menuViewPresetThumbnails,
+                menuViewTogglePresets,
+                Item(LocalText.TextMainMenuHdrHistogram, (s, e) => WithImage(f => new HdrHistogramForm(f).Show(this))),
+                Item(LocalText.TextMainMenuHistogram, (s, e) => WithImage(f => new Histogram8BitsForm(f.Photo).Show(this))),
+                Item(LocalText.TextMainMenuCompareHistograms, (s, e) => WithImage(f => new CompareHistogramsForm(f.Photo).Show(this))),
+                Item(LocalText.TextMainMenuImageInfo, (s, e) => WithImage(ShowImageInfo)),
+                Item(LocalText.TextMainMenuEmbeddedSettings, (s, e) => WithImage(f => new EmbeddedSettingsForm(f).Show(this)))));
+            strip.Items.Add(Menu(LocalText.TextMainMenuOptions,
+                Item(LocalText.TextMainMenuRawOptions, (s, e) => new RawProcessingOptions().ShowDialog(this))));
+            strip.Items.Add(Menu(LocalText.TextMainMenuHelp,
+                Item(LocalText.TextMainMenuHelpContents, (s, e) => new HelpBrowserForm(LocalText.TextMainMenuHelpContents).ShowHelp(this, MiscUtils.GetHelpPath(EHelpLink.Main))),
+                Item(LocalText.TextMainMenuRegister, (s, e) => new RegistrationForm(EProductType.Standalone).ShowDialog(this))));
+            return strip;
+        }
+
+        private void ShowImageInfo(DisplayableImageForm form)
+        {
+            if (imageInfoForm == null)
+                imageInfoForm = new ImageInfoForm(form);
+            imageInfoForm.Show(this);
+        }
+
+        private static ToolStripMenuItem Menu(string text, params ToolStripItem[] items)
+        {
+            var menuItem = new ToolStripMenuItem(text);
+            menuItem.DropDownItems.AddRange(items);
+            return menuItem;
+        }
+
+        private static ToolStripMenuItem Item(string text, EventHandler click)
+        {
+            var item = new ToolStripMenuItem(text);
+            if (click != null)
+                item.Click += click;
+            return item;
         }
     }
 }

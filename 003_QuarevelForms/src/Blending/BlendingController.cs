@@ -1135,7 +1135,7 @@ namespace Quarevel.Forms.Blending
 			if (this.loader.AlignImages)
 			{
 				bp.AlignImages = true;
-				bp.AlignmentType = (int) this.loader.AlignmentType;
+				bp.AlignmentType = this.loader.AlignmentType;
 			}
 			else
 			{

@@ -5,6 +5,9 @@ using System.IO;
 using System.IO.Pipes;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
+
+using Quarevel.Misc;
 
 namespace Quarevel.Forms.Utils
 {
@@ -67,6 +70,53 @@ namespace Quarevel.Forms.Utils
 		public bool CalledFromPSPlugin
 		{
 			get { return this.HasProperty("CloseOnSave") && !this.UseSharedMemory && !this.IsForC1; }
+		}
+
+		/// <summary>
+		/// The method number the client asks for (property ProcessingMethod), or -1.
+		/// </summary>
+		public int ProcessingMethod
+		{
+			get { return this.HasProperty("ProcessingMethod") ? this.IntProperty("ProcessingMethod") : -1; }
+		}
+
+		/// <summary>
+		/// The slider values the client asks for (property ProcessingSettings, numbers separated by
+		/// commas), or null.
+		/// </summary>
+		public float[] ProcessingSettings
+		{
+			get
+			{
+				if (!this.HasProperty("ProcessingSettings"))
+					return null;
+				return Array.ConvertAll(this.Property("ProcessingSettings").Split(','), v => float.Parse(v, CultureInfo.InvariantCulture));
+			}
+		}
+
+		/// <summary>
+		/// Saves the image window's photo where the client asked (OutputFileName, OutputJpegQuality),
+		/// then runs afterSave and reports "Save" for the step, or "FAIL" when it can't be saved.
+		/// </summary>
+		public void AutoSaveFile(DisplayableImageForm form, string stateName, MethodInvoker afterSave)
+		{
+			try
+			{
+				string fileName = this.Property("OutputFileName");
+				string extension = Path.GetExtension(fileName).ToLowerInvariant();
+				form.Photo.FileName = fileName;
+				bool saved = extension == ".jpg" || extension == ".jpeg"
+					? form.Photo.SaveAsJpeg(this.HasProperty("OutputJpegQuality") ? this.IntProperty("OutputJpegQuality") : 100)
+					: form.Photo.Save(extension == ".hdr" ? EImageFormatType.FileFormatHdr : EImageFormatType.FileFormatTiff);
+				if (!saved)
+					throw new IOException(string.Format(LocalText.TextMsgErrSaveFile, fileName));
+				afterSave();
+				this.EventOccurred(this, new AutomationEventArgs(stateName, "Save"));
+			}
+			catch (Exception e)
+			{
+				this.EventOccurred(this, new AutomationEventArgs(stateName, "FAIL", e.Message));
+			}
 		}
 
 		public void Start()

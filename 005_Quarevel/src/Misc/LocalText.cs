@@ -203,6 +203,33 @@ namespace Quarevel.Misc
         public static string TextCmbTmVeryHigh { get { return GetText("TextCmbTmVeryHigh"); } }
         public static string TextCmbTmVeryLow { get { return GetText("TextCmbTmVeryLow"); } }
         public static string TextCmbWbAsshot { get { return GetText("TextCmbWbAsshot"); } }
+        public static string TextMsgSaveChanges { get { return GetText("TextMsgSaveChanges"); } }
+        public static string TextMsgErrOpenFile { get { return GetText("TextMsgErrOpenFile"); } }
+        public static string TextMainMenuFile { get { return GetText("TextMainMenuFile"); } }
+        public static string TextMainMenuOpen { get { return GetText("TextMainMenuOpen"); } }
+        public static string TextMainMenuSaveAs { get { return GetText("TextMainMenuSaveAs"); } }
+        public static string TextMainMenuClose { get { return GetText("TextMainMenuClose"); } }
+        public static string TextMainMenuExit { get { return GetText("TextMainMenuExit"); } }
+        public static string TextMainMenuProcess { get { return GetText("TextMainMenuProcess"); } }
+        public static string TextMainMenuGenerateHdr { get { return GetText("TextMainMenuGenerateHdr"); } }
+        public static string TextMainMenuToneMap { get { return GetText("TextMainMenuToneMap"); } }
+        public static string TextMainMenuBlend { get { return GetText("TextMainMenuBlend"); } }
+        public static string TextMainMenuFinishingTouch { get { return GetText("TextMainMenuFinishingTouch"); } }
+        public static string TextMainMenuBatch { get { return GetText("TextMainMenuBatch"); } }
+        public static string TextMainMenuSingleFile { get { return GetText("TextMainMenuSingleFile"); } }
+        public static string TextMainMenuView { get { return GetText("TextMainMenuView"); } }
+        public static string TextMainMenuPresetThumbnails { get { return GetText("TextMainMenuPresetThumbnails"); } }
+        public static string TextMainMenuTogglePresets { get { return GetText("TextMainMenuTogglePresets"); } }
+        public static string TextMainMenuHdrHistogram { get { return GetText("TextMainMenuHdrHistogram"); } }
+        public static string TextMainMenuHistogram { get { return GetText("TextMainMenuHistogram"); } }
+        public static string TextMainMenuCompareHistograms { get { return GetText("TextMainMenuCompareHistograms"); } }
+        public static string TextMainMenuImageInfo { get { return GetText("TextMainMenuImageInfo"); } }
+        public static string TextMainMenuEmbeddedSettings { get { return GetText("TextMainMenuEmbeddedSettings"); } }
+        public static string TextMainMenuOptions { get { return GetText("TextMainMenuOptions"); } }
+        public static string TextMainMenuRawOptions { get { return GetText("TextMainMenuRawOptions"); } }
+        public static string TextMainMenuHelp { get { return GetText("TextMainMenuHelp"); } }
+        public static string TextMainMenuHelpContents { get { return GetText("TextMainMenuHelpContents"); } }
+        public static string TextMainMenuRegister { get { return GetText("TextMainMenuRegister"); } }
         public static string TextEntryEVFormSameExposure { get { return GetText("TextEntryEVFormSameExposure"); } }
         public static string TextEntryEVFormSetSpacing { get { return GetText("TextEntryEVFormSetSpacing"); } }
         public static string TextEntryEVFormTitle { get { return GetText("TextEntryEVFormTitle"); } }

@@ -45,6 +45,21 @@ namespace Quarevel.Misc
             }
         }
 
+        private PBuffer(byte[] array)
+        {
+            Length = array.Length;
+            ElementType = typeof(byte);
+            managed = array;
+            handle = GCHandle.Alloc(managed, GCHandleType.Pinned);
+            Address = handle.AddrOfPinnedObject();
+        }
+
+        /// <summary>A managed byte array used as an image buffer.</summary>
+        public static implicit operator PBuffer(byte[] array)
+        {
+            return array == null ? null : new PBuffer(array);
+        }
+
         private PBuffer(long length, string mappingName)
         {
             Length = length;

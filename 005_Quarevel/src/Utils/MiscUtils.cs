@@ -94,6 +94,11 @@ namespace Quarevel.Utils
         }
 
         /// <summary>The bytes of the buffer from start on.</summary>
+        public static string DumpArrayRange(byte[] array, int start, int count)
+        {
+            return DumpArrayRange((Array)array, start, count);
+        }
+
         public static string DumpArrayRange(PBuffer buffer, int start, int count)
         {
             if (buffer == null)
