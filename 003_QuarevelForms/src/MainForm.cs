@@ -35,6 +35,7 @@ namespace Quarevel.Forms
         private readonly MenuStrip menu;
         private readonly AutomationClientHandler automationHandler;
         private ImageInfoForm imageInfoForm;
+        private DisplayableImageForm imageInfoImage;
 
         public MainForm(string[] args)
         {
@@ -261,10 +262,19 @@ namespace Quarevel.Forms
             return strip;
         }
 
+        /// <summary>One info window, following the active image window; opened again for another image.</summary>
         private void ShowImageInfo(DisplayableImageForm form)
         {
+            if (imageInfoForm != null && imageInfoImage != form)
+            {
+                imageInfoForm.Dispose();
+                imageInfoForm = null;
+            }
             if (imageInfoForm == null)
+            {
                 imageInfoForm = new ImageInfoForm(form);
+                imageInfoImage = form;
+            }
             imageInfoForm.Show(this);
         }
 
