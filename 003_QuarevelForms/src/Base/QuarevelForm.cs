@@ -186,6 +186,14 @@ namespace Quarevel.Forms.Base
             }
         }
 
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            // Mono's ShowDialog disables a form that was shown and hidden before, along with the others.
+            if (Visible && Modal && !Enabled)
+                Enabled = true;
+        }
+
         protected override void OnResizeEnd(EventArgs e)
         {
             base.OnResizeEnd(e);
