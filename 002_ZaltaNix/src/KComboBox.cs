@@ -20,6 +20,7 @@ namespace ZaltaNix
 
         public KComboBox()
         {
+            SetStyle(ControlStyles.SupportsTransparentBackColor, true);
             DrawMode = DrawMode.OwnerDrawVariable;
             DropDownStyle = ComboBoxStyle.DropDownList;
         }

@@ -518,7 +518,7 @@ namespace ZaltaNix
 			int[] exifBuf = photo.ExifBuffer;
 
 			if ((exifBuf[1] > 0) &&
-				(exifBuf[0] > 1))
+				(exifBuf[0] > 0))
 			{
 				int num = exifBuf[0];
 				int den = exifBuf[1];
@@ -559,7 +559,6 @@ namespace ZaltaNix
 					aperture = fNumber.ToString("0.0");
 				else
 				{
-					fNumber += 0.5f;
 					aperture = fNumber.ToString("0");
 				}
 

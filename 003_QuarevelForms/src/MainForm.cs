@@ -208,11 +208,22 @@ namespace Quarevel.Forms
             }
         }
 
+        /// <summary>The user chooses the bracketed photos, then they are merged.</summary>
         private void GenerateHdrClick(object sender, EventArgs e)
         {
-            string[] files = PhotoOpenDialog.OpenFiles(this);
-            if (files != null && files.Length > 0)
-                StartHdrGeneration(files, ExternalInputType.OPEN_WITH_20PLUS, null);
+            using (var chooser = new SourceChooserForm(null, new string[0], true))
+            {
+                if (chooser.ShowDialog(this) != DialogResult.OK || chooser.SelectedFiles.Length == 0)
+                    return;
+                try
+                {
+                    new HdrController(chooser.FinalSourcePhotos, ExternalInputType.OPEN_WITH_20PLUS, null);
+                }
+                catch (Exception error)
+                {
+                    ShowErrorMessage(error.Message);
+                }
+            }
         }
 
         private void OpenClick(object sender, EventArgs e)

@@ -128,6 +128,9 @@ namespace Quarevel.Forms
 			Control shown = loaded ? (Control)photosList : browsePanel;
 			panelButtons.Top = shown.Bottom + Gap;
 			ClientSize = new Size(photosList.Width + 2 * Gap, panelButtons.Bottom);
+			Rectangle area = Screen.FromControl(this).WorkingArea;
+			if (Bottom > area.Bottom)
+				Top = Math.Max(area.Top, area.Bottom - Height);
 		}
 
 		private void InitializeComponent(bool canAddPhotos)

@@ -296,6 +296,14 @@ namespace Quarevel.Forms.HdrGeneration
                     return;
                 }
             }
+			// Photos without exposure data are loaded first; EntryEVForm then asks for their EV.
+			if (this.automationHandler == null && generator.ExifMissing() != EExposureInfo.None)
+			{
+				this.loader = new ImageLoader();
+				this.loader.InputPhotos = generator.InputPhotos;
+				new ProgressForm(LocalText.TextTxtLoad2, this.loader, ImagesLoaded, false).Show();
+				return;
+			}
 			GenerateHdr();
 		}
 

@@ -1,12 +1,13 @@
 namespace Quarevel.Misc
 {
     /// <summary>
-    /// What is known of a photo's exposure: read from EXIF, guessed, or nothing.
+    /// What is missing of the photos' exposures: nothing (read from EXIF), all of it, or their
+    /// differences (identical EXIF, so the EVs must be guessed).
     /// </summary>
     public enum EExposureInfo
     {
-        None = 0, NoExposureData = None, EI_NOT_OK_EXIF_MISSING = None,
-        OK = 1, EI_OK = OK, EWithEv = OK,
+        OK = 0, None = OK, EI_OK = OK, EWithEv = OK,
+        NoExposureData = 1, EI_NOT_OK_EXIF_MISSING = NoExposureData,
         BestGuess = 2, EI_OK_BUT_EXIF_MISSING = BestGuess,
     }
 }
