@@ -63,12 +63,21 @@ namespace ZaltaNix
             Refresh();
         }
 
+        /// <summary>A 32-bit HDR photo is shown through its gamma-corrected 8-bit image.</summary>
+        private static Bitmap GetDisplayBitmap(PhotoImage photo)
+        {
+            if (photo.BitsPerSample != 32)
+                return photo.GetAsBitmap();
+            using (PhotoImage gamma = ImageBrowserElement.ApplyGammaToHdr(photo))
+                return gamma.GetAsBitmap();
+        }
+
         public void SetPhotoImage(PhotoImage newPhoto)
         {
             if (bitmap != null)
                 bitmap.Dispose();
             photo = newPhoto;
-            bitmap = newPhoto != null ? newPhoto.GetAsBitmap() : null;
+            bitmap = newPhoto == null ? null : GetDisplayBitmap(newPhoto);
             if (!ManualScrollbarRefreshOnZoom)
                 UpdateScrollbars();
             Invalidate();
