@@ -392,6 +392,9 @@ namespace ZaltaNix
 				dgrImages.TableStyles.RemoveAt(0);
 
 			dgrImages.TableStyles.Add(tblStyle);
+			// Mono's check box column starts out as if row 0 were being edited, with no state, and would
+			// write that row back unchecked; aborting that edit keeps the row's value.
+			dgrImages.EndEdit(boolColumn, 0, true);
 
 			// Set file name column width to fill the remaining width
 			tbStyleFile.Width = dgrImages.Width - imageColumnWidth - 16 - tbStyleEV.Width -
@@ -423,7 +426,6 @@ namespace ZaltaNix
 
 		private void dgrImages_CurrentCellChanged(object sender, System.EventArgs e)
 		{
-			MessageBox.Show("Ding Dong!!!!");
 		}
 
 		private static int GetBitmapMedian(System.Drawing.Bitmap image, int spp, int bps)
