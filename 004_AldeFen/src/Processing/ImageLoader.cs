@@ -1,4 +1,5 @@
 using AldeFen;
+using AldeFen.Processing.Settings;
 
 namespace AldeFen.Processing
 {
@@ -12,6 +13,12 @@ namespace AldeFen.Processing
         /// The photos are thumbnails of the files, for their exposures to be guessed or entered.
         /// </summary>
         public bool isThumbnail;
+
+        public ImageLoader()
+        {
+            Name = "ImageLoader";
+            settings = new XmpSettings();
+        }
 
         /// <summary>
         /// The input photos, unless outputs were set.
