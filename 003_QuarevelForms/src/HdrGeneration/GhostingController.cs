@@ -71,7 +71,11 @@ namespace Quarevel.Forms.HdrGeneration
 					PhotoImage photo = new PhotoImage(size.Width, size.Height, spp, 8);
 					photo.ImageBuffer = MemoryManager.AllocMem(imageLength, false);
 					MemoryManager.CopyPBuffer(images, k * imageLength, photo.ImageBuffer, 0, imageLength);
-					bitmaps[k] = photo.GetAsBitmap(true);
+					// The photos are loaded R, G, B; a bitmap holds B, G, R.
+					InteropPM.BgrToRgb(size.Width, size.Height, size.Width * spp, spp, 8, photo.ImageBuffer);
+					// Mono shows a 24-bit bitmap blank on the screen; its copy is 32-bit.
+					using (Bitmap bitmap = photo.GetAsBitmap(true))
+						bitmaps[k] = new Bitmap(bitmap);
 					photo.Dispose();
 				}
 			}
