@@ -1,7 +1,8 @@
 // Stand-in for the native image libraries: the HDR generation operations (exposure values,
 // ordering, merge to RGBE, ghost detection and removal, alignment). The bracketed photos lie back
 // to back in one buffer, each width x height pixels of spp samples of bps bits, rows packed.
-// Exposure times are linear factors (2 is one stop brighter); the merge divides by them.
+// Exposure times are linear factors (2 is one stop brighter); the merge divides by them. The
+// photos' samples are sRGB-encoded and are linearised with the sRGB curve.
 using System;
 using Quarevel.Misc;
 using static Quarevel.Engine.ProcessingPixels;
@@ -102,12 +103,12 @@ namespace Quarevel.Engine
                 brightness[k] = Math.Max(1, Math.Min(254, medians[k]));
             int[] order = Order(brightness, n);
             float[] ev = new float[n];
-            float reference = ToLinear(brightness[order[n / 2]] / 255f);
+            float reference = SrgbToLinear(brightness[order[n / 2]] / 255f);
             for (int i = 0; i < n; i++)
             {
                 int k = order[i];
                 ev[k] = spacing > 0 ? (i - n / 2) * spacing
-                                    : (float)Math.Round(Math.Log(ToLinear(brightness[k] / 255f) / reference, 2.0) * 3.0) / 3f;
+                                    : (float)Math.Round(Math.Log(SrgbToLinear(brightness[k] / 255f) / reference, 2.0) * 3.0) / 3f;
             }
             for (int i = 0; i < n; i++)
             {
@@ -178,7 +179,7 @@ namespace Quarevel.Engine
         /// evSpacing, exposureTimes, sourcePhotos, minMaxMoy, resImage, resOffset): each sample's
         /// radiance is the hat-weighted average of the linearised samples over their exposure time
         /// (clipped in every photo: the shortest exposure's, black in every photo: the longest's),
-        /// written as RGBE at resOffset. The samples are linearised with gamma 2.2, or with the gamma
+        /// written as RGBE at resOffset. The samples are linearised with the sRGB curve, or with the gamma
         /// in linearisationCurve[0] when curveType is set and it lies in 0.99..2.9. With evSpacing
         /// above 0 the photos are evSpacing EV apart instead of taking exposureTimes. minMaxMoy
         /// receives the lowest (above 0), highest and average luminance.
@@ -199,13 +200,13 @@ namespace Quarevel.Engine
             byte* source = At((PBuffer)args[11], 0, imageBytes * k);
             byte* result = At((PBuffer)args[13], Long(args[14]), pixels * 4);
 
-            float gamma = curveType != 0 && curve != null && curve.Length > 0 && curve[0] > 0.99f && curve[0] < 2.9f ? curve[0] : Gamma;
+            float gamma = curveType != 0 && curve != null && curve.Length > 0 && curve[0] > 0.99f && curve[0] < 2.9f ? curve[0] : 0f;
             int levels = bps == 16 ? 65536 : 256;
             float[] linear = new float[levels], weight = new float[levels];
             for (int v = 0; v < levels; v++)
             {
                 float x = v / (levels - 1f);
-                linear[v] = (float)Math.Pow(x, gamma);
+                linear[v] = gamma > 0f ? (float)Math.Pow(x, gamma) : SrgbToLinear(x);
                 weight[v] = 1f - Math.Abs(2f * x - 1f);
             }
             float[] inverse = InverseExposures(k, times, spacing);
@@ -255,6 +256,11 @@ namespace Quarevel.Engine
             return 0;
         }
 
+        private static float SrgbToLinear(float value)
+        {
+            return value <= 0.04045f ? Math.Max(0f, value) / 12.92f : (float)Math.Pow((value + 0.055) / 1.055, 2.4);
+        }
+
         private static int Level(byte* image, long sample, int bps)
         {
             return bps == 16 ? ((ushort*)image)[sample] : image[sample];
@@ -278,14 +284,13 @@ namespace Quarevel.Engine
         /// <summary>
         /// pm_ghost_detect(deghostingParam, kMax, iMax, jMax, spp, bps, isBGR, evSpacing,
         /// exposureTimes, sourceImages, ghost): sets the bit (one a pixel, high bit first) of every
-        /// pixel whose well-exposed photos disagree about its radiance by more than a ratio that
-        /// shrinks as deghostingParam[0] (strength 1..100, 0 for 50) grows.
+        /// pixel whose well-exposed photos disagree about the radiance of one of its colours by more
+        /// than a ratio that shrinks as deghostingParam[0] (strength 1..100, 0 for 50) grows.
         /// </summary>
         public static object pm_ghost_detect(object[] args)
         {
             float[] parameters = args[0] as float[];
             int k = Int(args[1]), w = Int(args[2]), h = Int(args[3]), spp = Int(args[4]), bps = Int(args[5]);
-            bool bgr = Int(args[6]) != 0;
             float[] inverse = InverseExposures(k, args[8] as float[], Float(args[7]));
             long pixels = (long)w * h;
             long imageBytes = pixels * spp * BytesPerSample(bps);
@@ -299,24 +304,34 @@ namespace Quarevel.Engine
             double ratio = Math.Pow(2.0, 2.5 - 2.0 * Math.Min(100f, strength) / 100.0);
             for (long i = 0; i < maskBytes; i++)
                 mask[i] = 0;
+            float[] low = new float[3], high = new float[3], sample = new float[3];
+            int[] count = new int[3];
             for (long pixel = 0; pixel < pixels; pixel++)
             {
-                float low = float.MaxValue, high = 0f;
-                int count = 0;
+                for (int c = 0; c < 3; c++)
+                {
+                    low[c] = float.MaxValue;
+                    high[c] = 0f;
+                    count[c] = 0;
+                }
                 for (int j = 0; j < k; j++)
                 {
-                    float c0, c1, c2;
-                    Read3(source + j * imageBytes, pixel * spp, spp, bps, out c0, out c1, out c2);
-                    float v = Luminance(c0, c1, c2, bgr);
-                    if (v < 0.08f || v > 0.92f)
-                        continue;
-                    float radiance = ToLinear(v) * inverse[j];
-                    low = Math.Min(low, radiance);
-                    high = Math.Max(high, radiance);
-                    count++;
+                    Read3(source + j * imageBytes, pixel * spp, spp, bps, out sample[0], out sample[1], out sample[2]);
+                    for (int c = 0; c < 3; c++)
+                    {
+                        if (sample[c] < 0.08f || sample[c] > 0.92f)
+                            continue;
+                        float radiance = SrgbToLinear(sample[c]) * inverse[j];
+                        low[c] = Math.Min(low[c], radiance);
+                        high[c] = Math.Max(high[c], radiance);
+                        count[c]++;
+                    }
                 }
-                if (count > 1 && high > low * ratio)
-                    mask[pixel >> 3] |= (byte)(0x80 >> (int)(pixel & 7));
+                for (int c = 0; c < 3; c++)
+                {
+                    if (count[c] > 1 && high[c] > low[c] * ratio)
+                        mask[pixel >> 3] |= (byte)(0x80 >> (int)(pixel & 7));
+                }
             }
             return 0;
         }
@@ -357,9 +372,9 @@ namespace Quarevel.Engine
                     float t = times != null && m < times.Length && times[m] > 0 ? times[m] : 1f;
                     float c0, c1, c2;
                     Read3(images + m * referenceBytes, pixel * spp, spp, 8, out c0, out c1, out c2);
-                    r = ToLinear(c0) / t;
-                    g = ToLinear(c1) / t;
-                    b = ToLinear(c2) / t;
+                    r = SrgbToLinear(c0) / t;
+                    g = SrgbToLinear(c1) / t;
+                    b = SrgbToLinear(c2) / t;
                     break;
                 }
                 EncodeRgbe(r, g, b, result + pixel * 4);
