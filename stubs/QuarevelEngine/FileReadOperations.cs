@@ -1,6 +1,6 @@
 // Stand-in for the file readers of the native image libraries. JPEG is decoded through
-// System.Drawing; TIFF, PSD and Radiance files are read here. The "4dib" readers write B,G,R
-// rows at the given row stride (in samples), the "flat" readers R,G,B rows without padding;
+// System.Drawing; TIFF, PSD, Radiance and OpenEXR files are read here. The "4dib" readers write
+// B,G,R rows at the given row stride (in samples), the "flat" readers R,G,B rows without padding;
 // HDR pixels come as RGBE, four bytes a pixel. 16-bit samples are little-endian.
 using System;
 using System.Drawing;
@@ -196,6 +196,46 @@ namespace Quarevel.Engine
             pixMin[0] = min;
             pixMax[0] = max;
             pixAverage[0] = (float)(sum / ((long)w * h));
+            return 1;
+        }
+
+        /// <summary>
+        /// pmexr_read(fileName, pixDim, image): an OpenEXR file as RGBE, with the smallest, largest
+        /// and average luminance in pixDim.
+        /// </summary>
+        public static object pmexr_read(object[] args)
+        {
+            float[] pixDim = (float[])args[1];
+            PBuffer image = (PBuffer)args[2];
+            ExrFile exr = ExrFile.Read((string)args[0]);
+            if (exr == null)
+                return -1;
+            int w = exr.Width;
+            if (!EngineMemory.Fits(image, 0, (long)w * 4, exr.Height, (long)w * 4))
+                return -3;
+            float min = float.MaxValue, max = 0;
+            double sum = 0;
+            bool read = exr.ReadRows((y, rgb) =>
+            {
+                unsafe
+                {
+                    byte* dst = EngineMemory.At(image, (long)y * w * 4);
+                    for (int x = 0; x < w; x++)
+                    {
+                        float r = Positive(rgb[x * 3]), g = Positive(rgb[x * 3 + 1]), b = Positive(rgb[x * 3 + 2]);
+                        RgbeCodec.Encode(r, g, b, dst + x * 4);
+                        float luminance = 0.2126f * r + 0.7152f * g + 0.0722f * b;
+                        min = Math.Min(min, luminance);
+                        max = Math.Max(max, luminance);
+                        sum += luminance;
+                    }
+                }
+            });
+            if (!read)
+                return -1;
+            pixDim[0] = min;
+            pixDim[1] = max;
+            pixDim[2] = (float)(sum / ((long)w * exr.Height));
             return 1;
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for the file writers of the native image libraries: JPEG through System.Drawing
-// (with its ICC profile and IPTC block), 8/16-bit and 32-bit float TIFF, plain Radiance RGBE and
-// raw buffers. The LDR writers take R,G,B pixels; the save info array holds width, height, spp,
+// (with its ICC profile and IPTC block), 8/16-bit and 32-bit float TIFF, plain Radiance RGBE,
+// OpenEXR and raw buffers. The LDR writers take R,G,B pixels; the save info array holds width, height, spp,
 // bps, x and y dpi, ICC length and, in 7, the flag that forces 8-bit output.
 using System;
 using System.Drawing;
@@ -248,6 +248,28 @@ namespace Quarevel.Engine
                     }
                 });
             }
+            return 1;
+        }
+
+        /// <summary>
+        /// pmexr_save(fileName, w, h, compressionType, image): the RGBE pixels as an OpenEXR file of
+        /// float channels, written without compression whatever compressionType asks.
+        /// </summary>
+        public static object pmexr_save(object[] args)
+        {
+            int w = (int)args[1], h = (int)args[2];
+            PBuffer image = (PBuffer)args[4];
+            if (!EngineMemory.Fits(image, 0, (long)w * 4, h, (long)w * 4))
+                return -3;
+            ExrFile.Write((string)args[0], w, h, (y, rgb) =>
+            {
+                unsafe
+                {
+                    byte* p = EngineMemory.At(image, (long)y * w * 4);
+                    for (int x = 0; x < w; x++, p += 4)
+                        RgbeCodec.Decode(p, out rgb[x * 3], out rgb[x * 3 + 1], out rgb[x * 3 + 2]);
+                }
+            });
             return 1;
         }
 
