@@ -220,8 +220,11 @@ namespace Quarevel.Forms
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && undoRedo != null)
+            {
                 undoRedo.Dispose();
+                undoRedo = null;
+            }
             base.Dispose(disposing);
         }
 

@@ -266,7 +266,7 @@ namespace Quarevel.Forms
                 Item(LocalText.TextMainMenuImageInfo, (s, e) => WithImage(ShowImageInfo)),
                 Item(LocalText.TextMainMenuEmbeddedSettings, (s, e) => WithImage(f => new EmbeddedSettingsForm(f).Show(this)))));
             strip.Items.Add(Menu(LocalText.TextMainMenuOptions,
-                Item(LocalText.TextMainMenuRawOptions, (s, e) => new RawProcessingOptions().ShowDialog(this))));
+                Item(LocalText.TextMainMenuRawOptions, (s, e) => WithImage(f => new RawProcessingOptions(f.Photo).ShowDialog(this)))));
             strip.Items.Add(Menu(LocalText.TextMainMenuHelp,
                 Item(LocalText.TextMainMenuHelpContents, (s, e) => new HelpBrowserForm(LocalText.TextMainMenuHelpContents).ShowHelp(this, MiscUtils.GetHelpPath(EHelpLink.Main))),
                 Item(LocalText.TextMainMenuRegister, (s, e) => new RegistrationForm(EProductType.Standalone).ShowDialog(this))));

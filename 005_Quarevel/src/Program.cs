@@ -15,6 +15,9 @@ namespace Quarevel
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            // An error no screen handles is shown to the user instead of ending the program.
+            Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+            Application.ThreadException += (sender, e) => MainForm.ShowCrashErrorMessage(e.Exception.ToString());
             Application.Run(CreateMainForm(args));
         }
 
