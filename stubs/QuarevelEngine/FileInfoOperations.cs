@@ -19,10 +19,11 @@ namespace Quarevel.Engine
 
         // EXIF array: exposure time and f-number as numerator/denominator in 0..3, exposure bias
         // in thousandths of EV in 4, ISO in 5, orientation in 7, focal length in 10..11, the
-        // embedded JPEG thumbnail's file offset and length in 16..17, camera model (64 bytes)
+        // embedded JPEG thumbnail's file offset and length in 16..17, the settings' XMP packet's
+        // offset and length in 21..22, camera model (64 bytes)
         // from 23, capture time (20 bytes) from 39, lens model (64 bytes) from 44.
         private const int ExifExposure = 0, ExifAperture = 2, ExifBias = 4, ExifIso = 5, ExifOrientation = 7, ExifFocalLength = 10,
-            ExifThumbOffset = 16, ExifThumbLength = 17, ExifModel = 23, ExifTime = 39, ExifLens = 44;
+            ExifThumbOffset = 16, ExifThumbLength = 17, ExifXmpOffset = 21, ExifXmpLength = 22, ExifModel = 23, ExifTime = 39, ExifLens = 44;
 
         /// <summary>infojpg(fileName, info): the info array of a JPEG; 1, or -1 when it is no JPEG.</summary>
         public static object infojpg(object[] args)
@@ -195,8 +196,10 @@ namespace Quarevel.Engine
             }
             else
                 tiff = TiffStructure.Parse(data, 0);
+            if (exif != null && exif.Length > ExifXmpLength)
+                XmpOperations.Find(data, out exif[ExifXmpOffset], out exif[ExifXmpLength]);
             if (tiff == null || exif == null || exif.Length < ExifLens + 16)
-                return 0;
+                return exif != null && exif.Length > ExifXmpLength && exif[ExifXmpLength] > 0 ? 1 : 0;
 
             int next, unused;
             Dictionary<int, TiffStructure.Entry> ifd0 = tiff.ReadIfd(tiff.FirstIfd, out next);

@@ -60,18 +60,20 @@ namespace Quarevel.Engine
                 {
                     parameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)Math.Max(0, Math.Min(100, quality)));
                     bitmap.Save(encoded, codec, parameters);
-                    WriteJpegWithSegments(fileName, encoded.ToArray(), Part((byte[])args[4], info[6]), Part((byte[])args[8], (int)args[7]));
+                    WriteJpegWithSegments(fileName, encoded.ToArray(), Part((byte[])args[4], info[6]), Part((byte[])args[8], (int)args[7]), XmpOperations.Packet((int)args[9], (float[])args[10]));
                 }
             }
             return 1;
         }
 
-        /// <summary>Writes the JPEG with the ICC profile (APP2 chunks) and the IPTC block (APP13) after its start marker.</summary>
-        private static void WriteJpegWithSegments(string fileName, byte[] jpeg, byte[] profile, byte[] iptc)
+        /// <summary>Writes the JPEG with its settings (XMP, APP1), ICC profile (APP2 chunks) and IPTC block (APP13) after its start marker.</summary>
+        private static void WriteJpegWithSegments(string fileName, byte[] jpeg, byte[] profile, byte[] iptc, byte[] xmp)
         {
             using (FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write))
             {
                 stream.Write(jpeg, 0, 2);
+                if (xmp != null)
+                    WriteSegment(stream, 0xE1, Encoding.ASCII.GetBytes("http://ns.adobe.com/xap/1.0/\0"), xmp, 0, xmp.Length);
                 if (profile != null)
                 {
                     const int chunkSize = 65519;
@@ -140,7 +142,7 @@ namespace Quarevel.Engine
             TiffWriter writer = new TiffWriter
             {
                 Width = w, Height = h, Spp = spp, Bps = outBytes * 8, Dpi = info[4] > 0 ? info[4] : 300,
-                IccProfile = Part(profile, info[6]), Iptc = Part(iptc, iptcLen), Xmp = Part(xmp, xmpLen)
+                IccProfile = Part(profile, info[6]), Iptc = Part(iptc, iptcLen), Xmp = Part(xmp, xmpLen) ?? XmpOperations.Packet((int)args[8], (float[])args[9])
             };
             writer.Write(fileName, (y, row) =>
             {

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using AldeFen;
+using AldeFen.Processing.Settings;
 using Quarevel.Misc;
 using Xunit;
 
@@ -80,6 +81,35 @@ namespace QuarevelPro.Tests
                     if (before[i] != after[i])
                         changed++;
                 Assert.True(changed > 0);
+            }
+        }
+    
+
+        [Fact]
+        public void ToneMappedJpegCarriesItsSettingsForTheEmbeddedSettingsWindow()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "quarevel-test-" + Guid.NewGuid().ToString("N") + ".jpg");
+            var settings = new ToneMappingSettings(EToneMappingMethod.ToneBalancer);
+            settings["Strength"] = 42f;
+            try
+            {
+                using (var photo = new PhotoImage(DataFile("exposure.jpg")))
+                {
+                    QuarevelLib.InsertXmpData((int)settings.Method, settings.GetParams(), photo);
+                    photo.FileName = file;
+                    Assert.True(photo.SaveAsJpeg(90));
+                }
+                using (var reopened = new PhotoImage(file))
+                {
+                    Assert.Equal((int)EBlendingType.TONE_BALANCER, reopened.ProcessingMethod);
+                    float[] values = new float[60];
+                    Assert.True(InteropPM.GetSettingsFromXmp(reopened.ProcessingMethod, reopened.XmpData.Length, reopened.XmpData, new byte[64], values) >= 0);
+                    Assert.Equal(settings.GetParams(), values);
+                }
+            }
+            finally
+            {
+                File.Delete(file);
             }
         }
     }

@@ -14,6 +14,6 @@ namespace Quarevel.Misc
         Fusion = 20, Exposure = 21, Grouping = 22, Smoothing = 23, Bracketed = 24, Layers = 25, RadianceIntensive = 26,
         GoldenLayers = 27, GoldenLayersPlus = 28, PhotographicImage = 29,
         DETAIL_ENHANCER = 0, TONE_BALANCER = 2, CONTRAST_OPTIMIZER = 3,
-        COLOR_TEMPERATURE = 30, TONALITY_ADJUSTMENT = 31, COLOR_BALANCE = 32,
+        COLOR_TEMPERATURE = 1, TONALITY_ADJUSTMENT = 31, COLOR_BALANCE = 32,
     }
 }
