@@ -11,7 +11,7 @@ namespace ZaltaNix.Blending
     /// </summary>
     public class AdjustSlidersControl : ProcessingSettingsControl
     {
-        private readonly BlendingSettings currentSettings = new BlendingSettings(EBlendingType.Adjust);
+        private BlendingSettings currentSettings = new BlendingSettings(EBlendingType.Adjust);
         private readonly KSlider sldBlendingPoint;
         private readonly KSlider sldAccentuation;
         private readonly KSlider sldShadows;
@@ -46,6 +46,11 @@ namespace ZaltaNix.Blending
         public BlendingSettings CurrentSettings
         {
             get { return currentSettings; }
+            set
+            {
+                currentSettings = value;
+                SetSliderValues();
+            }
         }
 
         protected internal override SharedProcessingSettings SharedSettings

@@ -9,6 +9,8 @@ using System.Windows.Forms;
 using ZaltaNix;
 using Quarevel.Forms;
 using Quarevel.Forms.Batch;
+using Quarevel.Forms.ToneMapping;
+using Fastening = Quarevel.Misc.EProcessingMethod;
 using Quarevel.Forms.CustomizedTitleBars;
 using AldeFen;
 using AldeFen.Processing.Batch;

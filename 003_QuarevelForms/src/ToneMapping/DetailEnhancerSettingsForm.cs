@@ -11,7 +11,6 @@ using ZaltaNix.ToneMapping;
 using Quarevel.Utils;
 using Quarevel.Misc;
 using AldeFen.Processing.Settings;
-using AldeFen.Processing.ToneMapping;
 
 namespace Quarevel.Forms.ToneMapping
 {

@@ -8,7 +8,7 @@ namespace Quarevel.Misc
     public enum EProcessingMethod
     {
         NoProcessing = -1,
-        DetailEnhancer = (int)EToneMappingMethod.DetailsEnhancer,
+        DetailEnhancer = (int)EToneMappingMethod.DetailsEnhancer, DetailsEnhancer = DetailEnhancer,
         ToneCompressor = (int)EToneMappingMethod.ToneCompressor,
         ToneBalancer = (int)EToneMappingMethod.ToneBalancer,
         ContrastOptimizer = (int)EToneMappingMethod.ContrastOptimizer,
@@ -16,7 +16,7 @@ namespace Quarevel.Misc
         BlendingRealistic = (int)EBlendingType.Realistic,
         BlendingIntensive = (int)EBlendingType.Intensive,
         Average = (int)EBlendingType.Average,
-        BlendingAuto = (int)EBlendingType.Auto,
+        BlendingAuto = (int)EBlendingType.Auto, Fusion = BlendingAuto,
         Bracket = 10,
         HDR = 11,
         HDRLayers = 12,
