@@ -130,7 +130,7 @@ namespace Quarevel.ExportPlugin
                 writer.Flush();
                 reply = reader.ReadLine();
             }
-            catch (IOException e)
+            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
             {
                 throw new HandleException(e.Message, e);
             }
