@@ -332,7 +332,7 @@ namespace Quarevel.Forms.ToneMapping
                                 // and only when the setting that fits the import type allows it:
                                 // the skip flag for Photoshop, the show flag otherwise.
                                 parent.NeedPostProcess = (parent.PluginImportType == EPluginImportType.Photoshop ? !RegistryAccess.SkipPostProcessAdjustmentsForPSPlugin : RegistryAccess.ShowPostProcessAdjustments) && tonemappingSucceeded;
-                                parent.Visible = true;
+                                MainForm.Instance.Visible = parent.Visible = true;
                                 MiscUtils.TraceMsg("parent reopened... {0}", parent.Visible);
                             }
                         }
