@@ -1,6 +1,11 @@
+using System;
+using System.IO;
 using System.Threading;
+using AldeFen;
 using Quarevel.ExportPlugin;
+using Quarevel.Forms;
 using Quarevel.Forms.Utils;
+using Quarevel.Misc;
 using Xunit;
 
 namespace QuarevelPro.Tests
@@ -44,6 +49,36 @@ namespace QuarevelPro.Tests
                 client.SetDestructorSendsQuit(true);
                 client.Dispose();
                 Assert.True(quit.Wait(5000));
+            }
+        }
+
+        [Fact]
+        public void AutoSaveWritesTheFileAtTheBitDepthTheClientAsked()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "quarevel-test-" + Guid.NewGuid().ToString("N") + ".tif");
+            var photo = new PhotoImage(8, 4, 3, 16);
+            photo.ImageBuffer = MemoryManager.AllocMem(photo.RowStride * photo.Height * 2);
+            using (var handler = new AutomationClientHandler("QuarevelAutomationSaveTest"))
+            using (var form = new DisplayableImageForm(photo, null, null, true, handler))
+            {
+                handler.Start();
+                var client = new QuarevelClient("QuarevelAutomationSaveTest", "/nonexistent", "-fromClient");
+                client.DoSetCmd("OutputFileName", file, true);
+                client.DoSetCmd("OutputFileBits", 8, true);
+                bool afterSave = false;
+                try
+                {
+                    handler.AutoSaveFile(form, "ToneMapping", () => afterSave = true);
+                    client.DoWaitEventCmd("ToneMapping", "Save", true);
+                    Assert.True(afterSave);
+                    using (var saved = new PhotoImage(file))
+                        Assert.Equal(8, saved.BitsPerSample);
+                }
+                finally
+                {
+                    client.Dispose();
+                    File.Delete(file);
+                }
             }
         }
     }

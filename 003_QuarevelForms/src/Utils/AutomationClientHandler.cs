@@ -95,7 +95,7 @@ namespace Quarevel.Forms.Utils
 		}
 
 		/// <summary>
-		/// Saves the image window's photo where the client asked (OutputFileName, OutputJpegQuality),
+		/// Saves the image window's photo where the client asked (OutputFileName, OutputFileBits, OutputJpegQuality),
 		/// then runs afterSave and reports "Save" for the step, or "FAIL" when it can't be saved.
 		/// </summary>
 		public void AutoSaveFile(DisplayableImageForm form, string stateName, MethodInvoker afterSave)
@@ -105,6 +105,8 @@ namespace Quarevel.Forms.Utils
 				string fileName = this.Property("OutputFileName");
 				string extension = Path.GetExtension(fileName).ToLowerInvariant();
 				form.Photo.FileName = fileName;
+				if (this.HasProperty("OutputFileBits") && this.IntProperty("OutputFileBits") == 8 && form.Photo.BitsPerSample == 16)
+					form.Photo.From16To8();
 				bool saved = extension == ".jpg" || extension == ".jpeg"
 					? form.Photo.SaveAsJpeg(this.HasProperty("OutputJpegQuality") ? this.IntProperty("OutputJpegQuality") : 100)
 					: form.Photo.Save(extension == ".hdr" ? EImageFormatType.FileFormatHdr : EImageFormatType.FileFormatTiff);
