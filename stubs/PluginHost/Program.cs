@@ -71,6 +71,10 @@ namespace PluginHost
                     {
                         Console.WriteLine("result: " + (path.Length == 0 ? "(none)" : path));
                     }
+                    if (result.ImagePaths.All(path => path.Length == 0))
+                    {
+                        Console.WriteLine("CANCEL: " + task.Files.Count(File.Exists) + " of the temporary exports left");
+                    }
                 }
             }
             catch (PluginException e)
