@@ -112,5 +112,24 @@ namespace QuarevelPro.Tests
                 File.Delete(file);
             }
         }
+    
+
+        [Fact]
+        public void HdrHistogramMeasuresTheDynamicRangeTheWindowsShow()
+        {
+            const int w = 16, h = 16;
+            var hdr = new PhotoImage(w, h, 3, 32, EImageFormatType.EHDR, EPhotoImageType.EHDRImage);
+            hdr.ImageBuffer = MemoryManager.AllocMem(w * h * 4);
+            byte* p = (byte*)hdr.ImageBuffer.Address;
+            for (int i = 0; i < w * h; i++)
+            {
+                // Half the pixels at 1/128, half at 1: seven stops apart, in RGBE.
+                p[i * 4] = p[i * 4 + 1] = p[i * 4 + 2] = 128;
+                p[i * 4 + 3] = (byte)(i < w * h / 2 ? 122 : 129);
+            }
+            hdr.SetHdrHistogram();
+            Assert.InRange(hdr.DynamicRange, 100f, 160f);
+            Assert.InRange(hdr.Percentile02th, 0.006f, 0.01f);
+        }
     }
 }
