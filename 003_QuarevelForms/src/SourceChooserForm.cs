@@ -123,6 +123,7 @@ namespace Quarevel.Forms
 		private void ShowList(bool loaded)
 		{
 			browsePanel.Visible = !loaded;
+			photosList.Visible = loaded;
 			btnOK.Enabled = loaded;
 
 			Control shown = loaded ? (Control)photosList : browsePanel;
