@@ -212,7 +212,8 @@ namespace Quarevel.Forms.Base
         {
             base.OnClosing(e);
             SetStickyLocation(Location);
-            if (CloseHides && !ForceClose && !e.Cancel)
+            // A modal dialog closing only hides; cancelling would keep Mono's modal loop running on a hidden form.
+            if (CloseHides && !ForceClose && !e.Cancel && !Modal)
             {
                 e.Cancel = true;
                 Hide();

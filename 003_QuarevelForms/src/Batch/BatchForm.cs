@@ -171,7 +171,8 @@ namespace Quarevel.Forms.Batch
 				{
 					tbxBatchLog.Select(cLenBefore,cLenAfter - cLenBefore);
 					tbxBatchLog.SelectionColor = col;
-					tbxBatchLog.SelectionFont = font;
+					if (font != null)
+						tbxBatchLog.SelectionFont = font;
 				}
 				// Collapses the selection to the end and restores the previous colour, so later
 				// appends do not inherit the highlight.
