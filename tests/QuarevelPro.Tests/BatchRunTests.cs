@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using AldeFen;
+using AldeFen.Processing;
+using AldeFen.Processing.Batch;
+using AldeFen.Processing.Settings;
+using Quarevel.Misc;
+using Xunit;
+
+namespace QuarevelPro.Tests
+{
+    public class BatchRunTests
+    {
+        [Fact]
+        public void FolderOfTwoBracketedSetsAndASinglePhotoGivesOneFilePerSetAndSetting()
+        {
+            // Two scenes shot at -2/0/+2 EV five minutes apart, then a photo without a capture time.
+            string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Brackets");
+            string output = Path.Combine(Path.GetTempPath(), "batch-run-test");
+            if (Directory.Exists(output))
+                Directory.Delete(output, true);
+
+            // As the batch window finds the sets of a folder and hands them to the processor.
+            FileInfo[] files = new DirectoryInfo(dir).GetFiles().OrderBy(f => f.Name).ToArray();
+            PhotoImage[][] sets = new BracketedSetFinder(2, 2, 3, 9, false).GetSets(files);
+            Assert.Equal(new[] { 3, 3 }, sets.Select(s => s.Length));
+
+            BatchProcessor batch = new BatchProcessor();
+            batch.InputImages = sets.SelectMany(s => s).Select(p => p.FileName).ToArray();
+            batch.NumberOfImagesInSet = sets.Select(s => s.Length).ToArray();
+            batch.HdrGenerationSettings = new HdrSettings();
+            batch.InputPresets = new List<CustomSettings>
+            {
+                new CustomSettings { Name = "Fusion/Realistic", Type = CustomSettings.SettingsType.Preset, Settings = new BlendingSettings(EBlendingType.Realistic) },
+                new CustomSettings { Name = "Details Enhancer Custom 01", Type = CustomSettings.SettingsType.Custom, Settings = new ToneMappingSettings(EToneMappingMethod.DetailsEnhancer) },
+            };
+            batch.DeleteHdr = true;
+            batch.OutputPath = output;
+            EProcessDoneState result = EProcessDoneState.Error;
+            using (ManualResetEvent finished = new ManualResetEvent(false))
+            {
+                batch.StartProcess((process, state) => { result = state; finished.Set(); });
+                Assert.True(finished.WaitOne(120000));
+            }
+
+            Assert.Equal(EProcessDoneState.Success, result);
+            Assert.Equal(new[]
+            {
+                "IMG_1_2_3_Details Enhancer Custom 01.jpg", "IMG_1_2_3_Fusion_Realistic.jpg",
+                "IMG_4_5_6_Details Enhancer Custom 01.jpg", "IMG_4_5_6_Fusion_Realistic.jpg",
+            }, Directory.GetFiles(output).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+            foreach (string file in Directory.GetFiles(output))
+                using (Bitmap image = new Bitmap(file))
+                    Assert.Equal(new Size(32, 24), image.Size);
+        }
+    }
+}
