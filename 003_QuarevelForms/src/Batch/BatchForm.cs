@@ -2071,6 +2071,7 @@ namespace Quarevel.Forms.Batch
             batchProcessor.SaveCustomSettings = SaveCustomSettingsChecked;
 			
             batchProcessor.InputPresets = null;
+            batchProcessor.InputSettings = null;
 
 
             if (rbnUsePreset.Checked && rbnUsePreset.Enabled)
