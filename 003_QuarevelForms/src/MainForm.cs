@@ -197,6 +197,10 @@ namespace Quarevel.Forms
         {
             try
             {
+                if (handler == null && PreviewBracketedSets(files))
+                    return;
+                if (handler == null && files.Length == 1)
+                    PseudoHdrNotification.Display();
                 new HdrController(files, inputType, handler, null);
             }
             catch (Exception e)
@@ -217,6 +221,10 @@ namespace Quarevel.Forms
                     return;
                 try
                 {
+                    if (PreviewBracketedSets(chooser.SelectedFiles))
+                        return;
+                    if (chooser.SelectedFiles.Length == 1)
+                        PseudoHdrNotification.Display();
                     new HdrController(chooser.FinalSourcePhotos, ExternalInputType.OPEN_WITH_20PLUS, null);
                 }
                 catch (Exception error)
@@ -224,6 +232,48 @@ namespace Quarevel.Forms
                     ShowErrorMessage(error.Message);
                 }
             }
+        }
+
+        /// <summary>
+        /// Photos that fall into several bracketed sets may be previewed set by set in the tone
+        /// mapping screen, which then hands them to the batch window. False when they are to be
+        /// merged into one image.
+        /// </summary>
+        private bool PreviewBracketedSets(string[] files)
+        {
+            var bracketController = new MultiBracketController(files, null);
+            DialogResult choice = bracketController.IsBatchable ?
+                BatchPreviewBracketsNotification.Display(bracketController.NumberOfPhotos, bracketController.NUmberOfBrackets) : DialogResult.No;
+            if (choice != DialogResult.OK)
+            {
+                bracketController.Dispose();
+                return choice == DialogResult.Cancel;
+            }
+            var model = new HdrGenerator();
+            model.InputPhotos = new PhotoImage[3];
+            model.AlignmentType = EAlignmentType.WarpImage;
+            model.AlignmentCrop = true;
+            bracketController.ProcessAsBatch = true;
+            bracketController.OneHdrGenerationDone += FirstBracketedSetDone;
+            bracketController.HdrGenerationFinished += (sender, e) =>
+            {
+                if (!bracketController.HasResults)
+                    BeginInvoke((MethodInvoker)(() => ShowErrorMessage(string.Join(Environment.NewLine, bracketController.BracketErrors))));
+            };
+            bracketController.StartMultiBracketProcess(model);
+            return true;
+        }
+
+        private void FirstBracketedSetDone(object sender, EventArgs e)
+        {
+            var bracketController = (MultiBracketController)sender;
+            bracketController.OneHdrGenerationDone -= FirstBracketedSetDone;
+            BeginInvoke((MethodInvoker)delegate
+            {
+                var hdrForm = new DisplayableImageForm(bracketController.GetBracketedSetForIndex(0).HdrPreview.GetNewRef());
+                hdrForm.InputProcessor = bracketController.FirstSetGenerator;
+                ToneMapHdr(hdrForm, null, bracketController);
+            });
         }
 
         private void OpenClick(object sender, EventArgs e)
