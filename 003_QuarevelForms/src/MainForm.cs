@@ -222,7 +222,10 @@ namespace Quarevel.Forms
                 try
                 {
                     if (PreviewBracketedSets(chooser.SelectedFiles))
+                    {
+                        Array.ForEach(chooser.FinalSourcePhotos, photo => photo.Dispose());
                         return;
+                    }
                     if (chooser.SelectedFiles.Length == 1)
                         PseudoHdrNotification.Display();
                     new HdrController(chooser.FinalSourcePhotos, ExternalInputType.OPEN_WITH_20PLUS, null);
