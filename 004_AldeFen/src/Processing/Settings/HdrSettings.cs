@@ -148,6 +148,7 @@ namespace AldeFen.Processing.Settings
             base.SetDefault();
             NoiseReductionStrength = 100;
             DeghostingStrength = 50;
+            ReduceNoise = ENoiseReductionType.None;
         }
     }
 }
