@@ -63,7 +63,31 @@ namespace Quarevel.Forms
                 string[] files = args.Where(File.Exists).ToArray();
                 if (files.Length > 0)
                     Shown += (sender, e) => OpenImages(files);
+                Shown += (sender, e) => ShowStartNotifications();
             }
+        }
+
+        /// <summary>What is new in this version, and the upgrade offer for an older licence.</summary>
+        private void ShowStartNotifications()
+        {
+            if (RegistryAccess.ShowNewFeaturesDialog)
+                new NewFeaturesNotification().Show(this);
+            if (RegistryAccess.ShowUpgradeOfferDialog && RegistrationController.HasToUpgrade)
+                new UpgradeOfferNotification().Show(this);
+        }
+
+        /// <summary>A single 8-bit photo may get noise reduction first, as the notification asks.</summary>
+        private void ToneMapImage(DisplayableImageForm form)
+        {
+            if (form.Photo.BitsPerSample == 8 && RegistryAccess.ShowDialog(RegistryAccess.EDialogTypeFlags.NotificationToneMapSingleLdr))
+            {
+                using (var notification = new ToneMapSingleLdrNotification())
+                {
+                    if (notification.ShowDialog(this) == DialogResult.OK)
+                        form.Photo.ReduceNoise();
+                }
+            }
+            ToneMapHdr(form, null, null);
         }
 
         public PhotoOpenDialog PhotoOpenDialog { get; private set; }
@@ -303,7 +327,7 @@ namespace Quarevel.Forms
                 Item(LocalText.TextMainMenuExit, (s, e) => Close())));
             strip.Items.Add(Menu(LocalText.TextMainMenuProcess,
                 Item(LocalText.TextMainMenuGenerateHdr, GenerateHdrClick),
-                Item(LocalText.TextMainMenuToneMap, (s, e) => WithImage(f => ToneMapHdr(f, null, null))),
+                Item(LocalText.TextMainMenuToneMap, (s, e) => WithImage(ToneMapImage)),
                 Item(LocalText.TextMainMenuBlend, (s, e) => new BlendingController()),
                 Item(LocalText.TextMainMenuFinishingTouch, (s, e) => WithImage(f => f.NeedPostProcess = true)),
                 Item(LocalText.TextMainMenuBatch, (s, e) => new BatchForm().Show(this)),
