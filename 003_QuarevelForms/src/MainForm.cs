@@ -127,6 +127,11 @@ namespace Quarevel.Forms
         /// <summary>An error with its details, in a window whose text the user can copy.</summary>
         public static void ShowCrashErrorMessage(string message)
         {
+            if (Instance != null && Instance.InvokeRequired)
+            {
+                Instance.BeginInvoke(new MethodInvoker(() => ShowCrashErrorMessage(message)));
+                return;
+            }
             using (var notification = new ErrorNotification())
             {
                 notification.ErrorText = message;
@@ -251,7 +256,7 @@ namespace Quarevel.Forms
             strip.Items.Add(Menu(LocalText.TextMainMenuProcess,
                 Item(LocalText.TextMainMenuGenerateHdr, GenerateHdrClick),
                 Item(LocalText.TextMainMenuToneMap, (s, e) => WithImage(f => ToneMapHdr(f, null, null))),
-                Item(LocalText.TextMainMenuBlend, (s, e) => new BlendingController()),
+                Item(LocalText.TextMainMenuBlend, (s, e) => new BlendingController(null, ExternalInputType.DRAGNDROP)),
                 Item(LocalText.TextMainMenuFinishingTouch, (s, e) => WithImage(f => f.NeedPostProcess = true)),
                 Item(LocalText.TextMainMenuBatch, (s, e) => new BatchForm().Show(this)),
                 Item(LocalText.TextMainMenuSingleFile, (s, e) => new ConversionForm().Show(this))));

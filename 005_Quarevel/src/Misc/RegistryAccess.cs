@@ -362,7 +362,7 @@ namespace Quarevel.Misc
         /// <summary>Number of the last tone-mapping (EToneMappingMethod) or fusion (EBlendingType) method.</summary>
         public static int LastMethodUsed { get { return GetInt(null, "LastMethodUsed", (int)EToneMappingMethod.DetailsEnhancer); } set { SetInt(null, "LastMethodUsed", value); } }
         public static string LastSettingsUsed { get { return GetString(null, "LastSettingsUsed", string.Empty); } set { SetString(null, "LastSettingsUsed", value); } }
-        public static EBlendingType BlendingType { get { return GetEnum(null, "BlendingType", EBlendingType.Realistic); } set { SetEnum(null, "BlendingType", value); } }
+        public static EBlendingType BlendingType { get { return GetEnum(null, "BlendingType", EBlendingType.Average); } set { SetEnum(null, "BlendingType", value); } }
         public static bool SlidersAreRealtime { get { return GetBool(null, "SlidersAreRealtime", true); } set { SetBool(null, "SlidersAreRealtime", value); } }
         public static bool ShouldRenderThumbnails { get { return GetBool(null, "ShouldRenderThumbnails", true); } set { SetBool(null, "ShouldRenderThumbnails", value); } }
         public static EPresetThumbOrientation PresetThumbOrientation { get { return GetEnum(null, "PresetThumbOrientation", EPresetThumbOrientation.Auto); } set { SetEnum(null, "PresetThumbOrientation", value); } }
