@@ -44,6 +44,9 @@ namespace Quarevel.Forms.Blending
 		private Rectangle cropRectangle;
 		private bool startedFromDrag;
 		private bool wasCropVisible;
+		private readonly object previewSync = new object();
+		private bool previewRunning;
+		private bool previewPending;
 
 		public BlendingController()
 		{
@@ -605,6 +608,8 @@ namespace Quarevel.Forms.Blending
 					}
 					
 					// do the blending
+					lock (this.previewSync)
+						this.previewRunning = true;
 					this.blenderPreview.StartProcess(this.PreviewBuilt);
 				}
 
@@ -615,12 +620,23 @@ namespace Quarevel.Forms.Blending
 			}
 			catch (Exception e)
 			{
+				lock (this.previewSync)
+					this.previewRunning = false;
 				this.BlenderPreview.LastException = e;
 			}
 		}
 
 		public void BuildPreview(EBlendingType method)
 		{
+			// One preview runs at a time; what changes meanwhile is previewed when it ends.
+			lock (this.previewSync)
+			{
+				if (this.previewRunning)
+				{
+					this.previewPending = true;
+					return;
+				}
+			}
 			this.blendingForm.EnterPreviewRefreshMode();
 			this.blenderPreview.CurrentSettings.ApplySettings(this.blendingForm.GetSliderSettings());
 			// do the blending
@@ -687,6 +703,17 @@ namespace Quarevel.Forms.Blending
 			{
 				// Preview refresh mode is always left here, even when the callback throws.
 				this.blendingForm.ExitPreviewRefreshMode();
+				bool again;
+				lock (this.previewSync)
+				{
+					this.previewRunning = false;
+					again = this.previewPending;
+					this.previewPending = false;
+				}
+				if (again && this.blendingForm != null && this.blendingForm.IsHandleCreated)
+				{
+					this.blendingForm.BeginInvoke(new MethodInvoker(this.BuildPreview));
+				}
 			}
 		}
 

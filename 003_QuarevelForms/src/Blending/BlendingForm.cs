@@ -554,6 +554,11 @@ namespace Quarevel.Forms.Blending
             { return dispImage.Photo; }
             set 
             { 
+                if (InvokeRequired)
+                {
+                    Invoke(new MethodInvoker(() => PreviewImage = value));
+                    return;
+                }
                 dispImage.SetPhotoImage(value);
                 ResizeDispImage();
             }
