@@ -6,7 +6,9 @@
 // there, then brightness, saturation, temperature and contrast are applied.
 // The parameter arrays are either the 60-entry settings array or a short one:
 //   pm_fusion5, moyenne, pm_combi_2images: strength 0..100 at 0 (short 0), saturation -100..100
-//     at 13 (short 1), brightness -10..10 at 6 (short 2), temperature -100..100 at 12.
+//     at 13 (short 1), brightness -10..10 at 6 (short 2), temperature -100..100 at 12;
+//     pm_fusion5 also, each -10..10: blending point (the best exposed level) at 1, shadows at 2,
+//     white point at 4, black point at 5 (in % of the range clipped), midtone at 8.
 //   pm_combi_intensive: strength at 0, saturation at 1, radius 1..100 at 2 (short alike),
 //     brightness at 6, temperature at 12.
 //   pm_combi_realistic: highlight recovery 0..100 at 0, contrast -10..10 at 1, saturation at 3,
@@ -70,14 +72,26 @@ namespace Quarevel.Engine
 
         private struct Finish
         {
-            public float Gain, Saturation, Temperature, Contrast;
+            public float Gain, Saturation, Temperature, Contrast, Black, White, Shadows, Gamma;
 
-            public Finish(float brightness, float saturation, float temperature, float contrast)
+            public Finish(float brightness, float saturation, float temperature, float contrast,
+                float blackPoint = 0f, float whitePoint = 0f, float shadows = 0f, float midtone = 0f)
             {
                 Gain = BrightnessGain(brightness);
                 Saturation = saturation;
                 Temperature = temperature;
                 Contrast = contrast;
+                Black = blackPoint / 100f;
+                White = 1f - whitePoint / 100f;
+                Shadows = shadows / 20f;
+                Gamma = (float)Math.Pow(2.0, -midtone / 10f);
+            }
+
+            private float Levels(float value)
+            {
+                value = Math.Max(0f, Math.Min(1f, (value - Black) / Math.Max(0.01f, White - Black)));
+                value += Shadows * value * (1f - value) * (1f - value);
+                return (float)Math.Pow(Math.Max(0f, Math.Min(1f, value)), Gamma);
             }
 
             public void Write(Target target, int x, int y, float c0, float c1, float c2)
@@ -87,9 +101,9 @@ namespace Quarevel.Engine
                 c2 = ToLinear(c2) * Gain;
                 Look(ref c0, ref c1, ref c2, Saturation, Temperature, false);
                 Write3(target.Row(y), (long)x * target.Spp, target.Spp, target.Bps,
-                    ProcessingPixels.Contrast(ToGamma(Math.Min(1f, c0)), Contrast),
-                    ProcessingPixels.Contrast(ToGamma(Math.Min(1f, c1)), Contrast),
-                    ProcessingPixels.Contrast(ToGamma(Math.Min(1f, c2)), Contrast), target.Swap);
+                    Levels(ProcessingPixels.Contrast(ToGamma(Math.Min(1f, c0)), Contrast)),
+                    Levels(ProcessingPixels.Contrast(ToGamma(Math.Min(1f, c1)), Contrast)),
+                    Levels(ProcessingPixels.Contrast(ToGamma(Math.Min(1f, c2)), Contrast)), target.Swap);
             }
         }
 
@@ -115,8 +129,10 @@ namespace Quarevel.Engine
             long pixels = (long)dim.width * dim.height;
             byte* mask = ghost == null || masks == 0 ? null : At(ghost, 0, ((masks - 1) * pixels >> 3) + (pixels + 7) / 8);
             float strength = Pick(p, 0, 0, 50f);
-            var finish = new Finish(Pick(p, 6, 2, 0f), Pick(p, 13, 1, 0f), Pick(p, 12, -1, 0f), 0f);
+            var finish = new Finish(Pick(p, 6, 2, 0f), Pick(p, 13, 1, 0f), Pick(p, 12, -1, 0f), 0f,
+                Pick(p, 5, -1, 0f), Pick(p, 4, -1, 0f), Pick(p, 2, -1, 0f), Pick(p, 8, -1, 0f));
             return Fuse(stack, target, Weighting.WellExposed, 0.5f - 0.35f * Math.Max(0f, Math.Min(100f, strength)) / 100f,
+                0.5f + Math.Max(-10f, Math.Min(10f, Pick(p, 1, -1, 0f))) * 0.025f,
                 finish, mask, fixedExpo, masks, args[1] as QuarevelCallbacks.ProgressCallback);
         }
 
@@ -154,7 +170,7 @@ namespace Quarevel.Engine
             var target = new Target((PBuffer)args[7], Long(args[8]), dim.width, dim.height, dim.rowStrideOut, dim.spp, dim.bpsOut, false);
             var finish = new Finish(Pick(p, 6, 2, 0f), Pick(p, 13, 1, 0f), Pick(p, 12, -1, 0f), 0f);
             float strength = Math.Max(0f, Math.Min(100f, Pick(p, 0, 0, 50f))) / 100f;
-            return Fuse(stack, target, weighting, 0.5f - 0.35f * strength, finish, null, null, 0, null);
+            return Fuse(stack, target, weighting, 0.5f - 0.35f * strength, 0.5f, finish, null, null, 0, null);
         }
 
         /// <summary>
@@ -170,7 +186,7 @@ namespace Quarevel.Engine
             var stack = new Stack((PBuffer)args[8], 0L, Int(args[4]), dim.width, dim.height, dim.rowStrideIn, dim.spp, dim.bpsIn);
             var target = new Target((PBuffer)args[9], Long(args[10]), dim.width, dim.height, dim.rowStrideOut, dim.spp, dim.bpsOut, false);
             var finish = new Finish(Pick(p, 6, -1, 0f), Pick(p, 1, 1, 0f), Pick(p, 12, -1, 0f), 0f);
-            int result = Fuse(stack, target, Weighting.WellExposed, 0.25f, finish, null, null, 0, null);
+            int result = Fuse(stack, target, Weighting.WellExposed, 0.25f, 0.5f, finish, null, null, 0, null);
             if (result == 0)
                 LocalContrast(target, dim.width, dim.height, Pick(p, 2, 2, 30f) * Math.Max(dim.width, dim.height) / 1000f,
                     Math.Max(0f, Pick(p, 0, 0, 50f)) / 50f);
@@ -187,7 +203,7 @@ namespace Quarevel.Engine
             int k = Int(args[0]), w = Int(args[1]), h = Int(args[2]), spp = Int(args[7]);
             var stack = new Stack((PBuffer)args[10], 0L, k, w, h, w * spp, spp, Int(args[5]));
             var target = new Target((PBuffer)args[11], Long(args[12]), w, h, Int(args[3]), spp, Int(args[6]), Int(args[4]) != 0);
-            int result = Fuse(stack, target, Weighting.WellExposed, 0.2f, new Finish(0f, 0f, 0f, 0f), null, null, 0, null);
+            int result = Fuse(stack, target, Weighting.WellExposed, 0.2f, 0.5f, new Finish(0f, 0f, 0f, 0f), null, null, 0, null);
             if (result == 0)
                 Stretch(target, w, h, 0.1f, 99.9f);
             return result;
@@ -309,7 +325,7 @@ namespace Quarevel.Engine
             return t * t * (3f - 2f * t);
         }
 
-        private static int Fuse(Stack stack, Target target, Weighting weighting, float shape, Finish finish,
+        private static int Fuse(Stack stack, Target target, Weighting weighting, float shape, float center, Finish finish,
             byte* mask, int[] fixedExpo, int masks, QuarevelCallbacks.ProgressCallback callback)
         {
             int w = stack.Width, h = stack.Height, k = stack.Count;
@@ -355,7 +371,7 @@ namespace Quarevel.Engine
                             continue;
                         float c0, c1, c2;
                         stack.Pixel(j, x, y, out c0, out c1, out c2);
-                        float d = (c0 + c1 + c2) / 3f - 0.5f;
+                        float d = (c0 + c1 + c2) / 3f - center;
                         float weight = weighting == Weighting.Equal ? 1f : (float)Math.Exp(-d * d / twoSigma2) + 1e-6f;
                         r0 += weight * c0;
                         r1 += weight * c1;

@@ -318,6 +318,7 @@ namespace AldeFen.Processing
 		/// The parameter array of the fusion operations, from the named values of the settings,
 		/// whose sliders the operations read at other slots and on other scales: slots 0 to 19 are
 		/// filled here (the fusions: 0 strength 0..100, 6 brightness, 13 saturation -100..100;
+		/// Adjust also: 1 blending point, 2 shadows, 4 white point, 5 black point, 8 midtone;
 		/// Intensive: 0 strength, 1 saturation, 2 radius in thousandths of the longer side;
 		/// Realistic: 0 highlight recovery 0..100, 1 contrast, 3 saturation), 12 the temperature
 		/// -100..100; the colours and blending stay at 20 and on.
@@ -332,6 +333,11 @@ namespace AldeFen.Processing
 			{
 				case EBlendingType.Adjust:
 					p[0] = (v("AdjustAccentuation") + 10f) * 5f;
+					p[1] = v("AdjustBlendingPoint");
+					p[2] = v("AdjustShadows");
+					p[4] = v("AdjustWhiteClip");
+					p[5] = v("AdjustBlackClip");
+					p[8] = v("AdjustMidtone");
 					saturation = Math.Max(-100f, Math.Min(100f, saturation + v("AdjustColorSaturation") * 10f));
 					break;
 				case EBlendingType.Realistic:
