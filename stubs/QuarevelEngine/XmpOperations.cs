@@ -13,10 +13,13 @@ namespace Quarevel.Engine
         private static readonly byte[] PacketStart = Encoding.ASCII.GetBytes("<?xpacket begin");
         private static readonly byte[] PacketEnd = Encoding.ASCII.GetBytes("<?xpacket end");
 
-        /// <summary>The packet for a method and its settings; null when no settings were made.</summary>
+        /// <summary>
+        /// The packet for a method and its settings; null when no settings were made (method 0,
+        /// which an unprocessed photo also has, with no slider set).
+        /// </summary>
         internal static byte[] Packet(int method, float[] settings)
         {
-            if (method < 0 || settings == null || Array.TrueForAll(settings, v => v == 0f))
+            if (method < 0 || settings == null || (method == 0 && Array.TrueForAll(settings, v => v == 0f)))
                 return null;
             return Encoding.UTF8.GetBytes(XmpSettings.GetXmpPacket(method, settings));
         }
