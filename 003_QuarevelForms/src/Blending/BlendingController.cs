@@ -1104,7 +1104,7 @@ namespace Quarevel.Forms.Blending
 					{
 						// The temporary batch TIFF is removed after it has been loaded, and the
 						// photo takes on the combined name.
-						FileUtils.DeleteFile(this.blenderImage.OutputPhoto.FileName);
+						FileUtils.DeleteFile(((BatchProcessor)process).OutputPath + "Set01Adjust.tif");
 						this.blenderImage.OutputPhoto.FileName = this.blenderImage.GetCombinedFileName();
 						blendingForm.SetLabel();
 					}
