@@ -409,9 +409,6 @@ namespace ZaltaNix
 			tblStyle.RowHeadersVisible = false;
 			tblStyle.ColumnHeadersVisible = true;
 			tblStyle.AllowSorting = false;
-			// Mono's grid writes the first check box back unchecked when the style changes after binding.
-			foreach (DataRow checkRow in dt.Rows)
-				checkRow[colCheckBox] = true;
 			
 			dt.ColumnChanging += new DataColumnChangeEventHandler(ColumnChanging);
 
