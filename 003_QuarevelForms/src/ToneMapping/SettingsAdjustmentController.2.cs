@@ -20,8 +20,8 @@ namespace Quarevel.Forms.ToneMapping
         private bool presetsDocked = true;
         private SettingsDockType settingsDockType = SettingsDockType.Left;
 
-        private readonly EToneMappingMethod[] ToneMappingMethods = new EToneMappingMethod[] { EToneMappingMethod.Natural, EToneMappingMethod.Details, EToneMappingMethod.Painterly, EToneMappingMethod.Strong };
-        private EBlendingType[] ExposureFusionMethods = new EBlendingType[] { EBlendingType.Natural, EBlendingType.NaturalSmooth, EBlendingType.Details, EBlendingType.Structure, EBlendingType.Smooth };
+        private readonly EToneMappingMethod[] ToneMappingMethods = new EToneMappingMethod[] { EToneMappingMethod.DetailsEnhancer, EToneMappingMethod.ToneCompressor, EToneMappingMethod.ToneBalancer, EToneMappingMethod.ContrastOptimizer };
+        private EBlendingType[] ExposureFusionMethods = new EBlendingType[] { EBlendingType.Adjust, EBlendingType.Realistic, EBlendingType.Intensive, EBlendingType.Average, EBlendingType.TwoImages };
 
         bool allowGUIcalls = true;
         bool changingValuesFinished = true;

@@ -615,7 +615,7 @@ namespace Quarevel.Forms.ToneMapping
             ctrlToneBalancer = new ToneBalancerControl();
             ctrlTC = new ToneCompressorControl();
             ctrlDE.ShowHistogram = ctrlTC.ShowHistogram = ctrlContrastOptimizer.ShowHistogram = ctrlToneBalancer.ShowHistogram = false;
-            tmControls = new ToneMappingControl[4] { ctrlDE, ctrlContrastOptimizer, ctrlToneBalancer, ctrlTC };
+            tmControls = new ToneMappingControl[4] { ctrlDE, ctrlTC, ctrlToneBalancer, ctrlContrastOptimizer };
 
             if (allowExposureFusion)
             {
