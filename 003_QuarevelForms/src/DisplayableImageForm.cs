@@ -190,10 +190,10 @@ namespace Quarevel.Forms
             return saved;
         }
 
-        protected override void OnShown(EventArgs e)
+        protected override void OnVisibleChanged(EventArgs e)
         {
-            base.OnShown(e);
-            if (needPostProcess)
+            base.OnVisibleChanged(e);
+            if (needPostProcess && Visible)
                 StartPostProcess();
         }
 

@@ -405,7 +405,7 @@ namespace Quarevel.Forms.ToneMapping
                 switch (pref)
                 {
                     case EPresetThumbOrientation.Auto:
-                        if (previewForm.DisplayImage.Photo.IsVertical)
+                        if (previewForm.DisplayImage.Photo.IsVertical || RegistryAccess.IsUnifiedMode)
                         {
                             this.presetsDockedVertically = true;
                             this.presetForm.IsOrientationSet = true;
