@@ -57,13 +57,8 @@ namespace Quarevel.Forms
 
         public PhotoImage Photo
         {
-            get { return undoRedo.CurrentAction.StepImage; }
-            set
-            {
-                undoRedo.Dispose();
-                undoRedo = new UndoRedoStack(value);
-                ShowPhoto(value);
-            }
+            get { return displayImage.Photo; }
+            set { ShowPhoto(value); }
         }
 
         public PhotoImage PreviousPhoto

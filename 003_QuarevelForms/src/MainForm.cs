@@ -247,7 +247,9 @@ namespace Quarevel.Forms
                 Item(LocalText.TextMainMenuOpen, OpenClick),
                 Item(LocalText.TextMainMenuSaveAs, (s, e) => WithImage(f => f.SaveAs())),
                 Item(LocalText.TextMainMenuClose, (s, e) => WithImage(f => f.Close())),
-                Item(LocalText.TextMainMenuExit, (s, e) => Close())));
+                Item(LocalText.TextMainMenuExit, (s, e) => Close()),
+                Item(LocalText.TooltipCmdUndo, (s, e) => WithImage(f => f.Undo())),
+                Item(LocalText.TooltipCmdRedo, (s, e) => WithImage(f => f.Redo()))));
             strip.Items.Add(Menu(LocalText.TextMainMenuProcess,
                 Item(LocalText.TextMainMenuGenerateHdr, GenerateHdrClick),
                 Item(LocalText.TextMainMenuToneMap, (s, e) => WithImage(f => ToneMapHdr(f, null, null))),
