@@ -9,7 +9,8 @@
 //     at 13 (short 1), brightness -10..10 at 6 (short 2), temperature -100..100 at 12.
 //   pm_combi_intensive: strength at 0, saturation at 1, radius 1..100 at 2 (short alike),
 //     brightness at 6, temperature at 12.
-//   pm_combi_realistic: highlight recovery 0..100 at 0, contrast -10..10 at 1, saturation at 3,
+//   pm_combi_realistic: highlight recovery 0..100 at 0, contrast -10..10 at 1, shadows -10..10 at 2
+//     (lifts or lowers the dark tones), saturation at 3,
 //     brightness at 6, temperature at 12.
 //   pm_blend: opacity 0..100 at 51 (short 0), EV of the photo to blend at 52 (short 1).
 using System;
@@ -235,6 +236,7 @@ namespace Quarevel.Engine
             var target = new Target(result, 0L, w, h, rowOut, spp, bpsOut, swap);
             var finish = new Finish(Param(p, 6, 0f), Param(p, 3, 0f), Param(p, 12, 0f), Param(p, 1, 0f));
             float recovery = Math.Max(0f, Math.Min(100f, Param(p, 0, 50f))) / 100f;
+            float lift = Math.Max(-10f, Math.Min(10f, Param(p, 2, 0f))) / 10f;
             for (int y = 0; y < h; y++)
             {
                 if ((y & 63) == 0 && !Report(callback, (float)y / h))
@@ -245,7 +247,8 @@ namespace Quarevel.Engine
                     fusedImage.Pixel(0, x, y, out f0, out f1, out f2);
                     darkImage.Pixel(0, x, y, out d0, out d1, out d2);
                     float m = recovery * SmoothStep(0.6f, 1f, (f0 + f1 + f2) / 3f);
-                    finish.Write(target, x, y, f0 + (d0 - f0) * m, f1 + (d1 - f1) * m, f2 + (d2 - f2) * m);
+                    float s = 1f + lift * (1f - SmoothStep(0f, 0.5f, (f0 + f1 + f2) / 3f));
+                    finish.Write(target, x, y, (f0 + (d0 - f0) * m) * s, (f1 + (d1 - f1) * m) * s, (f2 + (d2 - f2) * m) * s);
                 }
             }
             Report(callback, 1f);

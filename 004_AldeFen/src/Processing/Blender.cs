@@ -319,7 +319,7 @@ namespace AldeFen.Processing
 		/// whose sliders the operations read at other slots and on other scales: slots 0 to 19 are
 		/// filled here (the fusions: 0 strength 0..100, 6 brightness, 13 saturation -100..100;
 		/// Intensive: 0 strength, 1 saturation, 2 radius in thousandths of the longer side;
-		/// Realistic: 0 highlight recovery 0..100, 1 contrast, 3 saturation), 12 the temperature
+		/// Realistic: 0 highlight recovery 0..100, 1 contrast, 2 shadows, 3 saturation), 12 the temperature
 		/// -100..100; the colours and blending stay at 20 and on.
 		/// </summary>
 		private float[] GetEngineParams(BlendingSettings settings)
@@ -337,6 +337,7 @@ namespace AldeFen.Processing
 				case EBlendingType.Realistic:
 					p[0] = (v("RealisticHighlights") + 10f) * 5f;
 					p[1] = (v("RealisticStrength") - 5f) * 2f;
+					p[2] = v("RealisticShadows");
 					p[3] = saturation;
 					break;
 				case EBlendingType.Intensive:
