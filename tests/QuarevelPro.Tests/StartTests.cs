@@ -5,6 +5,7 @@ using Xunit;
 
 namespace QuarevelPro.Tests
 {
+    [Collection("MainWindow")]
     public class StartTests
     {
         [Fact]
