@@ -293,7 +293,7 @@ namespace Quarevel.Misc
 
         #region Folders
 
-        private static string UserDataPath
+        public static string UserDataPath
         {
             get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Quarevel", "QuarevelPro"); }
         }

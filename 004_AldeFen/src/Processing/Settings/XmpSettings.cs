@@ -95,7 +95,7 @@ namespace AldeFen.Processing.Settings
         {
             get
             {
-                return Path.Combine(RegistryAccess.XmpSettingsPath, "Sticky", String.Format("Sticky{0}.xmp", MethodNumber));
+                return Path.Combine(RegistryAccess.UserDataPath, "Sticky", String.Format("Sticky{0}.xmp", MethodNumber));
             }
         }
 
