@@ -1,6 +1,6 @@
 // Stand-in for the native image libraries' XMP support: the processing settings a saved image
 // carries (its method and slider values), written as the program's XMP packet into JPEG and TIFF
-// files and read back from them.
+// files and read back from them, and a method's settings kept in an .xmp file of their own.
 using System;
 using System.IO;
 using System.Text;
@@ -56,6 +56,28 @@ namespace Quarevel.Engine
         public static object get_settings_from_xmp(object[] args)
         {
             return Parse((byte[])args[2], (int)args[1], (float[])args[4]);
+        }
+
+        /// <summary>write_xmp(filePath, method, settings): the settings as an .xmp file; 1 when written, 0 otherwise.</summary>
+        public static object write_xmp(object[] args)
+        {
+            string path = (string)args[0];
+            float[] settings = (float[])args[2];
+            if (string.IsNullOrEmpty(path) || settings == null)
+                return 0;
+            File.WriteAllText(path, XmpSettings.GetXmpPacket((int)args[1], settings), new UTF8Encoding(false));
+            XmpSettings.RemoveFromCache(path);
+            return 1;
+        }
+
+        /// <summary>read_xmp(filePath, method, settings): an .xmp file's values into settings (when given); its method number, or -1.</summary>
+        public static object read_xmp(object[] args)
+        {
+            string path = (string)args[0];
+            if (!File.Exists(path))
+                return -1;
+            byte[] packet = File.ReadAllBytes(path);
+            return Parse(packet, packet.Length, (float[])args[2]);
         }
 
         private static int Parse(byte[] packet, int length, float[] settings)
