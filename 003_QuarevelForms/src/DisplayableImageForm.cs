@@ -57,13 +57,8 @@ namespace Quarevel.Forms
 
         public PhotoImage Photo
         {
-            get { return undoRedo.CurrentAction.StepImage; }
-            set
-            {
-                undoRedo.Dispose();
-                undoRedo = new UndoRedoStack(value);
-                ShowPhoto(value);
-            }
+            get { return displayImage.Photo; }
+            set { ShowPhoto(value); }
         }
 
         public PhotoImage PreviousPhoto
@@ -190,10 +185,10 @@ namespace Quarevel.Forms
             return saved;
         }
 
-        protected override void OnShown(EventArgs e)
+        protected override void OnVisibleChanged(EventArgs e)
         {
-            base.OnShown(e);
-            if (needPostProcess)
+            base.OnVisibleChanged(e);
+            if (needPostProcess && Visible)
                 StartPostProcess();
         }
 
