@@ -421,7 +421,7 @@ namespace ZaltaNix
       this.ctrlImage.EnableDoubleBuffering = true;
 
       // Now entering the crop mode.
-      ctrlImage.ImageMouseMove += new MouseEventHandler(this.DisplayImageImageMouseMove);
+      ctrlImage.MouseMove += new MouseEventHandler(this.DisplayImageImageMouseMove);
       ctrlImage.MouseDown += new MouseEventHandler(this.DisplayImageImageMouseDown);
       ctrlImage.MouseUp += new MouseEventHandler(this.DisplayImageImageMouseUp);
 
@@ -441,7 +441,7 @@ namespace ZaltaNix
       ctrlImage.UnDrawBox();
 
       // Removal works with new delegates because delegate equality compares target and method.
-      ctrlImage.ImageMouseMove -= new MouseEventHandler(this.DisplayImageImageMouseMove);
+      ctrlImage.MouseMove -= new MouseEventHandler(this.DisplayImageImageMouseMove);
       ctrlImage.MouseDown -= new MouseEventHandler(this.DisplayImageImageMouseDown);
       ctrlImage.MouseUp -= new MouseEventHandler(this.DisplayImageImageMouseUp);
 
