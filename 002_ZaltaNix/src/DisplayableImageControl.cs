@@ -156,11 +156,11 @@ namespace ZaltaNix
             set { exposureLevel = value; Invalidate(); }
         }
 
-        public bool EnableDoubleBuffering
-        {
-            get { return DoubleBuffered; }
-            set { DoubleBuffered = value; }
-        }
+        /// <summary>
+        /// Kept as asked but not passed to DoubleBuffered: under Mono a double-buffered control of
+        /// this kind paints nothing. The photo is drawn whole on each paint either way.
+        /// </summary>
+        public bool EnableDoubleBuffering { get; set; }
 
         public void UpdateScrollbars()
         {
@@ -319,11 +319,14 @@ namespace ZaltaNix
 
         #endregion
 
+        /// <summary>The Paint event comes after the photo and its overlays, so handlers draw over them.</summary>
         protected override void OnPaint(PaintEventArgs e)
         {
-            base.OnPaint(e);
             if (bitmap == null)
+            {
+                base.OnPaint(e);
                 return;
+            }
             Graphics g = e.Graphics;
             Rectangle dest = PixelRectToScreen(new Rectangle(0, 0, photo.Width, photo.Height));
             g.InterpolationMode = zoomFactor >= 1 ? InterpolationMode.NearestNeighbor : InterpolationMode.HighQualityBilinear;
@@ -371,6 +374,7 @@ namespace ZaltaNix
                     g.DrawLines(strokePen, points);
                 }
             }
+            base.OnPaint(e);
         }
 
         protected override void Dispose(bool disposing)
