@@ -201,6 +201,16 @@ namespace Quarevel.Forms.Base
                 WindowDragComplete(this, e);
         }
 
+        /// <summary>
+        /// Mono validates every child when a form closes, where Windows Forms validates only the
+        /// active control (already validated when the focus left it): a box holding a value its
+        /// Validating refuses would keep the form from closing.
+        /// </summary>
+        public override bool ValidateChildren()
+        {
+            return true;
+        }
+
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
             if (!CloseButtonEnabled && e.CloseReason == CloseReason.UserClosing)
