@@ -2215,7 +2215,7 @@ namespace AldeFen
 					{
 						// something like a direct 16to8 (bps != 8!!)
 						byte* scan0 = (byte*)lockedBitmap.Scan0.ToPointer();
-						for (int i = 0; i < bufImage.Length / 2; i++)
+						for (long i = 0; i < Math.Min(bufImage.Length / 2, (long)lockedBitmap.Stride * b.Height); i++)
 						{
 							// The odd byte of each little-endian 16-bit sample is its high byte.
 							// Keeping it reduces each sample to 8 bits.
