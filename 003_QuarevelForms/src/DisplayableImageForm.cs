@@ -26,6 +26,7 @@ namespace Quarevel.Forms
         private UndoRedoStack undoRedo;
         private PostProcessingController postProcessing;
         private bool needPostProcess;
+        private bool showGrid;
         private bool isModified;
 
         public DisplayableImageForm(PhotoImage photo)
@@ -48,6 +49,7 @@ namespace Quarevel.Forms
             this.displayImage = new DisplayableImageControl();
             this.displayImage.Dock = DockStyle.Fill;
             this.displayImage.Photo = photo;
+            this.displayImage.Paint += DrawGrid;
             this.Controls.Add(this.displayImage);
             this.ClientSize = FitSize(photo, mdiParent);
             if (mdiParent != null && mdiParent.IsMdiContainer)
@@ -91,7 +93,12 @@ namespace Quarevel.Forms
 
         public bool ToneMappedAlready { get; set; }
 
-        public bool ShowGrid { get; set; }
+        /// <summary>The straightening grid, lines GridSpacing pixels apart over the window.</summary>
+        public bool ShowGrid
+        {
+            get { return showGrid; }
+            set { showGrid = value; displayImage.Invalidate(); }
+        }
 
         public int GridSpacing { get; set; }
 
@@ -149,8 +156,14 @@ namespace Quarevel.Forms
 
         public bool CanRedo { get { return undoRedo.CanRedo; } }
 
+        /// <summary>The finishing touch calls this from its worker threads too.</summary>
         public void SetOriginalZoom()
         {
+            if (InvokeRequired)
+            {
+                Invoke((MethodInvoker)SetOriginalZoom);
+                return;
+            }
             displayImage.ZoomFactor = 1f;
             displayImage.Refresh(true);
         }
@@ -190,10 +203,11 @@ namespace Quarevel.Forms
             return saved;
         }
 
-        protected override void OnShown(EventArgs e)
+        /// <summary>The window is shown again after tone mapping, with NeedPostProcess set.</summary>
+        protected override void OnVisibleChanged(EventArgs e)
         {
-            base.OnShown(e);
-            if (needPostProcess)
+            base.OnVisibleChanged(e);
+            if (needPostProcess && Visible)
                 StartPostProcess();
         }
 
@@ -218,9 +232,10 @@ namespace Quarevel.Forms
             }
         }
 
+        /// <summary>Mono may dispose a closed child window twice.</summary>
         protected override void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && !IsDisposed)
                 undoRedo.Dispose();
             base.Dispose(disposing);
         }
@@ -230,13 +245,40 @@ namespace Quarevel.Forms
             needPostProcess = false;
             if (postProcessing != null)
                 return;
+            PhotoImage before = new PhotoImage(Photo);
+            before.FileName = Photo.FileName;
+            before.IccProfile = Photo.IccProfile;
+            before.ProfileLen = Photo.ProfileLen;
+            before.ImageBuffer = MemoryManager.ClonePBuffer(Photo.ImageBuffer);
             postProcessing = new PostProcessingController(this, PluginImportType);
             postProcessing.ControllerFinished += (sender, args) =>
             {
+                // The controller finished the photo in place; the copy taken before becomes the
+                // step that undo returns to.
+                PhotoImage finished = Photo;
+                undoRedo.CurrentAction.StepImage = before;
+                before = null;
+                SetDoablePhoto(finished, LocalText.TextMainMenuFinishingTouch, LocalText.TextMainMenuFinishingTouch, null);
                 if (FinishingTouchDone != null)
                     FinishingTouchDone(this, args);
             };
-            postProcessing.ControllerDisposed += (sender, args) => postProcessing = null;
+            postProcessing.ControllerDisposed += (sender, args) =>
+            {
+                postProcessing = null;
+                if (before != null)
+                    before.Dispose();
+            };
+        }
+
+        private void DrawGrid(object sender, PaintEventArgs e)
+        {
+            if (!showGrid || GridSpacing <= 0)
+                return;
+            Size size = displayImage.ClientSize;
+            for (int x = GridSpacing; x < size.Width; x += GridSpacing)
+                e.Graphics.DrawLine(Pens.White, x, 0, x, size.Height);
+            for (int y = GridSpacing; y < size.Height; y += GridSpacing)
+                e.Graphics.DrawLine(Pens.White, 0, y, size.Width, y);
         }
 
         private void ShowPhoto(PhotoImage photo)
