@@ -5,6 +5,7 @@ using Xunit;
 
 namespace QuarevelPro.Tests
 {
+    [Collection("Main window")]
     public class StartTests
     {
         [Fact]

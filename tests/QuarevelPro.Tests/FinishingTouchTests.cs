@@ -1,0 +1,77 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using AldeFen;
+using AldeFen.Processing;
+using Quarevel;
+using Quarevel.Forms;
+using Quarevel.Forms.Utils.PostProcess;
+using Quarevel.Misc;
+using Xunit;
+
+namespace QuarevelPro.Tests
+{
+    [Collection("Main window")]
+    public unsafe class FinishingTouchTests
+    {
+        private const int W = 120, H = 80;
+
+        [Fact]
+        public void FinishingTouchCurvesAndStraightensAFusedPhotoWithoutItsWatermarkThenMarksItAgainAsAnUndoableStep()
+        {
+            PhotoImage photo = new PhotoImage(W, H, 3, 8);
+            photo.ImageBuffer = MemoryManager.AllocMem((long)photo.RowStride * H);
+            for (int y = 0; y < H; y++)
+                for (int x = 0; x < W * 3; x++)
+                    photo.ImageBuffer.SetByte((long)y * photo.RowStride + x, (byte)(40 + 160 * y / H));
+            photo.ApplyUnregisteredWatermark();
+            Assert.NotEqual(Pixel(photo, 0, 0), Pixel(photo, 60, 0));
+
+            RegistryAccess.PostProcessSelectedTab = (int)PostProcessAdjustments.EProcessType.Contrast;
+            Form main = Program.CreateMainForm(new string[0]);
+            main.Show();
+            DisplayableImageForm form = new DisplayableImageForm(photo, "fused.jpg", main, false);
+            form.OutputProcessor = new ToneMapper(EToneMappingMethod.Fusion);
+            form.Show();
+            form.NeedPostProcess = true;
+            PostProcessAdjustments adjustments = Application.OpenForms.OfType<PostProcessAdjustments>().Single();
+            Assert.Equal(Pixel(form.Photo, 0, 0), Pixel(form.Photo, 60, 0));
+
+            byte dark = Pixel(form.Photo, 60, 10);
+            ((ContrastCurveControl)adjustments.Controls.Find("contrastCurve", true)[0]).Shadows = -100;
+            Until(() => Pixel(form.Photo, 60, 10) < dark && adjustments.CloseButtonEnabled);
+
+            adjustments.CurrentProcessType = PostProcessAdjustments.EProcessType.Straightening;
+            ((ZaltaNix.KSlider)adjustments.Controls.Find("sldRotation", true)[0]).SetValue(3f);
+            Until(() => form.Photo.Width < W && adjustments.CloseButtonEnabled);
+            adjustments.Close();
+
+            PhotoImage finished = form.Photo;
+            Assert.True(finished.Width < W && finished.Height < H);
+            Assert.True(Pixel(finished, finished.Width / 2, 10) < dark);
+            Assert.True(Math.Abs(Pixel(finished, 0, 0) - Pixel(finished, finished.Width / 2, 0)) > 100);
+            Assert.True(form.CanUndo);
+            Assert.Equal(W, form.PreviousPhoto.Width);
+            form.IsModified = false;
+            main.Close();
+        }
+
+        private static void Until(Func<bool> done)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!done() && watch.ElapsedMilliseconds < 20000)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            Assert.True(done());
+        }
+
+        private static byte Pixel(PhotoImage image, int x, int y)
+        {
+            return ((byte*)image.ImageBuffer.Address)[(long)y * image.RowStride + x * 3 + 1];
+        }
+    }
+}
