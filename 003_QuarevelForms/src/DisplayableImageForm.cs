@@ -59,13 +59,8 @@ namespace Quarevel.Forms
 
         public PhotoImage Photo
         {
-            get { return undoRedo.CurrentAction.StepImage; }
-            set
-            {
-                undoRedo.Dispose();
-                undoRedo = new UndoRedoStack(value);
-                ShowPhoto(value);
-            }
+            get { return displayImage.Photo; }
+            set { ShowPhoto(value); }
         }
 
         public PhotoImage PreviousPhoto
@@ -203,7 +198,6 @@ namespace Quarevel.Forms
             return saved;
         }
 
-        /// <summary>The window is shown again after tone mapping, with NeedPostProcess set.</summary>
         protected override void OnVisibleChanged(EventArgs e)
         {
             base.OnVisibleChanged(e);
@@ -232,11 +226,13 @@ namespace Quarevel.Forms
             }
         }
 
-        /// <summary>Mono may dispose a closed child window twice.</summary>
         protected override void Dispose(bool disposing)
         {
-            if (disposing && !IsDisposed)
+            if (disposing && undoRedo != null)
+            {
                 undoRedo.Dispose();
+                undoRedo = null;
+            }
             base.Dispose(disposing);
         }
 

@@ -63,7 +63,31 @@ namespace Quarevel.Forms
                 string[] files = args.Where(File.Exists).ToArray();
                 if (files.Length > 0)
                     Shown += (sender, e) => OpenImages(files);
+                Shown += (sender, e) => ShowStartNotifications();
             }
+        }
+
+        /// <summary>What is new in this version, and the upgrade offer for an older licence.</summary>
+        private void ShowStartNotifications()
+        {
+            if (RegistryAccess.ShowNewFeaturesDialog)
+                new NewFeaturesNotification().Show(this);
+            if (RegistryAccess.ShowUpgradeOfferDialog && RegistrationController.HasToUpgrade)
+                new UpgradeOfferNotification().Show(this);
+        }
+
+        /// <summary>A single 8-bit photo may get noise reduction first, as the notification asks.</summary>
+        private void ToneMapImage(DisplayableImageForm form)
+        {
+            if (form.Photo.BitsPerSample == 8 && RegistryAccess.ShowDialog(RegistryAccess.EDialogTypeFlags.NotificationToneMapSingleLdr))
+            {
+                using (var notification = new ToneMapSingleLdrNotification())
+                {
+                    if (notification.ShowDialog(this) == DialogResult.OK)
+                        form.Photo.ReduceNoise();
+                }
+            }
+            ToneMapHdr(form, null, null);
         }
 
         public PhotoOpenDialog PhotoOpenDialog { get; private set; }
@@ -127,6 +151,11 @@ namespace Quarevel.Forms
         /// <summary>An error with its details, in a window whose text the user can copy.</summary>
         public static void ShowCrashErrorMessage(string message)
         {
+            if (Instance != null && Instance.InvokeRequired)
+            {
+                Instance.BeginInvoke(new MethodInvoker(() => ShowCrashErrorMessage(message)));
+                return;
+            }
             using (var notification = new ErrorNotification())
             {
                 notification.ErrorText = message;
@@ -197,6 +226,10 @@ namespace Quarevel.Forms
         {
             try
             {
+                if (handler == null && PreviewBracketedSets(files))
+                    return;
+                if (handler == null && files.Length == 1)
+                    PseudoHdrNotification.Display();
                 new HdrController(files, inputType, handler, null);
             }
             catch (Exception e)
@@ -217,6 +250,13 @@ namespace Quarevel.Forms
                     return;
                 try
                 {
+                    if (PreviewBracketedSets(chooser.SelectedFiles))
+                    {
+                        Array.ForEach(chooser.FinalSourcePhotos, photo => photo.Dispose());
+                        return;
+                    }
+                    if (chooser.SelectedFiles.Length == 1)
+                        PseudoHdrNotification.Display();
                     new HdrController(chooser.FinalSourcePhotos, ExternalInputType.OPEN_WITH_20PLUS, null);
                 }
                 catch (Exception error)
@@ -224,6 +264,48 @@ namespace Quarevel.Forms
                     ShowErrorMessage(error.Message);
                 }
             }
+        }
+
+        /// <summary>
+        /// Photos that fall into several bracketed sets may be previewed set by set in the tone
+        /// mapping screen, which then hands them to the batch window. False when they are to be
+        /// merged into one image.
+        /// </summary>
+        private bool PreviewBracketedSets(string[] files)
+        {
+            var bracketController = new MultiBracketController(files, null);
+            DialogResult choice = bracketController.IsBatchable ?
+                BatchPreviewBracketsNotification.Display(bracketController.NumberOfPhotos, bracketController.NUmberOfBrackets) : DialogResult.No;
+            if (choice != DialogResult.OK)
+            {
+                bracketController.Dispose();
+                return choice == DialogResult.Cancel;
+            }
+            var model = new HdrGenerator();
+            model.InputPhotos = new PhotoImage[3];
+            model.AlignmentType = EAlignmentType.WarpImage;
+            model.AlignmentCrop = true;
+            bracketController.ProcessAsBatch = true;
+            bracketController.OneHdrGenerationDone += FirstBracketedSetDone;
+            bracketController.HdrGenerationFinished += (sender, e) =>
+            {
+                if (!bracketController.HasResults)
+                    BeginInvoke((MethodInvoker)(() => ShowErrorMessage(string.Join(Environment.NewLine, bracketController.BracketErrors))));
+            };
+            bracketController.StartMultiBracketProcess(model);
+            return true;
+        }
+
+        private void FirstBracketedSetDone(object sender, EventArgs e)
+        {
+            var bracketController = (MultiBracketController)sender;
+            bracketController.OneHdrGenerationDone -= FirstBracketedSetDone;
+            BeginInvoke((MethodInvoker)delegate
+            {
+                var hdrForm = new DisplayableImageForm(bracketController.GetBracketedSetForIndex(0).HdrPreview.GetNewRef());
+                hdrForm.InputProcessor = bracketController.FirstSetGenerator;
+                ToneMapHdr(hdrForm, null, bracketController);
+            });
         }
 
         private void OpenClick(object sender, EventArgs e)
@@ -247,11 +329,13 @@ namespace Quarevel.Forms
                 Item(LocalText.TextMainMenuOpen, OpenClick),
                 Item(LocalText.TextMainMenuSaveAs, (s, e) => WithImage(f => f.SaveAs())),
                 Item(LocalText.TextMainMenuClose, (s, e) => WithImage(f => f.Close())),
-                Item(LocalText.TextMainMenuExit, (s, e) => Close())));
+                Item(LocalText.TextMainMenuExit, (s, e) => Close()),
+                Item(LocalText.TooltipCmdUndo, (s, e) => WithImage(f => f.Undo())),
+                Item(LocalText.TooltipCmdRedo, (s, e) => WithImage(f => f.Redo()))));
             strip.Items.Add(Menu(LocalText.TextMainMenuProcess,
                 Item(LocalText.TextMainMenuGenerateHdr, GenerateHdrClick),
-                Item(LocalText.TextMainMenuToneMap, (s, e) => WithImage(f => ToneMapHdr(f, null, null))),
-                Item(LocalText.TextMainMenuBlend, (s, e) => new BlendingController()),
+                Item(LocalText.TextMainMenuToneMap, (s, e) => WithImage(ToneMapImage)),
+                Item(LocalText.TextMainMenuBlend, (s, e) => new BlendingController(null, ExternalInputType.DRAGNDROP)),
                 Item(LocalText.TextMainMenuFinishingTouch, (s, e) => WithImage(f => f.NeedPostProcess = true)),
                 Item(LocalText.TextMainMenuBatch, (s, e) => new BatchForm().Show(this)),
                 Item(LocalText.TextMainMenuSingleFile, (s, e) => new ConversionForm().Show(this))));
@@ -266,7 +350,7 @@ namespace Quarevel.Forms
                 Item(LocalText.TextMainMenuImageInfo, (s, e) => WithImage(ShowImageInfo)),
                 Item(LocalText.TextMainMenuEmbeddedSettings, (s, e) => WithImage(f => new EmbeddedSettingsForm(f).Show(this)))));
             strip.Items.Add(Menu(LocalText.TextMainMenuOptions,
-                Item(LocalText.TextMainMenuRawOptions, (s, e) => new RawProcessingOptions().ShowDialog(this))));
+                Item(LocalText.TextMainMenuRawOptions, (s, e) => WithImage(f => new RawProcessingOptions(f.Photo).ShowDialog(this)))));
             strip.Items.Add(Menu(LocalText.TextMainMenuHelp,
                 Item(LocalText.TextMainMenuHelpContents, (s, e) => new HelpBrowserForm(LocalText.TextMainMenuHelpContents).ShowHelp(this, MiscUtils.GetHelpPath(EHelpLink.Main))),
                 Item(LocalText.TextMainMenuRegister, (s, e) => new RegistrationForm(EProductType.Standalone).ShowDialog(this))));

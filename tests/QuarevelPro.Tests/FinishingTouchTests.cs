@@ -13,7 +13,7 @@ using Xunit;
 
 namespace QuarevelPro.Tests
 {
-    [Collection("Main window")]
+    [Collection("MainWindow")]
     public unsafe class FinishingTouchTests
     {
         private const int W = 120, H = 80;

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace QuarevelPro.Tests
 {
-    [Collection("Main window")]
+    [Collection("MainWindow")]
     public class StartTests
     {
         [Fact]
