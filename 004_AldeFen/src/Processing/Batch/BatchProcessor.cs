@@ -548,10 +548,15 @@ namespace AldeFen.Processing.Batch
 			return landscape ? new Size(longEdge, shortEdge) : new Size(shortEdge, longEdge);
 		}
 
-		/// <summary>The contrast curve of the four contrast values, as the finishing touch builds it.</summary>
 		private ushort[] GetContrastLut()
 		{
-			float[] values = { ContrastHighlights / 100f, ContrastLights / 100f, -ContrastShadows / 100f, -ContrastDarks / 100f };
+			return ContrastLut(ContrastHighlights, ContrastLights, ContrastShadows, ContrastDarks);
+		}
+
+		/// <summary>The contrast curve of four contrast values (percent), as the finishing touch builds it.</summary>
+		internal static ushort[] ContrastLut(float highlights, float lights, float shadows, float darks)
+		{
+			float[] values = { highlights / 100f, lights / 100f, -shadows / 100f, -darks / 100f };
 			int[] lut = new int[(int)InteropPMStructs.IDim.MAXLUMd];
 			InteropPM.get_contrast_lut(values, lut);
 			ushort[] lut16 = new ushort[lut.Length];

@@ -388,13 +388,7 @@ namespace AldeFen.Processing.Batch
 		/// <summary>The contrast curve of a preset, as the finishing touch's curve builds it.</summary>
 		private static ushort[] GetContrastLut(int[] preset)
 		{
-			float[] values = { preset[3] / 100f, preset[2] / 100f, -preset[0] / 100f, -preset[1] / 100f };
-			int[] lut = new int[(int)InteropPMStructs.IDim.MAXLUMd];
-			InteropPM.get_contrast_lut(values, lut);
-			ushort[] lut16 = new ushort[lut.Length];
-			for (int i = 0; i < lut.Length; i++)
-				lut16[i] = (ushort)lut[i];
-			return lut16;
+			return BatchProcessor.ContrastLut(preset[3], preset[2], preset[0], preset[1]);
 		}
 
 		#endregion
