@@ -179,10 +179,10 @@ namespace ZaltaNix
             string[] toneMappingNames =
             {
                 LocalText.TextMethodNameDetailsEnhancer, LocalText.TextMethodNameToneCompressor,
-                LocalText.TextMethodNameToneBalancer, LocalText.TextMethodNameContrastOptimizer,
+                LocalText.TextMethodNameContrastOptimizer, LocalText.TextMethodNameToneBalancer,
             };
-            for (int method = 0; method < toneMappingNames.Length; method++)
-                yield return new PresetMenuItem(toneMappingNames[method], "*" + method, true, method);
+            for (int method = 1; method <= toneMappingNames.Length; method++)
+                yield return new PresetMenuItem(toneMappingNames[method - 1], "*" + method, true, method);
             if (FusionPresetsEnabled)
             {
                 yield return new PresetMenuItem(LocalText.TextMethodNameBlendingAdjust, "*" + (int)EBlendingType.Adjust, true, (int)EBlendingType.Adjust);

@@ -3,14 +3,15 @@
 // the log luminance is keyed to middle grey, its smooth base (blurred over a radius) is compressed
 // by the strength and its details scaled, Reinhard's L/(1+L) maps it to 0..1, the black and white
 // percentages are clipped, and saturation, temperature, contrast and gamma follow.
-// tmParam is the 60-entry settings array, read at these indices:
-//   Details Enhancer (pm_tm_enhancer): 0 strength 0..100, 1 lighting (radius) -10..10,
-//     2 saturation -100..100, 3 microcontrast -10..10, 4 white clip %, 5 black clip %,
-//     6 gamma (1 = 2.2), 7 contrast -10..10, 8 brightness -10..10 (±2 EV), 12 temperature -100..100.
-//   Tone Balancer (pm_tm_balancer) and Contrast Optimizer (pm_tm_optimizer): as the enhancer,
-//     but saturation at 13.
-//   Tone Compressor (tm_simple): 0 brightness, 1 compression 0..100, 4 white clip %,
-//     5 black clip %, 6 gamma, 7 contrast, 12 temperature, 13 saturation; no local base.
+// tmParam is the 60-entry settings array, read at the slots of ToneMappingSettings' layouts:
+//   Details Enhancer (pm_tm_enhancer): 0 strength 0..100, 2 saturation, 3 white clip %,
+//     4 black clip %, 5 lighting (radius) 0..4, 6 detail contrast -10..10, 8 brightness -10..10
+//     (±2 EV), 11 gamma (1 = 2.2), 12 temperature -100..100, 14 micro-contrast -10..10.
+//   Tone Compressor (tm_simple): 0 brightness, 1 tonal range compression 0..100, 2 contrast
+//     adaptation, 3 white clip %, 4 black clip %, 12 temperature, 13 saturation; no local base.
+//   Contrast Optimizer (pm_tm_optimizer) and Tone Balancer (pm_tm_balancer): 0 strength,
+//     1 tone compression (contrast), 2 lighting effect (radius), 8 brightness, 12 temperature,
+//     13 saturation, micro-contrast at 9 (optimizer) or 5 (balancer).
 using System;
 using Quarevel.Misc;
 using static Quarevel.Engine.ProcessingPixels;
@@ -20,18 +21,19 @@ namespace Quarevel.Engine
 {
     public static unsafe class ToneMappingOps
     {
-        private const int Enhancer = 0, Compressor = 1, Balancer = 2, Optimizer = 3;
+        // The method numbers of EToneMappingMethod.
+        private const int Enhancer = 1, Compressor = 2, Optimizer = 3, Balancer = 4;
 
         // brightness, saturation, temperature, strength, detail, radius, white, black, gamma, contrast
         private static readonly int[][] Slots =
         {
-            new[] { 8, 2, 12, 0, 3, 1, 4, 5, 6, 7 },
-            new[] { 0, 13, 12, 1, -1, -1, 4, 5, 6, 7 },
-            new[] { 8, 13, 12, 0, 3, 1, 4, 5, 6, 7 },
-            new[] { 8, 13, 12, 0, 3, 1, 4, 5, 6, 7 },
+            new[] { 8, 2, 12, 0, 14, 5, 3, 4, 11, 6 },
+            new[] { 0, 13, 12, 1, -1, -1, 3, 4, -1, 2 },
+            new[] { 8, 13, 12, 0, 9, 2, -1, -1, -1, 1 },
+            new[] { 8, 13, 12, 0, 5, 2, -1, -1, -1, 1 },
         };
         private static readonly float[] DefaultStrength = { 70f, 0f, 50f, 30f };
-        private static readonly float[] RadiusShare = { 0.02f, 0f, 0.08f, 0.04f };
+        private static readonly float[] RadiusShare = { 0.02f, 0f, 0.04f, 0.08f };
 
         /// <summary>
         /// pm_tm_enhancer(docType, dimParam, optimParam, tmParam, localAdjustmentMap,
@@ -166,18 +168,18 @@ namespace Quarevel.Engine
         private static object Defaults(int method, float[] parameters)
         {
             Array.Clear(parameters, 0, parameters.Length);
-            if (method < 0 || method >= Slots.Length)
+            if (method < 1 || method > Slots.Length)
             {
                 if (parameters.Length > 0)
                     parameters[0] = 50f;
                 return 0;
             }
-            int[] slots = Slots[method];
+            int[] slots = Slots[method - 1];
             if (slots[3] < parameters.Length)
-                parameters[slots[3]] = DefaultStrength[method];
-            if (slots[6] < parameters.Length)
+                parameters[slots[3]] = DefaultStrength[method - 1];
+            if (slots[6] >= 0 && slots[6] < parameters.Length)
                 parameters[slots[6]] = 0.25f;
-            if (slots[8] < parameters.Length)
+            if (slots[8] >= 0 && slots[8] < parameters.Length)
                 parameters[slots[8]] = 1f;
             return 0;
         }
@@ -237,12 +239,12 @@ namespace Quarevel.Engine
             byte* dst = At(target, targetOffset, OutputBytes(dim));
             bool hdr = srcBps == 32;
 
-            int[] slots = Slots[method];
+            int[] slots = Slots[method - 1];
             float brightness = Param(tmParam, slots[0], 0f), saturation = Param(tmParam, slots[1], 0f);
             float temperature = Param(tmParam, slots[2], 0f);
             float strength = Math.Max(0f, Math.Min(100f, Param(tmParam, slots[3], 0f))) / 100f;
             float detail = 1f + Math.Max(-10f, Math.Min(10f, Param(tmParam, slots[4], 0f))) / 10f;
-            float radius = RadiusShare[method] * Math.Max(w, h) * (float)Math.Pow(2.0, Param(tmParam, slots[5], 0f) / 5f);
+            float radius = RadiusShare[method - 1] * Math.Max(w, h) * (float)Math.Pow(2.0, Param(tmParam, slots[5], 0f) / 5f);
             float white = Param(tmParam, slots[6], 0f), black = Param(tmParam, slots[7], 0f);
             float gamma = Param(tmParam, slots[8], 1f);
             float contrast = Param(tmParam, slots[9], 0f);

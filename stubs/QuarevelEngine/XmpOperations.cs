@@ -15,11 +15,11 @@ namespace Quarevel.Engine
 
         /// <summary>
         /// The packet for a method and its settings; null when no settings were made (method 0,
-        /// which an unprocessed photo also has, with no slider set).
+        /// which an unprocessed photo has).
         /// </summary>
         internal static byte[] Packet(int method, float[] settings)
         {
-            if (method < 0 || settings == null || (method == 0 && Array.TrueForAll(settings, v => v == 0f)))
+            if (method <= 0 || settings == null)
                 return null;
             return Encoding.UTF8.GetBytes(XmpSettings.GetXmpPacket(method, settings));
         }

@@ -66,7 +66,7 @@ namespace Quarevel.Forms.Batch
         }
 
         /// <summary>
-        /// Method numbers below EBlendingType.Adjust are read as EToneMappingMethod values, the others as
+        /// Method numbers below 10 are read as EToneMappingMethod values, 10 and above as
         /// EBlendingType values; the same threshold picks the last PresetControl argument. A number
         /// matching no case leaves ctrlProcessing null and the later setup throws.
         /// </summary>
@@ -76,7 +76,7 @@ namespace Quarevel.Forms.Batch
 
             // Save and delete are enabled here and switched off again once construction is done,
             // so any setup in between runs with them on.
-            ctrlPreset = new PresetControl(methodNumber, null, false, methodNumber >= (int)EBlendingType.Adjust);
+            ctrlPreset = new PresetControl(methodNumber, null, false, methodNumber >= 10);
             ctrlPreset.AllowDelete = true;
             ctrlPreset.AllowExposureFusion = false;
             ctrlPreset.AllowSave = true;
@@ -91,7 +91,7 @@ namespace Quarevel.Forms.Batch
             dclBlendingSettings.ExpandedChanged += SectionExpandedChanged;
 
             string settingsTypeText = "";
-            if (methodNumber < (int)EBlendingType.Adjust)
+            if (methodNumber < 10)
             {
                 switch ((EToneMappingMethod)methodNumber)
                 {

@@ -17,9 +17,9 @@ namespace Quarevel.Misc
         BlendingIntensive = (int)EBlendingType.Intensive,
         Average = (int)EBlendingType.Average,
         BlendingAuto = (int)EBlendingType.Auto, Fusion = BlendingAuto,
-        Bracket = 10,
-        HDR = 11,
-        HDRLayers = 12,
-        HdrLayersGhostRemoval = 13,
+        Bracket = 16,
+        HDR = 17,
+        HDRLayers = 18,
+        HdrLayersGhostRemoval = 19,
     }
 }

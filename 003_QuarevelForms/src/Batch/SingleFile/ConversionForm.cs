@@ -513,16 +513,16 @@ namespace Quarevel.Forms.Batch.SingleFile
 
 			// CloseHides keeps each settings form alive between openings, so SetBatchProperties
 			// reads the last edited values.
-			frmDetailsEnhancer = new BatchProcessingSettingsForm(true, (int)EToneMappingMethod.DetailsEnhancer);
+			frmDetailsEnhancer = new BatchProcessingSettingsForm(true, 1);
 			frmDetailsEnhancer.CloseHides = true;
 			frmDetailsEnhancer.ForceClose = false;
-			frmToneCompressor = new BatchProcessingSettingsForm(true, (int)EToneMappingMethod.ToneCompressor);
+			frmToneCompressor = new BatchProcessingSettingsForm(true, 2);
 			frmToneCompressor.CloseHides = true;
 			frmToneCompressor.ForceClose = false;
-			frmContrastOptimizer = new BatchProcessingSettingsForm(true, (int)EToneMappingMethod.ContrastOptimizer);
+			frmContrastOptimizer = new BatchProcessingSettingsForm(true, 3);
 			frmContrastOptimizer.CloseHides = true;
 			frmContrastOptimizer.ForceClose = false;
-			frmToneBalancer = new BatchProcessingSettingsForm(true, (int)EToneMappingMethod.ToneBalancer);
+			frmToneBalancer = new BatchProcessingSettingsForm(true, 4);
 			frmToneBalancer.CloseHides = true;
 			frmToneBalancer.ForceClose = false;
 			frmOutputOptionsForm = new OutputOptionsForm();

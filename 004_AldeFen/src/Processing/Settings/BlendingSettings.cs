@@ -21,16 +21,13 @@ namespace AldeFen.Processing.Settings
             Exposure_Fusion_Default,
         }
 
-        // Slot layout and default value of each method, from EBlendingType.Adjust on. The sliders
+        // Slot layout and default value of each method, by EBlendingType from Adjust (10) on. The sliders
         // run -10..10 around 0, the strengths 0..10; IntensiveRadius is in pixels, Is360 is 1 for
         // a 360° panorama and the TwoImages values are indexes of the photos to fuse.
         private static readonly string[] Layouts =
         {
             "AdjustBlendingPoint:0 AdjustAccentuation:0 AdjustShadows:0 AdjustColorSaturation:0 AdjustWhiteClip:0 " +
             "AdjustBlackClip:0 GlobalBrightness:0 Is360:0 AdjustMidtone:0 - - - GlobalTemperature:0 GlobalSaturation:0",
-
-            "RealisticHighlights:0 RealisticStrength:5 RealisticSharpness:0 GlobalSaturation:0 - " +
-            "- GlobalBrightness:0 Is360:0 RealisticShadows:0 - - - GlobalTemperature:0",
 
             "IntensiveStrength:5 GlobalSaturation:0 IntensiveRadius:10 - - " +
             "- GlobalBrightness:0 - - - - - GlobalTemperature:0",
@@ -40,6 +37,9 @@ namespace AldeFen.Processing.Settings
             "TwoImagesIndexImage1:0 TwoImagesIndexImage2:1 - - - - GlobalBrightness:0 - - - - - GlobalTemperature:0 GlobalSaturation:0",
 
             "- - - - - - GlobalBrightness:0 - - - - - GlobalTemperature:0 GlobalSaturation:0",
+
+            "RealisticHighlights:0 RealisticStrength:5 RealisticSharpness:0 GlobalSaturation:0 - " +
+            "- GlobalBrightness:0 Is360:0 RealisticShadows:0 - - - GlobalTemperature:0",
         };
 
         private static readonly string[][] ParamNames = Layouts.Select(LayoutNames).ToArray();

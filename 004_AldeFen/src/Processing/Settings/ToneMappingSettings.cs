@@ -29,7 +29,7 @@ namespace AldeFen.Processing.Settings
             Morning_Evening_Landscape,
         }
 
-        // Slot layout and default value of each method, by EToneMappingMethod. Strength runs
+        // Slot layout and default value of each method, by EToneMappingMethod from 1 on. Strength runs
         // 0..100, as do the Details Enhancer's GlobalSaturation (0 is grey), SmoothHighlights,
         // MicroSmoothing, ShadowsSmoothness and ShadowsClipping; the other sliders run -10..10
         // around 0. WhitePoint and BlackPoint are the percent of pixels clipped, Gamma a power
@@ -37,19 +37,19 @@ namespace AldeFen.Processing.Settings
         // LightingSliderMode is 1, which takes LightingSmoothing instead.
         private static readonly string[] Layouts =
         {
-            "Strength:70 Luminosity:0 GlobalSaturation:46 SaturationHighlights:0 SaturationShadows:0 " +
-            "LightingAdjustment:2 DetailContrast:0 SmoothHighlights:0 GlobalBrightness:0 WhitePoint:0.25 " +
-            "BlackPoint:0 Gamma:1 GlobalTemperature:0 MicroSmoothing:0 MicroContrast:0 " +
+            "Strength:70 Luminosity:0 GlobalSaturation:46 WhitePoint:0.25 BlackPoint:0 " +
+            "LightingAdjustment:2 DetailContrast:0 SmoothHighlights:0 GlobalBrightness:0 SaturationHighlights:0 " +
+            "SaturationShadows:0 Gamma:1 GlobalTemperature:0 MicroSmoothing:0 MicroContrast:0 " +
             "IsPano360:0 LightingSliderMode:0 LightingSmoothing:0 ShadowsSmoothness:0 ShadowsClipping:0",
 
             "GlobalBrightness:0 TonalRangeCompression:0 ContrastAdaptation:0 WhitePoint:0 BlackPoint:0 " +
             "- - - - - - - GlobalTemperature:0 GlobalSaturation:0",
 
-            "Strength:30 ToneCompression:0 LightingEffect:0 SaturationHighlights:0 SaturationShadows:0 " +
-            "MicroContrast:0 - - GlobalBrightness:0 - - - GlobalTemperature:0 GlobalSaturation:0 - IsPano360:0",
-
             "Strength:50 ToneCompression:0 LightingEffect:0 SaturationHighlights:0 SaturationShadows:0 " +
             "- - - GlobalBrightness:0 MicroContrast:0 - - GlobalTemperature:0 GlobalSaturation:0 - IsPano360:0",
+
+            "Strength:30 ToneCompression:0 LightingEffect:0 SaturationHighlights:0 SaturationShadows:0 " +
+            "MicroContrast:0 - - GlobalBrightness:0 - - - GlobalTemperature:0 GlobalSaturation:0 - IsPano360:0",
         };
 
         private static readonly string[][] ParamNames = Layouts.Select(LayoutNames).ToArray();
@@ -155,7 +155,7 @@ namespace AldeFen.Processing.Settings
 
         private string[] MethodParamNames
         {
-            get { return MethodNumber >= 0 && MethodNumber < ParamNames.Length ? ParamNames[MethodNumber] : new string[0]; }
+            get { return MethodNumber >= 1 && MethodNumber <= ParamNames.Length ? ParamNames[MethodNumber - 1] : new string[0]; }
         }
 
         #endregion
@@ -199,8 +199,8 @@ namespace AldeFen.Processing.Settings
         {
             float[] tmParams = new float[ParamCount];
             string[] names = MethodParamNames;
-            if (MethodNumber >= 0 && MethodNumber < Layouts.Length)
-                LayoutValues(Layouts[MethodNumber]).CopyTo(tmParams, 0);
+            if (MethodNumber >= 1 && MethodNumber <= Layouts.Length)
+                LayoutValues(Layouts[MethodNumber - 1]).CopyTo(tmParams, 0);
             for (int i = 0; i < names.Length && documentType != EHdrDocumentType.EHdrTypeFloat; i++)
             {
                 if (names[i] == "WhitePoint" || names[i] == "BlackPoint")

@@ -509,9 +509,9 @@ namespace AldeFen.Processing.Settings
         // The default settings of a method number, null for a number that names no method.
         private static XmpSettings CreateForMethod(int methodNumber)
         {
-            if (methodNumber >= (int)EToneMappingMethod.DetailsEnhancer && methodNumber < (int)EBlendingType.Adjust)
+            if (methodNumber >= (int)EToneMappingMethod.DetailsEnhancer && methodNumber <= (int)EToneMappingMethod.ToneBalancer)
                 return new ToneMappingSettings((EToneMappingMethod)methodNumber);
-            if (methodNumber >= (int)EBlendingType.Adjust && methodNumber <= (int)EBlendingType.Auto)
+            if (methodNumber >= (int)EBlendingType.Adjust && methodNumber <= (int)EBlendingType.Realistic)
                 return new BlendingSettings((EBlendingType)methodNumber);
             return null;
         }
