@@ -373,7 +373,7 @@ namespace Quarevel.Misc
         public static int ToneMappingLandscapePreviewZoomPercent { get { return GetInt(null, "ToneMappingLandscapePreviewZoomPercent", 100); } set { SetInt(null, "ToneMappingLandscapePreviewZoomPercent", value); } }
         public static int ToneMappingPortraitPreviewZoomPercent { get { return GetInt(null, "ToneMappingPortraitPreviewZoomPercent", 100); } set { SetInt(null, "ToneMappingPortraitPreviewZoomPercent", value); } }
         public static bool ShowHistogram { get { return GetBool(null, "ShowHistogram", false); } set { SetBool(null, "ShowHistogram", value); } }
-        public static bool ShowBlendingHistogram { get { return GetBool(null, "ShowBlendingHistogram", false); } set { SetBool(null, "ShowBlendingHistogram", value); } }
+        public static bool ShowBlendingHistogram { get { return GetBool(null, "ShowBlendingHistogram", true); } set { SetBool(null, "ShowBlendingHistogram", value); } }
         public static bool ShowSettingsBlending { get { return GetBool(null, "ShowSettingsBlending", true); } set { SetBool(null, "ShowSettingsBlending", value); } }
 
         /// <summary>True once the user has opened or closed the blending section.</summary>
