@@ -197,17 +197,14 @@ namespace Quarevel.Engine
         /// <summary>
         /// hsauto(kMax, iMax0, jMax0, rowOut, rgb2bgr, bpsIn, bpsOut, spp0, workBuf, workBufOffset,
         /// imagesBuf, resImage, resImageOffset): the well-exposed average of the packed exposures,
-        /// its levels stretched from 0.1% to 99.9%; rgb2bgr swaps the first and third colours.
+        /// weighted as the other fusions at their middle strength; rgb2bgr swaps the first and third colours.
         /// </summary>
         public static object hsauto(object[] args)
         {
             int k = Int(args[0]), w = Int(args[1]), h = Int(args[2]), spp = Int(args[7]);
             var stack = new Stack((PBuffer)args[10], 0L, k, w, h, w * spp, spp, Int(args[5]));
             var target = new Target((PBuffer)args[11], Long(args[12]), w, h, Int(args[3]), spp, Int(args[6]), Int(args[4]) != 0);
-            int result = Fuse(stack, target, Weighting.WellExposed, 0.2f, 0.5f, new Finish(0f, 0f, 0f, 0f), null, null, 0, null);
-            if (result == 0)
-                Stretch(target, w, h, 0.1f, 99.9f);
-            return result;
+            return Fuse(stack, target, Weighting.WellExposed, 0.325f, 0.5f, new Finish(0f, 0f, 0f, 0f), null, null, 0, null);
         }
 
         /// <summary>
@@ -407,29 +404,6 @@ namespace Quarevel.Engine
                     float c0, c1, c2;
                     Read3(row, (long)x * target.Spp, target.Spp, target.Bps, out c0, out c1, out c2);
                     Write3(row, (long)x * target.Spp, target.Spp, target.Bps, c0 + add, c1 + add, c2 + add, false);
-                }
-            }
-        }
-
-        private static void Stretch(Target target, int w, int h, float lowPercent, float highPercent)
-        {
-            float[] lum = Plane(target, w, h);
-            int[] histogram = new int[4096];
-            foreach (float l in lum)
-                histogram[Math.Min(4095, (int)(l * 4096f))]++;
-            float low = Percentile(histogram, lum.LongLength, lowPercent);
-            float high = Percentile(histogram, lum.LongLength, highPercent);
-            if (high - low < 0.05f)
-                return;
-            for (int y = 0; y < h; y++)
-            {
-                byte* row = target.Row(y);
-                for (int x = 0; x < w; x++)
-                {
-                    float c0, c1, c2;
-                    Read3(row, (long)x * target.Spp, target.Spp, target.Bps, out c0, out c1, out c2);
-                    Write3(row, (long)x * target.Spp, target.Spp, target.Bps,
-                        (c0 - low) / (high - low), (c1 - low) / (high - low), (c2 - low) / (high - low), false);
                 }
             }
         }
