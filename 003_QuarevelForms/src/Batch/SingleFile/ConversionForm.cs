@@ -1515,7 +1515,7 @@ namespace Quarevel.Forms.Batch.SingleFile
 			sldStrength.Enabled = lblStrengthValue.Enabled = 
 				(chkReduceNoise.Checked && convertingLDR);
     		btnDest.Enabled = rbnCustomLocation.Checked;
-			nudJpgQuality.Enabled = cbxLdrDest.SelectedIndex == 0;
+			nudJpgQuality.Enabled = TypeImageToLdr == EImageFormatType.Jpg;
 
 			lblHdrDest.Enabled = cbxHdrDest.Enabled = 
 				(this.chkPseudoHdr.Checked && convertingLDR && this.rawEnabled);
