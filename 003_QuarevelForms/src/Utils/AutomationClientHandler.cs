@@ -277,7 +277,7 @@ namespace Quarevel.Forms.Utils
 					}
 					Monitor.Wait(this.sync);
 				}
-				return "FAIL closing";
+				return "CANCEL";
 			}
 		}
 
