@@ -163,9 +163,9 @@ namespace Quarevel.Engine
         /// straightenImage(nbProc, straightenFactorV, straightenFactorH, rotateDeg, iMax, jMax,
         /// rowStride, spp, bps, dimRes, inImage, outBuf): inImage rotated by rotateDeg degrees
         /// (counter-clockwise) and corrected for vertical and horizontal perspective (factors of
-        /// the width and height the far edge narrows by), then cropped to the largest centred
-        /// rectangle of the same proportions that lies inside it. outBuf receives it packed (no row
-        /// padding) and dimRes its width and height.
+        /// the width and height the far edge narrows by), then, when setPinToEdge was given 1, cropped
+        /// to the largest centred rectangle of the same proportions that lies inside it (else it keeps
+        /// its size). outBuf receives it packed (no row padding) and dimRes its width and height.
         /// </summary>
         public static object straightenImage(object[] args)
         {
@@ -199,7 +199,7 @@ namespace Quarevel.Engine
                 return true;
             };
             double low = 0.0, high = 1.0;
-            if (!fits(high))
+            if (PreviewOps.PinToEdge != 0 && !fits(high))
                 for (int i = 0; i < 30; i++)
                 {
                     double middle = (low + high) / 2;

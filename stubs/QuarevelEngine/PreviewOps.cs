@@ -8,7 +8,7 @@ namespace Quarevel.Engine
 {
     public static unsafe class PreviewOps
     {
-        /// <summary>Whether alignment keeps the images pinned to the edges; set before aligning.</summary>
+        /// <summary>Whether alignment keeps the images pinned to the edges, and straightening crops; set before either.</summary>
         internal static int PinToEdge;
 
         /// <summary>setPinToEdge(pinToEdge)</summary>
