@@ -12,8 +12,8 @@ namespace Quarevel.Forms.HdrGeneration
 {
 	/// <summary>
 	/// Asks for the exposure value of each photo when their EXIF data gives none, or gives the same
-	/// exposure for all. The EVs start as guessed from the photos' brightness; the user edits them
-	/// or sets an even spacing.
+	/// exposure for all. The EVs start as the photo chooser set them, or else as guessed from the
+	/// photos' brightness; the user edits them or sets an even spacing.
 	/// </summary>
 	public class EntryEVForm : QuarevelForm
 	{
@@ -54,8 +54,10 @@ namespace Quarevel.Forms.HdrGeneration
 			float[] evs = new float[photos.Length];
 			InteropWrapper.GuessEV(true, photos.Length, 0, medians, evs);
 			brightnessOrder = medians;
+			// The EVs typed in the photo chooser (slot 4, in thousandths) come before the guess.
+			bool typed = Array.TrueForAll(photos, p => p.ExifBuffer != null) && Array.Exists(photos, p => p.ExifBuffer[4] != 0);
 			for (int i = 0; i < photos.Length; i++)
-				grdPhotos.Rows[brightnessOrder[i]].Cells[colEV.Index].Value = new EVField(evs[i]);
+				grdPhotos.Rows[brightnessOrder[i]].Cells[colEV.Index].Value = new EVField(typed ? photos[brightnessOrder[i]].ExifBuffer[4] / 1000f : evs[i]);
 		}
 
 		/// <summary>The photos from the lowest EV up, each with its EV written into its EXIF data. Set when the user confirms.</summary>
