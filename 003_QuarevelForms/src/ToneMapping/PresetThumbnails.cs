@@ -345,10 +345,13 @@ namespace Quarevel.Forms.ToneMapping
             }
         }
 
-        /// <summary>Marks the thumbnail whose preset has settings, or none.</summary>
+        /// <summary>Marks the thumbnail whose preset has settings, or none; on the window's thread, as the controller calls in from its preview thread.</summary>
         public void SetSelectedBox(XmpSettings settings)
         {
-            Select(FindBox(settings));
+            if (IsHandleCreated && InvokeRequired)
+                BeginInvoke((MethodInvoker)delegate { Select(FindBox(settings)); });
+            else
+                Select(FindBox(settings));
         }
 
         private PresetBox FindBox(XmpSettings settings)
