@@ -44,6 +44,7 @@ namespace QuarevelPro.Tests
             Until(() => Pixel(form.Photo, 60, 10) < dark && adjustments.CloseButtonEnabled);
 
             adjustments.CurrentProcessType = PostProcessAdjustments.EProcessType.Straightening;
+            ((CheckBox)adjustments.Controls.Find("cbxCropping", true)[0]).Checked = true;
             ((ZaltaNix.KSlider)adjustments.Controls.Find("sldRotation", true)[0]).SetValue(3f);
             Until(() => form.Photo.Width < W && adjustments.CloseButtonEnabled);
             adjustments.Close();
