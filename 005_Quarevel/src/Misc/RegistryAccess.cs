@@ -349,7 +349,7 @@ namespace Quarevel.Misc
         public static EWhiteBalance HdrGenerationWhiteBalanceEnum { get { return GetEnum("GenerateHDR", "WhiteBalance", EWhiteBalance.AsShot); } set { SetEnum("GenerateHDR", "WhiteBalance", value); } }
         public static int HdrGenerationWhiteBalanceCustomTemperature { get { return GetInt("GenerateHDR", "WhiteBalanceCustomTemperature", 5500); } set { SetInt("GenerateHDR", "WhiteBalanceCustomTemperature", value); } }
         public static bool RawCorrectCA { get { return GetBool(null, "RawCorrectCA", false); } set { SetBool(null, "RawCorrectCA", value); } }
-        public static ENoiseReductionType RawReduceNoise { get { return GetEnum(null, "RawReduceNoise", ENoiseReductionType.None); } set { SetEnum(null, "RawReduceNoise", value); } }
+        public static ENoiseReductionType RawReduceNoise { get { return CombinationSettings.GetReduceNoise("General"); } set { CombinationSettings.SetReduceNoise("General", value); } }
         public static int RawReduceNoiseStrenth { get { return GetInt(null, "RawReduceNoiseStrength", 100); } set { SetInt(null, "RawReduceNoiseStrength", value); } }
         public static bool ShowIntermed32BitHDRImage { get { return GetBool(null, "ShowIntermed32BitHDRImage", true); } set { SetBool(null, "ShowIntermed32BitHDRImage", value); } }
 
