@@ -344,7 +344,7 @@ namespace Quarevel.Forms
             strip.Items.Add(Menu(LocalText.TextMainMenuView,
                 menuViewPresetThumbnails,
                 menuViewTogglePresets,
-                Item(LocalText.TextMainMenuHdrHistogram, (s, e) => WithImage(f => new HdrHistogramForm(f).Show(this))),
+                Item(LocalText.TextMainMenuHdrHistogram, (s, e) => WithImage(f => { if (f.Photo.BitsPerSample == 32) new HdrHistogramForm(f).Show(this); })),
                 Item(LocalText.TextMainMenuHistogram, (s, e) => WithImage(f => new Histogram8BitsForm(f.Photo).Show(this))),
                 Item(LocalText.TextMainMenuCompareHistograms, (s, e) => WithImage(f => new CompareHistogramsForm(f.Photo).Show(this))),
                 Item(LocalText.TextMainMenuImageInfo, (s, e) => WithImage(ShowImageInfo)),
