@@ -17,6 +17,7 @@ using Quarevel.Forms.Utils;
 using Quarevel.Forms.Utils.Histograms;
 using Quarevel.Forms.Utils.PostProcess;
 using Quarevel.Misc;
+using Quarevel.Misc.Exceptions;
 using Quarevel.Utils;
 
 namespace Quarevel.Forms
@@ -181,6 +182,8 @@ namespace Quarevel.Forms
                 try
                 {
                     var photo = new PhotoImage(file);
+                    if (photo.ImageFormat == EImageFormatType.FileFormatNone)
+                        throw new CantOpenImageException(CantOpenImageException.ELoadingImageError.ELoadingError, file);
                     var form = new DisplayableImageForm(photo, file, this, false);
                     form.Show();
                 }
