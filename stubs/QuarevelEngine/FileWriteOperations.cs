@@ -1,6 +1,6 @@
 // Stand-in for the file writers of the native image libraries: JPEG through System.Drawing
-// (with its ICC profile and IPTC block), 8/16-bit and 32-bit float TIFF, plain Radiance RGBE,
-// OpenEXR and raw buffers. The LDR writers take R,G,B pixels; the save info array holds width, height, spp,
+// (with its EXIF, ICC profile and IPTC block), 8/16-bit TIFF (with its EXIF) and 32-bit float
+// TIFF, plain Radiance RGBE, OpenEXR and raw buffers. The LDR writers take R,G,B pixels; the save info array holds width, height, spp,
 // bps, x and y dpi, ICC length and, in 7, the flag that forces 8-bit output.
 using System;
 using System.Drawing;
@@ -60,18 +60,20 @@ namespace Quarevel.Engine
                 {
                     parameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)Math.Max(0, Math.Min(100, quality)));
                     bitmap.Save(encoded, codec, parameters);
-                    WriteJpegWithSegments(fileName, encoded.ToArray(), Part((byte[])args[4], info[6]), Part((byte[])args[8], (int)args[7]), XmpOperations.Packet((int)args[9], (float[])args[10]));
+                    WriteJpegWithSegments(fileName, encoded.ToArray(), TiffWriter.ExifBlock((int[])args[5]), Part((byte[])args[4], info[6]), Part((byte[])args[8], (int)args[7]), XmpOperations.Packet((int)args[9], (float[])args[10]));
                 }
             }
             return 1;
         }
 
-        /// <summary>Writes the JPEG with its settings (XMP, APP1), ICC profile (APP2 chunks) and IPTC block (APP13) after its start marker.</summary>
-        private static void WriteJpegWithSegments(string fileName, byte[] jpeg, byte[] profile, byte[] iptc, byte[] xmp)
+        /// <summary>Writes the JPEG with its EXIF and settings (XMP) (APP1), ICC profile (APP2 chunks) and IPTC block (APP13) after its start marker.</summary>
+        private static void WriteJpegWithSegments(string fileName, byte[] jpeg, byte[] exif, byte[] profile, byte[] iptc, byte[] xmp)
         {
             using (FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write))
             {
                 stream.Write(jpeg, 0, 2);
+                if (exif != null)
+                    WriteSegment(stream, 0xE1, Encoding.ASCII.GetBytes("Exif\0\0"), exif, 0, exif.Length);
                 if (xmp != null)
                     WriteSegment(stream, 0xE1, Encoding.ASCII.GetBytes("http://ns.adobe.com/xap/1.0/\0"), xmp, 0, xmp.Length);
                 if (profile != null)
@@ -142,7 +144,7 @@ namespace Quarevel.Engine
             TiffWriter writer = new TiffWriter
             {
                 Width = w, Height = h, Spp = spp, Bps = outBytes * 8, Dpi = info[4] > 0 ? info[4] : 300,
-                IccProfile = Part(profile, info[6]), Iptc = Part(iptc, iptcLen), Xmp = Part(xmp, xmpLen) ?? XmpOperations.Packet((int)args[8], (float[])args[9])
+                IccProfile = Part(profile, info[6]), Iptc = Part(iptc, iptcLen), Xmp = Part(xmp, xmpLen) ?? XmpOperations.Packet((int)args[8], (float[])args[9]), Exif = (int[])args[4]
             };
             writer.Write(fileName, (y, row) =>
             {
