@@ -184,7 +184,8 @@ namespace Quarevel.Forms
                 EImageFormatType[] formats = isHdr
                     ? new[] { EImageFormatType.FileFormatHdr, EImageFormatType.FileFormatExr, EImageFormatType.FileFormatTif32 }
                     : new[] { EImageFormatType.FileFormatJpg, EImageFormatType.FileFormatTiff };
-                return Save(dialog.FileName, formats[dialog.FilterIndex - 1]);
+                int typed = Array.IndexOf(isHdr ? new[] { ".hdr", ".exr", ".tif" } : new[] { ".jpg", ".tif" }, Path.GetExtension(dialog.FileName).ToLowerInvariant());
+                return Save(dialog.FileName, formats[typed >= 0 ? typed : dialog.FilterIndex - 1]);
             }
         }
 
