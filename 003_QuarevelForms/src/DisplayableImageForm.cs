@@ -135,6 +135,16 @@ namespace Quarevel.Forms
             ShowPhoto(photo);
         }
 
+        /// <summary>Reduces the photo's noise as an undoable step; undo returns to a copy taken before.</summary>
+        public void ReduceNoise()
+        {
+            PhotoImage before = new PhotoImage(Photo) { FileName = Photo.FileName, IccProfile = Photo.IccProfile, ProfileLen = Photo.ProfileLen, ExifBuffer = Photo.ExifBuffer };
+            before.ImageBuffer = MemoryManager.ClonePBuffer(Photo.ImageBuffer);
+            Photo.ReduceNoise();
+            undoRedo.CurrentAction.StepImage = before;
+            SetDoablePhoto(Photo, LocalText.TextTxtReduceNoise, LocalText.TextTxtReduceNoise, null);
+        }
+
         public void Undo()
         {
             if (undoRedo.CanUndo)

@@ -85,7 +85,7 @@ namespace Quarevel.Forms
                 using (var notification = new ToneMapSingleLdrNotification())
                 {
                     if (notification.ShowDialog(this) == DialogResult.OK)
-                        form.Photo.ReduceNoise();
+                        form.ReduceNoise();
                 }
             }
             ToneMapHdr(form, null, null);
