@@ -216,6 +216,13 @@ namespace Quarevel.Forms
                 StartPostProcess();
         }
 
+        /// <summary>A newly shown image window becomes the active one, after what showed it is done (under Mono a closing window handed activation back).</summary>
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            BeginInvoke((MethodInvoker)Activate);
+        }
+
         protected override void OnClosing(CancelEventArgs e)
         {
             base.OnClosing(e);
