@@ -1,8 +1,9 @@
 // Stand-in for the file information calls of the native image libraries: what a JPEG, TIFF,
-// PSD, Radiance, EXR or raw file holds before its pixels are read, its EXIF values and its
+// PNG, PSD, Radiance, EXR or raw file holds before its pixels are read, its EXIF values and its
 // ICC profile.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Text;
 
@@ -63,7 +64,15 @@ namespace Quarevel.Engine
 
         private static int TiffInfo(string fileName, int page, int[] info)
         {
-            TiffPage tiff = TiffPage.Read(File.ReadAllBytes(fileName), page);
+            byte[] data = File.ReadAllBytes(fileName);
+            if (FileReadOperations.IsPng(data))
+            {
+                using (Bitmap png = new Bitmap(new MemoryStream(data)))
+                    Fill(info, png.Width, png.Height, 3, 8, (int)png.HorizontalResolution, (int)png.VerticalResolution, 1);
+                Set(info, InfoPages, 1);
+                return 1;
+            }
+            TiffPage tiff = TiffPage.Read(data, page);
             if (tiff == null || tiff.Width <= 0 || tiff.Height <= 0)
                 return -1;
             FillTiff(info, tiff);

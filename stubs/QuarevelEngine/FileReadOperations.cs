@@ -1,6 +1,6 @@
-// Stand-in for the file readers of the native image libraries. JPEG is decoded through
-// System.Drawing; TIFF, PSD, Radiance and OpenEXR files are read here. The "4dib" readers write
-// B,G,R rows at the given row stride (in samples), the "flat" readers R,G,B rows without padding;
+// Stand-in for the file readers of the native image libraries. JPEG and PNG (through the TIFF
+// readers) are decoded through System.Drawing; TIFF, PSD, Radiance and OpenEXR files are read
+// here. The "4dib" readers write B,G,R rows at the given row stride (in samples), the "flat" readers R,G,B rows without padding;
 // HDR pixels come as RGBE, four bytes a pixel. 16-bit samples are little-endian.
 using System;
 using System.Drawing;
@@ -116,18 +116,19 @@ namespace Quarevel.Engine
         {
             byte[] data = File.ReadAllBytes(fileName);
             TiffPage page = TiffPage.Read(data, pageIndex);
-            if (page == null || page.Width != w || page.Height != h || page.SampleFormat == 3 || (bps != 8 && bps != 16))
+            bool png = IsPng(data);
+            if ((!png && (page == null || page.Width != w || page.Height != h || page.SampleFormat == 3)) || (bps != 8 && bps != 16))
                 return -1;
             int outBytes = bps / 8;
             long stride = (rowStride > 0 ? rowStride : (long)w * spp) * outBytes;
             if (!EngineMemory.Fits(image, offset, stride, h, (long)w * spp * outBytes))
                 return -3;
-            if (!page.IsUncompressedChunky || (page.Bps != 8 && page.Bps != 16))
+            if (png || !page.IsUncompressedChunky || (page.Bps != 8 && page.Bps != 16))
             {
-                if (page.Bps != 8 || bps != 8)
+                if ((!png && page.Bps != 8) || bps != 8)
                     return -2;
                 using (Bitmap bitmap = new Bitmap(new MemoryStream(data)))
-                    return CopyFromBitmap(bitmap, spp, image, offset, stride, bgr);
+                    return bitmap.Width != w || bitmap.Height != h ? -1 : CopyFromBitmap(bitmap, spp, image, offset, stride, bgr);
             }
             long rowBytes = (long)w * page.Spp * page.BytesPerSample;
             byte* dst = EngineMemory.At(image, offset);
@@ -152,6 +153,12 @@ namespace Quarevel.Engine
                 }
             }
             return 1;
+        }
+
+        /// <summary>True for a PNG file, which the TIFF readers decode through System.Drawing.</summary>
+        internal static bool IsPng(byte[] data)
+        {
+            return data.Length > 8 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G';
         }
 
         /// <summary>

@@ -1,7 +1,8 @@
 // Stand-in for the file writers of the native image libraries: JPEG through System.Drawing
-// (with its EXIF, ICC profile and IPTC block), 8/16-bit TIFF (with its EXIF) and 32-bit float
-// TIFF, plain Radiance RGBE, OpenEXR and raw buffers. The LDR writers take R,G,B pixels; the save info array holds width, height, spp,
-// bps, x and y dpi, ICC length and, in 7, the flag that forces 8-bit output.
+// (with its EXIF, ICC profile and IPTC block) and PNG, 8/16-bit TIFF (with its EXIF) and 32-bit
+// float TIFF, plain Radiance RGBE, OpenEXR and raw buffers. The LDR writers take R,G,B pixels;
+// the save info array holds width, height, spp, bps, x and y dpi, ICC length and, in 7, the flag
+// that forces 8-bit output.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -28,30 +29,8 @@ namespace Quarevel.Engine
             int sourceBytes = SourceBytesPerSample(info, image, (long)rowStride * h);
             if (!EngineMemory.Fits(image, 0, (long)rowStride * sourceBytes, h, (long)w * spp * sourceBytes))
                 return -3;
-            using (Bitmap bitmap = new Bitmap(w, h, PixelFormat.Format24bppRgb))
+            using (Bitmap bitmap = ToBitmap(image, w, h, spp, rowStride, sourceBytes))
             {
-                BitmapData locked = bitmap.LockBits(new Rectangle(0, 0, w, h), ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
-                try
-                {
-                    unsafe
-                    {
-                        for (int y = 0; y < h; y++)
-                        {
-                            byte* s = EngineMemory.At(image, (long)y * rowStride * sourceBytes) + (sourceBytes - 1);
-                            byte* d = (byte*)locked.Scan0 + (long)y * locked.Stride;
-                            for (int x = 0; x < w; x++, d += 3, s += spp * sourceBytes)
-                            {
-                                d[2] = s[0];
-                                d[1] = spp >= 3 ? s[sourceBytes] : s[0];
-                                d[0] = spp >= 3 ? s[2 * sourceBytes] : s[0];
-                            }
-                        }
-                    }
-                }
-                finally
-                {
-                    bitmap.UnlockBits(locked);
-                }
                 if (info[4] > 0 && info[5] > 0)
                     bitmap.SetResolution(info[4], info[5]);
                 ImageCodecInfo codec = Array.Find(ImageCodecInfo.GetImageEncoders(), c => c.FormatID == ImageFormat.Jpeg.Guid);
@@ -64,6 +43,35 @@ namespace Quarevel.Engine
                 }
             }
             return 1;
+        }
+
+        /// <summary>An 8-bit RGB bitmap of R,G,B (or grey) samples of sourceBytes bytes, rows strideSamples samples apart.</summary>
+        private static Bitmap ToBitmap(PBuffer image, int w, int h, int spp, long strideSamples, int sourceBytes)
+        {
+            Bitmap bitmap = new Bitmap(w, h, PixelFormat.Format24bppRgb);
+            BitmapData locked = bitmap.LockBits(new Rectangle(0, 0, w, h), ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
+            try
+            {
+                unsafe
+                {
+                    for (int y = 0; y < h; y++)
+                    {
+                        byte* s = EngineMemory.At(image, y * strideSamples * sourceBytes) + (sourceBytes - 1);
+                        byte* d = (byte*)locked.Scan0 + (long)y * locked.Stride;
+                        for (int x = 0; x < w; x++, d += 3, s += spp * sourceBytes)
+                        {
+                            d[2] = s[0];
+                            d[1] = spp >= 3 ? s[sourceBytes] : s[0];
+                            d[0] = spp >= 3 ? s[2 * sourceBytes] : s[0];
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                bitmap.UnlockBits(locked);
+            }
+            return bitmap;
         }
 
         /// <summary>Writes the JPEG with its EXIF and settings (XMP) (APP1), ICC profile (APP2 chunks) and IPTC block (APP13) after its start marker.</summary>
@@ -121,7 +129,8 @@ namespace Quarevel.Engine
 
         /// <summary>
         /// buf2tif(image, infos, rowStride, profile, exif, gps, iptcLen, iptc, tmMethod, tmParam,
-        /// xmpLen, xmp, fileName): rowStride counts bytes at the output depth.
+        /// xmpLen, xmp, fileName): rowStride counts bytes at the output depth. A name ending in
+        /// .png is written as an 8-bit PNG through System.Drawing.
         /// </summary>
         public static object buf2tif(object[] args)
         {
@@ -141,6 +150,13 @@ namespace Quarevel.Engine
             int sourceBytes = SourceBytesPerSample(info, image, strideSamples * h);
             if (!EngineMemory.Fits(image, 0, strideSamples * sourceBytes, h, (long)w * spp * sourceBytes))
                 return -3;
+            if (fileName.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
+            {
+                using (Bitmap bitmap = ToBitmap(image, w, h, spp, strideSamples, sourceBytes))
+                using (FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write))
+                    bitmap.Save(stream, ImageFormat.Png);
+                return 1;
+            }
             TiffWriter writer = new TiffWriter
             {
                 Width = w, Height = h, Spp = spp, Bps = outBytes * 8, Dpi = info[4] > 0 ? info[4] : 300,

@@ -23,7 +23,8 @@ namespace Quarevel.Misc
         public const string JpegDefaultExtension = "jpg";
 
         public static readonly string[] JpegExtensions = { "jpg", "jpeg", "jpe" };
-        public static readonly string[] TiffExtensions = { "tif", "tiff" };
+        /// <summary>The generic LDR format (FIF_LDR), which the engine also reads and writes as PNG.</summary>
+        public static readonly string[] TiffExtensions = { "tif", "tiff", "png" };
         public static readonly string[] PsdExtensions = { "psd" };
         public static readonly string[] HdrExtensions = { "hdr" };
         public static readonly string[] ExrExtensions = { "exr" };

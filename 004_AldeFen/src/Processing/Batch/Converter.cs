@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Threading;
 using Quarevel.Misc;
@@ -409,9 +408,7 @@ namespace AldeFen.Processing.Batch
 					saved = photo.SaveAsJpeg(JpegQuality);
 					break;
 				case EImageFormatType.Png:
-					using (Bitmap bitmap = photo.GetAsBitmap())
-						bitmap.Save(photo.FileName, ImageFormat.Png);
-					saved = true;
+					saved = photo.SaveAsTiff();
 					break;
 				case EImageFormatType.HdrHdr16:
 					saved = photo.SaveAsHalfFloatingPointDNG();
