@@ -135,6 +135,16 @@ namespace Quarevel.Forms
             ShowPhoto(photo);
         }
 
+        /// <summary>Reduces the photo's noise as an undoable step; undo returns to a copy taken before.</summary>
+        public void ReduceNoise()
+        {
+            PhotoImage before = new PhotoImage(Photo) { FileName = Photo.FileName, IccProfile = Photo.IccProfile, ProfileLen = Photo.ProfileLen, ExifBuffer = Photo.ExifBuffer };
+            before.ImageBuffer = MemoryManager.ClonePBuffer(Photo.ImageBuffer);
+            Photo.ReduceNoise();
+            undoRedo.CurrentAction.StepImage = before;
+            SetDoablePhoto(Photo, LocalText.TextTxtReduceNoise, LocalText.TextTxtReduceNoise, null);
+        }
+
         public void Undo()
         {
             if (undoRedo.CanUndo)
@@ -184,7 +194,8 @@ namespace Quarevel.Forms
                 EImageFormatType[] formats = isHdr
                     ? new[] { EImageFormatType.FileFormatHdr, EImageFormatType.FileFormatExr, EImageFormatType.FileFormatTif32 }
                     : new[] { EImageFormatType.FileFormatJpg, EImageFormatType.FileFormatTiff };
-                return Save(dialog.FileName, formats[dialog.FilterIndex - 1]);
+                int typed = Array.IndexOf(isHdr ? new[] { ".hdr", ".exr", ".tif" } : new[] { ".jpg", ".tif" }, Path.GetExtension(dialog.FileName).ToLowerInvariant());
+                return Save(dialog.FileName, formats[typed >= 0 ? typed : dialog.FilterIndex - 1]);
             }
         }
 
@@ -203,6 +214,13 @@ namespace Quarevel.Forms
             base.OnVisibleChanged(e);
             if (needPostProcess && Visible)
                 StartPostProcess();
+        }
+
+        /// <summary>A newly shown image window becomes the active one, after what showed it is done (under Mono a closing window handed activation back).</summary>
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            BeginInvoke((MethodInvoker)Activate);
         }
 
         protected override void OnClosing(CancelEventArgs e)

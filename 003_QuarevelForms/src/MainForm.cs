@@ -17,6 +17,7 @@ using Quarevel.Forms.Utils;
 using Quarevel.Forms.Utils.Histograms;
 using Quarevel.Forms.Utils.PostProcess;
 using Quarevel.Misc;
+using Quarevel.Misc.Exceptions;
 using Quarevel.Utils;
 
 namespace Quarevel.Forms
@@ -84,7 +85,7 @@ namespace Quarevel.Forms
                 using (var notification = new ToneMapSingleLdrNotification())
                 {
                     if (notification.ShowDialog(this) == DialogResult.OK)
-                        form.Photo.ReduceNoise();
+                        form.ReduceNoise();
                 }
             }
             ToneMapHdr(form, null, null);
@@ -181,6 +182,8 @@ namespace Quarevel.Forms
                 try
                 {
                     var photo = new PhotoImage(file);
+                    if (photo.ImageFormat == EImageFormatType.FileFormatNone)
+                        throw new CantOpenImageException(CantOpenImageException.ELoadingImageError.ELoadingError, file);
                     var form = new DisplayableImageForm(photo, file, this, false);
                     form.Show();
                 }
@@ -344,7 +347,7 @@ namespace Quarevel.Forms
             strip.Items.Add(Menu(LocalText.TextMainMenuView,
                 menuViewPresetThumbnails,
                 menuViewTogglePresets,
-                Item(LocalText.TextMainMenuHdrHistogram, (s, e) => WithImage(f => new HdrHistogramForm(f).Show(this))),
+                Item(LocalText.TextMainMenuHdrHistogram, (s, e) => WithImage(f => { if (f.Photo.BitsPerSample == 32) new HdrHistogramForm(f).Show(this); })),
                 Item(LocalText.TextMainMenuHistogram, (s, e) => WithImage(f => new Histogram8BitsForm(f.Photo).Show(this))),
                 Item(LocalText.TextMainMenuCompareHistograms, (s, e) => WithImage(f => new CompareHistogramsForm(f.Photo).Show(this))),
                 Item(LocalText.TextMainMenuImageInfo, (s, e) => WithImage(ShowImageInfo)),
