@@ -373,7 +373,7 @@ namespace Quarevel.Forms
             imageInfoForm.Show(this);
         }
 
-        private static ToolStripMenuItem Menu(string text, params ToolStripItem[] items)
+        private static new ToolStripMenuItem Menu(string text, params ToolStripItem[] items)
         {
             var menuItem = new ToolStripMenuItem(text);
             menuItem.DropDownItems.AddRange(items);

@@ -144,7 +144,7 @@ namespace Quarevel.Forms.ToneMapping
 
         #region Presets and thumbnails
 
-        public void AttachToParent()
+        public new void AttachToParent()
         {
             QuarevelWindowManager.AttachForm(this);
         }

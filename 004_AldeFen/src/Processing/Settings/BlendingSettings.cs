@@ -247,6 +247,12 @@ namespace AldeFen.Processing.Settings
                 other.GetParams().SequenceEqual(GetParams());
         }
 
+        /// <summary>Equal settings are of the same method.</summary>
+        public override int GetHashCode()
+        {
+            return (int)BlendingType;
+        }
+
         #endregion
     }
 }

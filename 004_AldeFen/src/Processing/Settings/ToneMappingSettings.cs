@@ -231,6 +231,12 @@ namespace AldeFen.Processing.Settings
                 other.GetParams().SequenceEqual(GetParams());
         }
 
+        /// <summary>Equal settings are of the same method.</summary>
+        public override int GetHashCode()
+        {
+            return (int)Method;
+        }
+
         #endregion
     }
 }
