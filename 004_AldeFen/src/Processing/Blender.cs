@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.IO;
 using Quarevel.Misc;
 using Quarevel.Misc.Exceptions;
@@ -15,7 +14,7 @@ namespace AldeFen.Processing
 	/// blending sliders ask for it, and renders each brush or lasso selection with its own
 	/// settings inside the selection.
 	/// </summary>
-	public class Blender : PhotoProcessor
+	public class Blender : RenderingProcessor
 	{
 		private ENoiseReductionType reduceNoise = ENoiseReductionType.None;
 		private bool reduceChromaticAberrations;
@@ -67,26 +66,6 @@ namespace AldeFen.Processing
 		/// <summary>Dynamic range (brightest over median) of the HDR made from the exposures.</summary>
 		public long DynamicRange { get; set; }
 
-		/// <summary>
-		/// The settings differ from those of the last run only in the blending and the selections,
-		/// so the render kept in CoreRenderedMap stands.
-		/// </summary>
-		public bool HasSameParams { get; set; }
-
-		public bool HasSelectiveAdjustment { get; set; }
-
-		/// <summary>
-		/// One byte a pixel: 0 outside the selections, k inside the k-th selection of
-		/// SelectionParametersList. The caller keeps ownership.
-		/// </summary>
-		public PBuffer LocalAdjustmentMap { get; set; }
-
-		/// <summary>The settings of each brush or lasso selection, as for ToneMapper.</summary>
-		public List<SharedProcessingSettings> SelectionParametersList { get; set; }
-
-		/// <summary>The render of the previous preview, kept while a brush stroke is drawn.</summary>
-		public PBuffer RenderedPreviewImage { get; set; }
-
 		/// <summary>Noise reduction: of the exposures before the fusion, or of the result (NewPostProcessing).</summary>
 		public override ENoiseReductionType ReduceNoise
 		{
@@ -122,7 +101,7 @@ namespace AldeFen.Processing
 			PBuffer result = null;
 			try
 			{
-				result = GetCoreRender(images, dim, fusionParam);
+				result = GetCoreRender(dim, () => Fuse(images, dim, fusionParam));
 				if (map != null)
 					core = MemoryManager.ClonePBuffer(result);
 				if (blend)
@@ -165,44 +144,6 @@ namespace AldeFen.Processing
 					core.Dispose();
 			}
 			ProgressMeter.SetProgress(MethodName, 100, 100);
-		}
-
-		protected override void PostProcess()
-		{
-			base.PostProcess();
-			if (ApplyWatermark)
-			{
-				OutputPhoto.CreatedFromPSPlugin = CalledFromPSPlugin;
-				OutputPhoto.ApplyUnregisteredWatermark();
-			}
-		}
-
-		public override void Dispose()
-		{
-			base.Dispose();
-			CoreRenderedMap = null;
-		}
-
-		/// <summary>
-		/// The exposures fused with the global settings, before blending and selections: the
-		/// previous render when only those changed (a copy the caller owns), else a new one, which
-		/// a preview keeps for the next run.
-		/// </summary>
-		private PBuffer GetCoreRender(PBuffer images, dim_param_struct dim, float[] fusionParam)
-		{
-			long length = (long)dim.rowStrideOut * dim.height * (dim.bpsOut >> 3);
-			foreach (PBuffer previous in new PBuffer[] { OnlyReplacement ? SavedProcessedBuffer : null,
-				IsBrushStrokeDrawing ? RenderedPreviewImage : null, HasSameParams ? CoreRenderedMap : null })
-				if (previous != null && previous.Address != IntPtr.Zero && previous.Length == length)
-					return MemoryManager.ClonePBuffer(previous);
-
-			PBuffer core = Fuse(images, dim, fusionParam);
-			if (IsPreview)
-			{
-				CoreRenderedMap = MemoryManager.ClonePBuffer(core);
-				SavedProcessedBuffer = MemoryManager.ClonePBuffer(core);
-			}
-			return core;
 		}
 
 		/// <summary>Runs the fusion operation of the method.</summary>

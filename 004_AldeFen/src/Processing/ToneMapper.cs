@@ -12,7 +12,7 @@ namespace AldeFen.Processing
 	/// method of its settings, blends it with a source exposure when the blending sliders ask for
 	/// it, and renders each brush or lasso selection with its own settings inside the selection.
 	/// </summary>
-	public class ToneMapper : PhotoProcessor
+	public class ToneMapper : RenderingProcessor
 	{
 		private EHdrDocumentType docType;
 		private int bpsSourcePhotos = 8;
@@ -73,26 +73,6 @@ namespace AldeFen.Processing
 			get { return NeedsBlendingFor(CurrentSettings, HasSelectiveAdjustment, SelectionParametersList); }
 		}
 
-		/// <summary>
-		/// The settings differ from those of the last run only in the blending and the selections,
-		/// so the render kept in CoreRenderedMap stands.
-		/// </summary>
-		public bool HasSameParams { get; set; }
-
-		public bool HasSelectiveAdjustment { get; set; }
-
-		/// <summary>
-		/// One byte a pixel of the input: 0 outside the selections, k inside the k-th selection of
-		/// SelectionParametersList. The caller keeps ownership.
-		/// </summary>
-		public PBuffer LocalAdjustmentMap { get; set; }
-
-		/// <summary>
-		/// The settings of each brush or lasso selection: their colour values are added to the
-		/// global ones inside the selection, their blending values replace the global ones.
-		/// </summary>
-		public List<SharedProcessingSettings> SelectionParametersList { get; set; }
-
 		/// <summary>The full-sized preview input the preview input was reduced from.</summary>
 		public PBuffer BasePreviewInputBuffer
 		{
@@ -114,9 +94,6 @@ namespace AldeFen.Processing
 		public int DownsampleWidth { get; set; }
 
 		public int DownsampleHeight { get; set; }
-
-		/// <summary>The render of the previous preview, kept while a brush stroke is drawn.</summary>
-		public PBuffer RenderedPreviewImage { get; set; }
 
 		/// <summary>
 		/// Natural log of the input luminance at the 99.5th percentile, the luminance the white
@@ -160,7 +137,7 @@ namespace AldeFen.Processing
 			PBuffer result = null;
 			try
 			{
-				result = GetCoreRender(input, dim, tmParam);
+				result = GetCoreRender(dim, () => ToneMap(input, dim, tmParam));
 				if (map != null)
 					core = MemoryManager.ClonePBuffer(result);
 				if (BlendingSourceImages != null && NeedsBlending)
@@ -210,46 +187,13 @@ namespace AldeFen.Processing
 			ProgressMeter.SetProgress(MethodName, 100, 100);
 		}
 
-		protected override void PostProcess()
-		{
-			base.PostProcess();
-			if (ApplyWatermark)
-			{
-				OutputPhoto.CreatedFromPSPlugin = CalledFromPSPlugin;
-				OutputPhoto.ApplyUnregisteredWatermark();
-			}
-		}
-
 		public override void Dispose()
 		{
 			base.Dispose();
 			BasePreviewInputBuffer = null;
-			CoreRenderedMap = null;
 		}
 
 		#region Rendering
-
-		/// <summary>
-		/// The image rendered with the global settings, before blending and selections: the
-		/// previous one when only those changed (a copy the caller owns), else a new one, which a
-		/// preview keeps for the next run.
-		/// </summary>
-		private PBuffer GetCoreRender(PhotoImage input, dim_param_struct dim, float[] tmParam)
-		{
-			long length = (long)dim.rowStrideOut * dim.height * (dim.bpsOut >> 3);
-			foreach (PBuffer previous in new PBuffer[] { OnlyReplacement ? SavedProcessedBuffer : null,
-				IsBrushStrokeDrawing ? RenderedPreviewImage : null, HasSameParams ? CoreRenderedMap : null })
-				if (previous != null && previous.Address != IntPtr.Zero && previous.Length == length)
-					return MemoryManager.ClonePBuffer(previous);
-
-			PBuffer core = ToneMap(input, dim, tmParam);
-			if (IsPreview)
-			{
-				CoreRenderedMap = MemoryManager.ClonePBuffer(core);
-				SavedProcessedBuffer = MemoryManager.ClonePBuffer(core);
-			}
-			return core;
-		}
 
 		/// <summary>Runs the tone-mapping operation of the method.</summary>
 		private PBuffer ToneMap(PhotoImage input, dim_param_struct dim, float[] tmParam)
