@@ -671,13 +671,16 @@ namespace AldeFen.Processing.Batch
 			return Array.ConvertAll(files, file => new PhotoImage(file, false));
 		}
 
-		private static string Extension(EImageFormatType format)
+		/// <summary>HdrHdr16 is written as a half-float DNG, the 16-bit HDR file the program writes.</summary>
+		internal static string Extension(EImageFormatType format)
 		{
 			switch (format)
 			{
 				case EImageFormatType.Jpeg: return ".jpg";
+				case EImageFormatType.Png: return ".png";
 				case EImageFormatType.Dng:
-				case EImageFormatType.DngHdr: return ".dng";
+				case EImageFormatType.DngHdr:
+				case EImageFormatType.HdrHdr16: return ".dng";
 				case EImageFormatType.Exr: return ".exr";
 				case EImageFormatType.RadianceHdr: return ".hdr";
 				default: return ".tif";

@@ -126,7 +126,7 @@ namespace AldeFen.Processing.Batch
 		/// <summary>The extension, without dot, of the files OutputImageFormat gives.</summary>
 		public string OutputFileExt
 		{
-			get { return Extension(OutputImageFormat); }
+			get { return BatchProcessor.Extension(OutputImageFormat).Substring(1); }
 		}
 
 		#endregion
@@ -237,7 +237,7 @@ namespace AldeFen.Processing.Batch
 				Finish(result);
 				if (OutputImageBitDepth == 8 && result.BitsPerSample == 16)
 					result.ReduceBitDepth();
-				result.FileName = OutputName(name, Extension(OutputImageFormat), true);
+				result.FileName = OutputName(name, BatchProcessor.Extension(OutputImageFormat), true);
 				Save(result, OutputImageFormat);
 				return result.FileName;
 			}
@@ -270,7 +270,7 @@ namespace AldeFen.Processing.Batch
 				generator.LensCorrectionIndex = LensCorrectionIndex(photo);
 				Run(generator);
 				PhotoImage hdr = generator.OutputPhoto;
-				hdr.FileName = OutputName(name, Extension(OutputImageFormat), IncludeSuffix);
+				hdr.FileName = OutputName(name, BatchProcessor.Extension(OutputImageFormat), IncludeSuffix);
 				Save(hdr, OutputImageFormat);
 				return hdr.FileName;
 			}
@@ -290,7 +290,7 @@ namespace AldeFen.Processing.Batch
 				if (ret < 0)
 					throw new ProcessException(ret);
 				EImageFormatType format = photo.ImageFormat == EImageFormatType.Jpeg ? EImageFormatType.Jpeg : EImageFormatType.Tiff;
-				photo.FileName = OutputName(name, Extension(format), true);
+				photo.FileName = OutputName(name, BatchProcessor.Extension(format), true);
 				Save(photo, format);
 				return photo.FileName;
 			}
@@ -397,7 +397,7 @@ namespace AldeFen.Processing.Batch
 
 		private string OutputName(string name, string extension, bool withSuffix)
 		{
-			return Path.Combine(OutputPath, name + (withSuffix ? Suffix : string.Empty) + "." + extension);
+			return Path.Combine(OutputPath, name + (withSuffix ? Suffix : string.Empty) + extension);
 		}
 
 		private void Save(PhotoImage photo, EImageFormatType format)
@@ -422,20 +422,6 @@ namespace AldeFen.Processing.Batch
 			}
 			if (!saved)
 				throw new QuarevelException(string.Format("{0} could not be saved.", photo.FileName));
-		}
-
-		/// <summary>HdrHdr16 is written as a half-float DNG, the 16-bit HDR file the program writes.</summary>
-		private static string Extension(EImageFormatType format)
-		{
-			switch (format)
-			{
-				case EImageFormatType.Jpeg: return "jpg";
-				case EImageFormatType.Png: return "png";
-				case EImageFormatType.HdrExr: return "exr";
-				case EImageFormatType.HdrHdr16: return "dng";
-				case EImageFormatType.HdrHdr32: return "hdr";
-				default: return "tif";
-			}
 		}
 
 		private void Log(string message)
