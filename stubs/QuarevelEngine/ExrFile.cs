@@ -129,7 +129,8 @@ namespace Quarevel.Engine
             return uncompressed && hasColour && file.Width > 0 && file.Height > 0 ? file : null;
         }
 
-        private static string Text(byte[] data, ref int pos)
+        /// <summary>The zero-terminated ASCII text at pos; pos moves past its zero.</summary>
+        internal static string Text(byte[] data, ref int pos)
         {
             int end = Array.IndexOf(data, (byte)0, pos);
             if (end < 0)

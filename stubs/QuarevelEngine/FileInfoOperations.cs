@@ -127,8 +127,8 @@ namespace Quarevel.Engine
             int pos = 8;
             while (pos < data.Length && data[pos] != 0)
             {
-                string name = ReadZeroTerminated(data, ref pos);
-                string type = ReadZeroTerminated(data, ref pos);
+                string name = ExrFile.Text(data, ref pos);
+                string type = ExrFile.Text(data, ref pos);
                 if (pos + 4 > data.Length)
                     return -1;
                 int size = BitConverter.ToInt32(data, pos);
@@ -144,16 +144,6 @@ namespace Quarevel.Engine
                 pos += size;
             }
             return -1;
-        }
-
-        private static string ReadZeroTerminated(byte[] data, ref int pos)
-        {
-            int end = Array.IndexOf(data, (byte)0, pos);
-            if (end < 0)
-                end = data.Length;
-            string text = Encoding.ASCII.GetString(data, pos, end - pos);
-            pos = end + 1;
-            return text;
         }
 
         /// <summary>
