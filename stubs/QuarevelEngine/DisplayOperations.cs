@@ -464,7 +464,7 @@ namespace Quarevel.Engine
 
         private static byte Display(float value)
         {
-            return value <= 0 ? (byte)0 : value >= 1 ? (byte)255 : (byte)(Math.Pow(value, 1 / 2.2) * 255 + 0.5);
+            return value <= 0 ? (byte)0 : value >= 1 ? (byte)255 : (byte)(ProcessingPixels.ToGamma(value) * 255 + 0.5);
         }
 
         private static unsafe int Resample(PBuffer source, long inOffset, int inW, int inH, long inRowStride, int spp, int inBytes,

@@ -103,12 +103,12 @@ namespace Quarevel.Engine
                 brightness[k] = Math.Max(1, Math.Min(254, medians[k]));
             int[] order = Order(brightness, n);
             float[] ev = new float[n];
-            float reference = SrgbToLinear(brightness[order[n / 2]] / 255f);
+            float reference = ToLinear(brightness[order[n / 2]] / 255f);
             for (int i = 0; i < n; i++)
             {
                 int k = order[i];
                 ev[k] = spacing > 0 ? (i - n / 2) * spacing
-                                    : (float)Math.Round(Math.Log(SrgbToLinear(brightness[k] / 255f) / reference, 2.0) * 3.0) / 3f;
+                                    : (float)Math.Round(Math.Log(ToLinear(brightness[k] / 255f) / reference, 2.0) * 3.0) / 3f;
             }
             for (int i = 0; i < n; i++)
             {
@@ -206,7 +206,7 @@ namespace Quarevel.Engine
             for (int v = 0; v < levels; v++)
             {
                 float x = v / (levels - 1f);
-                linear[v] = gamma > 0f ? (float)Math.Pow(x, gamma) : SrgbToLinear(x);
+                linear[v] = gamma > 0f ? (float)Math.Pow(x, gamma) : ToLinear(x);
                 weight[v] = 1f - Math.Abs(2f * x - 1f);
             }
             float[] inverse = InverseExposures(k, times, spacing);
@@ -254,11 +254,6 @@ namespace Quarevel.Engine
             WriteStats(stats, min, max, sum, pixels);
             Report(callback, 1f);
             return 0;
-        }
-
-        private static float SrgbToLinear(float value)
-        {
-            return value <= 0.04045f ? Math.Max(0f, value) / 12.92f : (float)Math.Pow((value + 0.055) / 1.055, 2.4);
         }
 
         private static int Level(byte* image, long sample, int bps)
@@ -321,7 +316,7 @@ namespace Quarevel.Engine
                     {
                         if (sample[c] < 0.08f || sample[c] > 0.92f)
                             continue;
-                        float radiance = SrgbToLinear(sample[c]) * inverse[j];
+                        float radiance = ToLinear(sample[c]) * inverse[j];
                         low[c] = Math.Min(low[c], radiance);
                         high[c] = Math.Max(high[c], radiance);
                         count[c]++;
@@ -372,9 +367,9 @@ namespace Quarevel.Engine
                     float t = times != null && m < times.Length && times[m] > 0 ? times[m] : 1f;
                     float c0, c1, c2;
                     Read3(images + m * referenceBytes, pixel * spp, spp, 8, out c0, out c1, out c2);
-                    r = SrgbToLinear(c0) / t;
-                    g = SrgbToLinear(c1) / t;
-                    b = SrgbToLinear(c2) / t;
+                    r = ToLinear(c0) / t;
+                    g = ToLinear(c1) / t;
+                    b = ToLinear(c2) / t;
                     break;
                 }
                 EncodeRgbe(r, g, b, result + pixel * 4);

@@ -9,8 +9,6 @@ namespace Quarevel.Engine
 {
     internal static unsafe class ProcessingPixels
     {
-        public const float Gamma = 2.2f;
-
         public static int Int(object value)
         {
             return Convert.ToInt32(value);
@@ -103,14 +101,16 @@ namespace Quarevel.Engine
                        : 0.2126f * c0 + 0.7152f * c1 + 0.0722f * c2;
         }
 
+        /// <summary>The sRGB transfer function: an encoded value in 0..1 to linear light.</summary>
         public static float ToLinear(float value)
         {
-            return value <= 0f ? 0f : (float)Math.Pow(value, Gamma);
+            return value <= 0.04045f ? Math.Max(0f, value) / 12.92f : (float)Math.Pow((value + 0.055) / 1.055, 2.4);
         }
 
+        /// <summary>Linear light to the sRGB-encoded value, the inverse of ToLinear.</summary>
         public static float ToGamma(float value)
         {
-            return value <= 0f ? 0f : (float)Math.Pow(value, 1.0 / Gamma);
+            return value <= 0.0031308f ? Math.Max(0f, value) * 12.92f : (float)(1.055 * Math.Pow(value, 1 / 2.4) - 0.055);
         }
 
         /// <summary>Entry index of a parameter array, or def when the array is too short.</summary>

@@ -54,7 +54,7 @@ namespace Quarevel.Engine
                         int source = page.Spp < 3 ? 0 : Math.Min(page.Spp - 1, (bgr && c < 3) ? 2 - c : c);
                         int value = page.Sample16(pixel + source * page.BytesPerSample);
                         if (linear)
-                            value = (int)(65535 * Srgb(value / 65535.0) + 0.5);
+                            value = (int)(65535 * ProcessingPixels.ToGamma(value / 65535f) + 0.5);
                         if (outBytes == 1)
                             d[x * spp + c] = (byte)(value >> 8);
                         else
@@ -95,11 +95,6 @@ namespace Quarevel.Engine
                 }
             }
             return 1;
-        }
-
-        private static double Srgb(double v)
-        {
-            return v <= 0.0031308 ? 12.92 * v : 1.055 * Math.Pow(v, 1 / 2.4) - 0.055;
         }
     }
 }

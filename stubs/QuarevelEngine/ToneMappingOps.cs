@@ -6,7 +6,7 @@
 // tmParam is the 60-entry settings array, read at the slots of ToneMappingSettings' layouts:
 //   Details Enhancer (pm_tm_enhancer): 0 strength 0..100, 2 saturation, 3 white clip %,
 //     4 black clip %, 5 lighting (radius) 0..4, 6 detail contrast -10..10, 8 brightness -10..10
-//     (±2 EV), 11 gamma (1 = 2.2), 12 temperature -100..100, 14 micro-contrast -10..10.
+//     (±2 EV), 11 gamma (1 = sRGB), 12 temperature -100..100, 14 micro-contrast -10..10.
 //   Tone Compressor (tm_simple): 0 brightness, 1 tonal range compression 0..100, 2 contrast
 //     adaptation, 3 white clip %, 4 black clip %, 12 temperature, 13 saturation; no local base.
 //   Contrast Optimizer (pm_tm_optimizer) and Tone Balancer (pm_tm_balancer): 0 strength,
@@ -303,7 +303,7 @@ namespace Quarevel.Engine
             if (!Report(callback, 0.7f))
                 return -1;
 
-            float encode = 1f / (Gamma * gamma);
+            float encode = 1f / gamma;
             for (int y = 0; y < h; y++)
             {
                 byte* row = dst + (long)y * outStride * BytesPerSample(outBps);
@@ -324,9 +324,9 @@ namespace Quarevel.Engine
                         c0 = c1 = c2 = 0f;
                     Look(ref c0, ref c1, ref c2, saturation, temperature, !hdr);
                     Write3(row, (long)x * spp, spp, outBps,
-                        Contrast((float)Math.Pow(Math.Min(1f, c0), encode), contrast),
-                        Contrast((float)Math.Pow(Math.Min(1f, c1), encode), contrast),
-                        Contrast((float)Math.Pow(Math.Min(1f, c2), encode), contrast), hdr);
+                        Contrast(ToGamma((float)Math.Pow(Math.Min(1f, c0), encode)), contrast),
+                        Contrast(ToGamma((float)Math.Pow(Math.Min(1f, c1), encode)), contrast),
+                        Contrast(ToGamma((float)Math.Pow(Math.Min(1f, c2), encode)), contrast), hdr);
                 }
             }
             Report(callback, 1f);
