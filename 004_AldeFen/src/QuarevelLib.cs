@@ -42,7 +42,7 @@ namespace AldeFen
         }
 
         /// <summary>The largest size of the original's aspect ratio that fits in fitSize.</summary>
-        public static Size GetProportionalSize(Size originalSize, Size fitSize)
+        public static Size GetProportionalSize(this Size originalSize, Size fitSize)
         {
             if (originalSize.Width <= 0 || originalSize.Height <= 0)
                 return Size.Empty;

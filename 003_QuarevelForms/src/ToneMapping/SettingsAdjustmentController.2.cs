@@ -233,7 +233,7 @@ namespace Quarevel.Forms.ToneMapping
             // control.
             if (this.defaultDimension.IsEmpty)
             {
-                this.defaultDimension = QuarevelLib.GetProportionalSize(modelImage.Size, previewForm.DisplayImage.Size);
+                this.defaultDimension = modelImage.Size.GetProportionalSize(previewForm.DisplayImage.Size);
                 this.initPreviewDimension = this.defaultDimension;
                 SetMaxAndMinZoomLevels();
             }
