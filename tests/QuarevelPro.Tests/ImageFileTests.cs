@@ -83,7 +83,7 @@ namespace QuarevelPro.Tests
                 Assert.True(changed > 0);
             }
         }
-    
+
 
         [Fact]
         public void ToneMappedJpegCarriesItsSettingsForTheEmbeddedSettingsWindow()
@@ -112,7 +112,7 @@ namespace QuarevelPro.Tests
                 File.Delete(file);
             }
         }
-    
+
 
         [Fact]
         public void HdrHistogramMeasuresTheDynamicRangeTheWindowsShow()
