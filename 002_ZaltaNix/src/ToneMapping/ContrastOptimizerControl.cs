@@ -4,12 +4,17 @@ namespace ZaltaNix.ToneMapping
 {
     /// <summary>
     /// The Contrast Optimizer's settings: strength, tone compression, lighting effect, the saturation of
-    /// highlights and shadows, and microcontrast.
+    /// highlights and shadows, and microcontrast. The Tone Balancer has the same sliders.
     /// </summary>
     public class ContrastOptimizerControl : ToneMappingControl
     {
         public ContrastOptimizerControl()
-            : base(EToneMappingMethod.ContrastOptimizer)
+            : this(EToneMappingMethod.ContrastOptimizer)
+        {
+        }
+
+        protected ContrastOptimizerControl(EToneMappingMethod method)
+            : base(method)
         {
             Width = 250;
             AddParamSlider("Strength", "Strength", 0, 100, 1, false);
