@@ -393,18 +393,8 @@ namespace AldeFen.Processing
 
 		internal static optim_param_struct GetOptimParam(int nbProc, int methodType)
 		{
-			optim_param_struct prm;
-			prm.nbProc = nbProc;
-			prm.readFromDisk = 0;
-			prm.methodType = methodType;
-			prm.sourceFile = null;
-			prm.tempFile0 = null;
-			prm.tempFile1 = null;
-			prm.tempFile2 = null;
-			prm.tempFile3 = null;
-			prm.tempFile4 = null;
-			prm.tempFile5 = null;
-			return prm;
+			// No file to read from and no temporary files.
+			return new optim_param_struct { nbProc = nbProc, methodType = methodType };
 		}
 
 		internal static bool NeedsBlendingFor(SharedProcessingSettings global, bool hasSelectiveAdjustment, List<SharedProcessingSettings> selections)
