@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using AldeFen;
 using AldeFen.Processing;
 using AldeFen.Processing.Batch;
@@ -40,14 +39,7 @@ namespace QuarevelPro.Tests
             };
             batch.DeleteHdr = true;
             batch.OutputPath = output;
-            EProcessDoneState result = EProcessDoneState.Error;
-            using (ManualResetEvent finished = new ManualResetEvent(false))
-            {
-                batch.StartProcess((process, state) => { result = state; finished.Set(); });
-                Assert.True(finished.WaitOne(120000));
-            }
-
-            Assert.Equal(EProcessDoneState.Success, result);
+            Assert.Equal(EProcessDoneState.Success, ProcessingTests.Run(batch));
             Assert.Equal(new[]
             {
                 "IMG_1_2_3_Details Enhancer Custom 01.jpg", "IMG_1_2_3_Fusion_Realistic.jpg",

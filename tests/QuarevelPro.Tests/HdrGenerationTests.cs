@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Threading;
 using AldeFen;
 using AldeFen.Processing;
 using Quarevel.Misc;
@@ -46,7 +45,7 @@ namespace QuarevelPro.Tests
             generator.LoadInputPhotos(files);
             ImageLoader loader = new ImageLoader();
             loader.InputPhotos = generator.InputPhotos;
-            Assert.Equal(EProcessDoneState.Success, Run(loader));
+            Assert.Equal(EProcessDoneState.Success, ProcessingTests.Run(loader));
             for (int k = 0; k < files.Length; k++)
             {
                 generator.InputPhotos[k].RemoveBuffer();
@@ -56,7 +55,7 @@ namespace QuarevelPro.Tests
             generator.CheckIntegrity();
             generator.AlignImages = false;
             generator.GhostingType = EGhostingType.None;
-            Assert.Equal(EProcessDoneState.Success, Run(generator));
+            Assert.Equal(EProcessDoneState.Success, ProcessingTests.Run(generator));
             PhotoImage hdr = generator.OutputPhoto;
             Assert.Equal(32, hdr.BitsPerSample);
 
@@ -83,17 +82,6 @@ namespace QuarevelPro.Tests
             Assert.Equal(Radiance(hdr, 40, 5), Radiance(reopened, 40, 5));
             foreach (Bitmap shot in shots)
                 shot.Dispose();
-        }
-
-        private static EProcessDoneState Run(PhotoProcessor process)
-        {
-            EProcessDoneState state = EProcessDoneState.Error;
-            using (ManualResetEvent finished = new ManualResetEvent(false))
-            {
-                process.StartProcess((p, done) => { state = done; finished.Set(); });
-                Assert.True(finished.WaitOne(60000));
-            }
-            return state;
         }
 
         private static double Srgb(double linear)

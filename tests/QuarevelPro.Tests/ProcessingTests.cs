@@ -20,17 +20,7 @@ namespace QuarevelPro.Tests
         [Fact]
         public void HdrIsToneMappedBrighterWhereTheSceneIsAndASelectionChangesOnlyItsPixels()
         {
-            PhotoImage hdr = new PhotoImage(W, H, 3, 32, EImageFormatType.EHDR, EPhotoImageType.EHDRImage);
-            hdr.ImageBuffer = MemoryManager.AllocMem(W * H * 4);
-            byte* p = (byte*)hdr.ImageBuffer.Address;
-            for (int i = 0; i < W * H; i++)
-            {
-                // Twelve stops from the left edge to the right one, in RGBE.
-                double v = Math.Pow(2, 12.0 * (i % W) / W - 6);
-                int e = (int)Math.Ceiling(Math.Log(v, 2) + 1e-9);
-                p[i * 4] = p[i * 4 + 1] = p[i * 4 + 2] = (byte)(v / Math.Pow(2, e) * 255);
-                p[i * 4 + 3] = (byte)(e + 128);
-            }
+            PhotoImage hdr = GradientHdr(W, H);
             ToneMapper mapper = new ToneMapper(EToneMappingMethod.ToneCompressor, EHdrDocumentType.Hdr);
             mapper.InputPhoto = hdr;
             mapper.IsPreview = true;
@@ -128,12 +118,28 @@ namespace QuarevelPro.Tests
             return ((byte*)image.ImageBuffer.Address)[(long)y * image.RowStride + x * 3 + 1];
         }
 
-        private static EProcessDoneState Run(BatchProcessor batch)
+        /// <summary>An HDR image of twelve stops from the left edge to the right one, in RGBE.</summary>
+        internal static PhotoImage GradientHdr(int w, int h)
+        {
+            PhotoImage hdr = new PhotoImage(w, h, 3, 32, EImageFormatType.EHDR, EPhotoImageType.EHDRImage);
+            hdr.ImageBuffer = MemoryManager.AllocMem(w * h * 4);
+            byte* p = (byte*)hdr.ImageBuffer.Address;
+            for (int i = 0; i < w * h; i++)
+            {
+                double v = Math.Pow(2, 12.0 * (i % w) / w - 6);
+                int e = (int)Math.Ceiling(Math.Log(v, 2) + 1e-9);
+                p[i * 4] = p[i * 4 + 1] = p[i * 4 + 2] = (byte)(v / Math.Pow(2, e) * 255);
+                p[i * 4 + 3] = (byte)(e + 128);
+            }
+            return hdr;
+        }
+
+        internal static EProcessDoneState Run(IProcess process)
         {
             EProcessDoneState result = EProcessDoneState.Error;
             using (ManualResetEvent finished = new ManualResetEvent(false))
             {
-                batch.StartProcess((process, state) => { result = state; finished.Set(); });
+                process.StartProcess((done, state) => { result = state; finished.Set(); });
                 Assert.True(finished.WaitOne(120000));
             }
             return result;

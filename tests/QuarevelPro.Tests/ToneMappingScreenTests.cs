@@ -21,17 +21,7 @@ namespace QuarevelPro.Tests
         {
             MainForm main = Program.CreateMainForm(new string[0]);
             main.Show();
-            PhotoImage hdr = new PhotoImage(W, H, 3, 32, EImageFormatType.EHDR, EPhotoImageType.EHDRImage);
-            hdr.ImageBuffer = MemoryManager.AllocMem(W * H * 4);
-            byte* p = (byte*)hdr.ImageBuffer.Address;
-            for (int i = 0; i < W * H; i++)
-            {
-                // Twelve stops from the left edge to the right one, in RGBE.
-                double v = Math.Pow(2, 12.0 * (i % W) / W - 6);
-                int e = (int)Math.Ceiling(Math.Log(v, 2) + 1e-9);
-                p[i * 4] = p[i * 4 + 1] = p[i * 4 + 2] = (byte)(v / Math.Pow(2, e) * 255);
-                p[i * 4 + 3] = (byte)(e + 128);
-            }
+            PhotoImage hdr = ProcessingTests.GradientHdr(W, H);
             var window = new DisplayableImageForm(hdr, Path.Combine(Path.GetTempPath(), "scene.hdr"), main, false);
             window.Show();
 
