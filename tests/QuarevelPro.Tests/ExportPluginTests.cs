@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using PhaseOne.Plugin;
@@ -69,21 +67,14 @@ namespace QuarevelPro.Tests
                             if (form is GenerateHdrForm)
                                 ((IButtonControl)form.AcceptButton).PerformClick();
                             else if (form is PreviewForm)
-                                Buttons(form).Where(b => b.Text == LocalText.TextTxtOK && b.Enabled).ToList().ForEach(b => b.PerformClick());
+                                UserActions.All(form).OfType<IButtonControl>().Where(b => ((Control)b).Text == LocalText.TextTxtOK && ((Control)b).Enabled).ToList().ForEach(b => b.PerformClick());
                             else if (form is PostProcessAdjustments)
                                 form.Close();
                         }
                     };
                     user.Start();
-                    Stopwatch clock = Stopwatch.StartNew();
-                    while (!editing.IsCompleted && clock.Elapsed < TimeSpan.FromSeconds(60))
-                    {
-                        Application.DoEvents();
-                        Thread.Sleep(10);
-                    }
+                    UserActions.Until(() => editing.IsCompleted, 60);
                 }
-
-                Assert.True(editing.IsCompleted);
                 string output = (await editing).ImagePaths.Single();
                 Assert.Equal(Path.Combine(dir, "IMG_1_2_3.jpg"), output);
                 using (var result = new Bitmap(output))
@@ -94,17 +85,6 @@ namespace QuarevelPro.Tests
                 }
                 if (!main.IsDisposed)
                     main.Close();
-            }
-        }
-
-        private static IEnumerable<ZaltaNix.KButton> Buttons(Control parent)
-        {
-            foreach (Control control in parent.Controls)
-            {
-                if (control is ZaltaNix.KButton)
-                    yield return (ZaltaNix.KButton)control;
-                foreach (ZaltaNix.KButton button in Buttons(control))
-                    yield return button;
             }
         }
     }
