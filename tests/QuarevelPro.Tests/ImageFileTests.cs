@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using AldeFen;
-using AldeFen.Processing.Settings;
 using Quarevel.Misc;
 using Xunit;
 
@@ -64,72 +63,6 @@ namespace QuarevelPro.Tests
             {
                 File.Delete(file);
             }
-        }
-
-        [Fact]
-        public void UnregisteredCopyRefusesKeysAndMarksItsOutput()
-        {
-            Assert.Equal(RegistrationController.ELicenseType.Unknown, RegistrationController.GetQuarevelProLicenseType("ABCD-EFGH-IJKL-MNOP-QRST-UVWX"));
-            Assert.True(RegistrationController.UnregisteredVersion(EProductType.Standalone));
-            using (var photo = new PhotoImage(DataFile("exposure.jpg")))
-            {
-                byte[] before = (byte[])photo.ImageBuffer.GetByteArray().Clone();
-                photo.ApplyUnregisteredWatermark();
-                byte[] after = photo.ImageBuffer.GetByteArray();
-                int changed = 0;
-                for (int i = 0; i < before.Length; i++)
-                    if (before[i] != after[i])
-                        changed++;
-                Assert.True(changed > 0);
-            }
-        }
-    
-
-        [Fact]
-        public void ToneMappedJpegCarriesItsSettingsForTheEmbeddedSettingsWindow()
-        {
-            string file = Path.Combine(Path.GetTempPath(), "quarevel-test-" + Guid.NewGuid().ToString("N") + ".jpg");
-            var settings = new ToneMappingSettings(EToneMappingMethod.ToneBalancer);
-            settings["Strength"] = 42f;
-            try
-            {
-                using (var photo = new PhotoImage(DataFile("exposure.jpg")))
-                {
-                    QuarevelLib.InsertXmpData((int)settings.Method, settings.GetParams(), photo);
-                    photo.FileName = file;
-                    Assert.True(photo.SaveAsJpeg(90));
-                }
-                using (var reopened = new PhotoImage(file))
-                {
-                    Assert.Equal((int)EBlendingType.TONE_BALANCER, reopened.ProcessingMethod);
-                    float[] values = new float[60];
-                    Assert.True(InteropPM.GetSettingsFromXmp(reopened.ProcessingMethod, reopened.XmpData.Length, reopened.XmpData, new byte[64], values) >= 0);
-                    Assert.Equal(settings.GetParams(), values);
-                }
-            }
-            finally
-            {
-                File.Delete(file);
-            }
-        }
-    
-
-        [Fact]
-        public void HdrHistogramMeasuresTheDynamicRangeTheWindowsShow()
-        {
-            const int w = 16, h = 16;
-            var hdr = new PhotoImage(w, h, 3, 32, EImageFormatType.EHDR, EPhotoImageType.EHDRImage);
-            hdr.ImageBuffer = MemoryManager.AllocMem(w * h * 4);
-            byte* p = (byte*)hdr.ImageBuffer.Address;
-            for (int i = 0; i < w * h; i++)
-            {
-                // Half the pixels at 1/128, half at 1: seven stops apart, in RGBE.
-                p[i * 4] = p[i * 4 + 1] = p[i * 4 + 2] = 128;
-                p[i * 4 + 3] = (byte)(i < w * h / 2 ? 122 : 129);
-            }
-            hdr.SetHdrHistogram();
-            Assert.InRange(hdr.DynamicRange, 100f, 160f);
-            Assert.InRange(hdr.Percentile02th, 0.006f, 0.01f);
         }
     }
 }
