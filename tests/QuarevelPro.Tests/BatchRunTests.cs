@@ -56,6 +56,20 @@ namespace QuarevelPro.Tests
             foreach (string file in Directory.GetFiles(output))
                 using (Bitmap image = new Bitmap(file))
                     Assert.Equal(new Size(32, 24), image.Size);
+
+            // The exposures of each set, adjusted for the blending window, written beside the sets.
+            batch.BlendHSAdjust = true;
+            batch.NamingType = BatchProcessor.ENamingType.None;
+            batch.LdrSaveType = EImageFormatType.Tiff;
+            batch.OutputPath = output + Path.DirectorySeparatorChar;
+            using (ManualResetEvent finished = new ManualResetEvent(false))
+            {
+                batch.StartProcess((process, state) => { result = state; finished.Set(); });
+                Assert.True(finished.WaitOne(120000));
+            }
+            Assert.Equal(EProcessDoneState.Success, result);
+            using (Bitmap adjusted = new Bitmap(batch.OutputPath + "Set02Adjust.tif"))
+                Assert.Equal(new Size(32, 24), adjusted.Size);
         }
     }
 }
