@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using PhaseOne.Plugin;
@@ -54,8 +55,13 @@ namespace QuarevelPro.Tests
 
                 // The program as the plug-in starts it, here in this process, so that the test can
                 // do the user's part: OK on the HDR options and on the tone-mapping preview, then
-                // close the finishing touch.
+                // close the finishing touch. Its pipe hands commands to this thread, the windows'
+                // one, as under Application.Run (Mono's own context posts to the first thread
+                // that made one).
+                WindowsFormsSynchronizationContext.AutoInstall = false;
+                SynchronizationContext.SetSynchronizationContext(new WindowThread());
                 MainForm main = Program.CreateMainForm(new[] { "-fromClient" });
+                WindowsFormsSynchronizationContext.AutoInstall = true;
                 main.Show();
                 Task<PluginActionImageResult> editing = Task.Run(() => plugin.StartEditingTask(task, p => { }));
                 using (var user = new System.Windows.Forms.Timer { Interval = 100 })
@@ -85,6 +91,22 @@ namespace QuarevelPro.Tests
                 }
                 if (!main.IsDisposed)
                     main.Close();
+            }
+        }
+
+        /// <summary>Runs work posted from other threads on the thread that made it, as Application.Run's context does.</summary>
+        private sealed class WindowThread : SynchronizationContext
+        {
+            private readonly Control control = new Control();
+
+            public WindowThread()
+            {
+                control.CreateControl();
+            }
+
+            public override void Post(SendOrPostCallback work, object state)
+            {
+                control.BeginInvoke(work, state);
             }
         }
     }
