@@ -86,8 +86,9 @@ namespace Quarevel.Engine
         /// guess_ev(isThumbnail, nbImages, evSpacing, averageBuffer, exifArray): exposures guessed
         /// from the median brightness of each photo (averageBuffer, 0..255), or evSpacing EV apart in
         /// that order when evSpacing is above 0. With isThumbnail set, exifArray receives the EVs
-        /// (relative to the middle photo) in increasing order and averageBuffer the photo index of
-        /// each; otherwise exifArray receives each photo's linear exposure factor in photo order.
+        /// (relative to the middle photo) from the brightest photo down, as the photo chooser's
+        /// spacing reads them, and averageBuffer the photo index of each; otherwise exifArray
+        /// receives each photo's linear exposure factor in photo order.
         /// </summary>
         public static object guess_ev(object[] args)
         {
@@ -114,8 +115,8 @@ namespace Quarevel.Engine
             {
                 if (ordered)
                 {
-                    result[i] = ev[order[i]];
-                    medians[i] = order[i];
+                    result[i] = ev[order[n - 1 - i]];
+                    medians[i] = order[n - 1 - i];
                 }
                 else
                     result[i] = (float)Math.Pow(2.0, ev[i]);

@@ -49,7 +49,7 @@ namespace Quarevel.Forms.HdrGeneration
 				grdPhotos.Rows.Add(preview, "  " + photos[i].ShortFileName, new EVField(0f));
 			}
 
-			// The guess gives the EVs from the darkest photo up, and turns medians into the
+			// The guess gives the EVs from the brightest photo down, and turns medians into the
 			// photos' indices in that order.
 			float[] evs = new float[photos.Length];
 			InteropWrapper.GuessEV(true, photos.Length, 0, medians, evs);
@@ -117,7 +117,7 @@ namespace Quarevel.Forms.HdrGeneration
 			// Evenly spaced around the middle photo of the brightness order.
 			float spacing = MiscUtils.DetermineValueEV(SpacingTexts[cbxSpacing.SelectedIndex]);
 			for (int i = 0; i < brightnessOrder.Length; i++)
-				grdPhotos.Rows[brightnessOrder[i]].Cells[colEV.Index].Value = new EVField((i - brightnessOrder.Length / 2) * spacing);
+				grdPhotos.Rows[brightnessOrder[i]].Cells[colEV.Index].Value = new EVField((brightnessOrder.Length / 2 - i) * spacing);
 		}
 
 		private void ButtonOKClick(object sender, EventArgs e)
