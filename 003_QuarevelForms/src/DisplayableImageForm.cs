@@ -135,11 +135,19 @@ namespace Quarevel.Forms
             ShowPhoto(photo);
         }
 
+        /// <summary>A copy of the photo, its pixels, name and colour profile, for undo to return to.</summary>
+        private PhotoImage CopyOfPhoto()
+        {
+            PhotoImage copy = new PhotoImage(Photo) { FileName = Photo.FileName, IccProfile = Photo.IccProfile, ProfileLen = Photo.ProfileLen };
+            copy.ImageBuffer = MemoryManager.ClonePBuffer(Photo.ImageBuffer);
+            return copy;
+        }
+
         /// <summary>Reduces the photo's noise as an undoable step; undo returns to a copy taken before.</summary>
         public void ReduceNoise()
         {
-            PhotoImage before = new PhotoImage(Photo) { FileName = Photo.FileName, IccProfile = Photo.IccProfile, ProfileLen = Photo.ProfileLen, ExifBuffer = Photo.ExifBuffer };
-            before.ImageBuffer = MemoryManager.ClonePBuffer(Photo.ImageBuffer);
+            PhotoImage before = CopyOfPhoto();
+            before.ExifBuffer = Photo.ExifBuffer;
             Photo.ReduceNoise();
             undoRedo.CurrentAction.StepImage = before;
             SetDoablePhoto(Photo, LocalText.TextTxtReduceNoise, LocalText.TextTxtReduceNoise, null);
@@ -259,11 +267,7 @@ namespace Quarevel.Forms
             needPostProcess = false;
             if (postProcessing != null)
                 return;
-            PhotoImage before = new PhotoImage(Photo);
-            before.FileName = Photo.FileName;
-            before.IccProfile = Photo.IccProfile;
-            before.ProfileLen = Photo.ProfileLen;
-            before.ImageBuffer = MemoryManager.ClonePBuffer(Photo.ImageBuffer);
+            PhotoImage before = CopyOfPhoto();
             postProcessing = new PostProcessingController(this, PluginImportType);
             postProcessing.ControllerFinished += (sender, args) =>
             {
