@@ -85,7 +85,6 @@ namespace QuarevelPro.Tests
             Point at = control.PixelRectToScreen(new Rectangle((int)(x * control.Photo.Width), (int)(y * control.Photo.Height), 0, 0)).Location;
             typeof(Control).GetMethod(what, BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(display, new object[] { new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0) });
-            UserActions.Until(() => true);
         }
 
         private static int Pixel(PhotoImage photo, int x, int y)

@@ -1,7 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using AldeFen;
 using AldeFen.Processing;
@@ -41,12 +39,12 @@ namespace QuarevelPro.Tests
 
             byte dark = Pixel(form.Photo, 60, 10);
             ((ContrastCurveControl)adjustments.Controls.Find("contrastCurve", true)[0]).Shadows = -100;
-            Until(() => Pixel(form.Photo, 60, 10) < dark && adjustments.CloseButtonEnabled);
+            UserActions.Until(() => Pixel(form.Photo, 60, 10) < dark && adjustments.CloseButtonEnabled, 20);
 
             adjustments.CurrentProcessType = PostProcessAdjustments.EProcessType.Straightening;
             ((CheckBox)adjustments.Controls.Find("cbxCropping", true)[0]).Checked = true;
             ((ZaltaNix.KSlider)adjustments.Controls.Find("sldRotation", true)[0]).SetValue(3f);
-            Until(() => form.Photo.Width < W && adjustments.CloseButtonEnabled);
+            UserActions.Until(() => form.Photo.Width < W && adjustments.CloseButtonEnabled, 20);
             adjustments.Close();
 
             PhotoImage finished = form.Photo;
@@ -57,17 +55,6 @@ namespace QuarevelPro.Tests
             Assert.Equal(W, form.PreviousPhoto.Width);
             form.IsModified = false;
             main.Close();
-        }
-
-        private static void Until(Func<bool> done)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!done() && watch.ElapsedMilliseconds < 20000)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-            Assert.True(done());
         }
 
         private static byte Pixel(PhotoImage image, int x, int y)
