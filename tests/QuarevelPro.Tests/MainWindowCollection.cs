@@ -1,6 +1,9 @@
 using System;
 using Xunit;
 
+// Mono's drawing (libgdiplus, pango) is not safe from two test threads at once: the tests run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace QuarevelPro.Tests
 {
     /// <summary>
