@@ -200,14 +200,7 @@ namespace AldeFen.Processing
 					ret = Fusion5(images, dim, fusionParam, result);
 					break;
 			}
-			if (ret < 0)
-			{
-				result.Dispose();
-				if (ret == -4)
-					throw new OutOfMemoryException(LocalText.TextMsgOutOfMemory);
-				throw new ProcessException(ret);
-			}
-			return result;
+			return Checked(ret, result);
 		}
 
 		private int Fusion5(PBuffer images, dim_param_struct dim, float[] fusionParam, PBuffer result)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Quarevel.Misc;
+using Quarevel.Misc.Exceptions;
 using AldeFen.Processing.Settings;
 using static Quarevel.Misc.InteropPMStructs;
 
@@ -71,6 +72,19 @@ namespace AldeFen.Processing
 				SavedProcessedBuffer = MemoryManager.ClonePBuffer(core);
 			}
 			return core;
+		}
+
+		/// <summary>The result of an engine call, which is freed when the call failed: -4 is out of memory.</summary>
+		protected static PBuffer Checked(int ret, PBuffer result)
+		{
+			if (ret < 0)
+			{
+				result.Dispose();
+				if (ret == -4)
+					throw new OutOfMemoryException(LocalText.TextMsgOutOfMemory);
+				throw new ProcessException(ret);
+			}
+			return result;
 		}
 	}
 }

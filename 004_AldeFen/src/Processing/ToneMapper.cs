@@ -245,14 +245,7 @@ namespace AldeFen.Processing
 						break;
 					}
 			}
-			if (ret < 0)
-			{
-				result.Dispose();
-				if (ret == -4)
-					throw new OutOfMemoryException(LocalText.TextMsgOutOfMemory);
-				throw new ProcessException(ret);
-			}
-			return result;
+			return Checked(ret, result);
 		}
 
 		/// <summary>
