@@ -420,7 +420,7 @@ namespace Quarevel.Engine
                 for (long i = 0; i < pixels; i++)
                 {
                     RgbeCodec.Decode(p + i * 4, out r, out g, out b);
-                    float luminance = 0.2126f * r + 0.7152f * g + 0.0722f * b;
+                    float luminance = ProcessingPixels.Luminance(r, g, b, false);
                     min = Math.Min(min, luminance);
                     max = Math.Max(max, luminance);
                     sum += luminance;

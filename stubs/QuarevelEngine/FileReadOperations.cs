@@ -193,7 +193,7 @@ namespace Quarevel.Engine
                         float g = page.Spp >= 3 ? Positive(page.SampleFloat(pixel + 4)) : r;
                         float b = page.Spp >= 3 ? Positive(page.SampleFloat(pixel + 8)) : r;
                         RgbeCodec.Encode(r, g, b, dst + ((long)y * w + x) * 4);
-                        float luminance = 0.2126f * r + 0.7152f * g + 0.0722f * b;
+                        float luminance = ProcessingPixels.Luminance(r, g, b, false);
                         min = Math.Min(min, luminance);
                         max = Math.Max(max, luminance);
                         sum += luminance;
@@ -231,7 +231,7 @@ namespace Quarevel.Engine
                     {
                         float r = Positive(rgb[x * 3]), g = Positive(rgb[x * 3 + 1]), b = Positive(rgb[x * 3 + 2]);
                         RgbeCodec.Encode(r, g, b, dst + x * 4);
-                        float luminance = 0.2126f * r + 0.7152f * g + 0.0722f * b;
+                        float luminance = ProcessingPixels.Luminance(r, g, b, false);
                         min = Math.Min(min, luminance);
                         max = Math.Max(max, luminance);
                         sum += luminance;
