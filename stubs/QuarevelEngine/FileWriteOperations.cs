@@ -1,8 +1,8 @@
 // Stand-in for the file writers of the native image libraries: JPEG through System.Drawing
-// (with its EXIF, ICC profile and IPTC block) and PNG, 8/16-bit TIFF (with its EXIF) and 32-bit
-// float TIFF, plain Radiance RGBE, OpenEXR and raw buffers. The LDR writers take R,G,B pixels;
-// the save info array holds width, height, spp, bps, x and y dpi, ICC length and, in 7, the flag
-// that forces 8-bit output.
+// (with its EXIF, ICC profile and IPTC block) and 8-bit PNG, 16-bit PNG (PngWriter), 8/16-bit
+// TIFF (with its EXIF) and 32-bit float TIFF, plain Radiance RGBE, OpenEXR and raw buffers. The
+// LDR writers take R,G,B pixels; the save info array holds width, height, spp, bps, x and y dpi,
+// ICC length and, in 7, the flag that forces 8-bit output.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -130,7 +130,7 @@ namespace Quarevel.Engine
         /// <summary>
         /// buf2tif(image, infos, rowStride, profile, exif, gps, iptcLen, iptc, tmMethod, tmParam,
         /// xmpLen, xmp, fileName): rowStride counts bytes at the output depth. A name ending in
-        /// .png is written as an 8-bit PNG through System.Drawing.
+        /// .png is written as an 8-bit PNG through System.Drawing, or a 16-bit one by PngWriter.
         /// </summary>
         public static object buf2tif(object[] args)
         {
@@ -150,19 +150,15 @@ namespace Quarevel.Engine
             int sourceBytes = SourceBytesPerSample(info, image, strideSamples * h);
             if (!EngineMemory.Fits(image, 0, strideSamples * sourceBytes, h, (long)w * spp * sourceBytes))
                 return -3;
-            if (fileName.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
+            bool png = fileName.EndsWith(".png", StringComparison.OrdinalIgnoreCase);
+            if (png && outBytes == 1)
             {
                 using (Bitmap bitmap = ToBitmap(image, w, h, spp, strideSamples, sourceBytes))
                 using (FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write))
                     bitmap.Save(stream, ImageFormat.Png);
                 return 1;
             }
-            TiffWriter writer = new TiffWriter
-            {
-                Width = w, Height = h, Spp = spp, Bps = outBytes * 8, Dpi = info[4] > 0 ? info[4] : 300,
-                IccProfile = Part(profile, info[6]), Iptc = Part(iptc, iptcLen), Xmp = Part(xmp, xmpLen) ?? XmpOperations.Packet((int)args[8], (float[])args[9]), Exif = (int[])args[4]
-            };
-            writer.Write(fileName, (y, row) =>
+            Action<int, byte[]> fillRow = (y, row) =>
             {
                 unsafe
                 {
@@ -178,7 +174,18 @@ namespace Quarevel.Engine
                         }
                     }
                 }
-            });
+            };
+            if (png)
+            {
+                PngWriter.Write16(fileName, w, h, spp, fillRow);
+                return 1;
+            }
+            TiffWriter writer = new TiffWriter
+            {
+                Width = w, Height = h, Spp = spp, Bps = outBytes * 8, Dpi = info[4] > 0 ? info[4] : 300,
+                IccProfile = Part(profile, info[6]), Iptc = Part(iptc, iptcLen), Xmp = Part(xmp, xmpLen) ?? XmpOperations.Packet((int)args[8], (float[])args[9]), Exif = (int[])args[4]
+            };
+            writer.Write(fileName, fillRow);
             return 1;
         }
 

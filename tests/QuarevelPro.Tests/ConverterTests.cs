@@ -12,7 +12,7 @@ namespace QuarevelPro.Tests
     public class ConverterTests
     {
         [Fact]
-        public void PhotoIsToneMappedUnderItsNameWithTheSuffixAndWatermarkRemovalIsRefused()
+        public void PhotoIsToneMappedUnderItsNameWithTheSuffixAsJpegOr16BitPngAndWatermarkRemovalIsRefused()
         {
             string dir = Path.Combine(Path.GetTempPath(), "converter-test");
             if (Directory.Exists(dir))
@@ -42,6 +42,15 @@ namespace QuarevelPro.Tests
             string output = Path.Combine(dir, "out", "IMG_2_done.jpg");
             Assert.Equal(new[] { output }, converter.OutputImages);
             using (Bitmap result = new Bitmap(output))
+                Assert.Equal(new Size(64, 48), result.Size);
+
+            // "PNG, 16 bits" writes 16 bits a sample, from an 8-bit photo too.
+            converter.OutputImageFormat = EImageFormatType.Png;
+            converter.OutputImageBitDepth = 16;
+            Run(converter);
+            byte[] png = File.ReadAllBytes(Path.Combine(dir, "out", "IMG_2_done.png"));
+            Assert.Equal(16, png[24]);
+            using (Bitmap result = new Bitmap(new MemoryStream(png)))
                 Assert.Equal(new Size(64, 48), result.Size);
 
             // The stand-in refuses every key, so no registration allows taking the mark off.

@@ -105,7 +105,7 @@ namespace AldeFen.Processing
 		}
 
 		/// <summary>Bits per sample of the result; 0 chooses 8 for a preview or an 8-bit input, else 16.</summary>
-		protected int OutputBits { get; set; }
+		public int OutputBits { get; set; }
 
 		#endregion
 

@@ -227,6 +227,7 @@ namespace AldeFen.Processing.Batch
 					mapper.CurrentSettings.IsPano360 = IsPano;
 					mapper.InputPhoto = photo;
 					mapper.IsPreview = false;
+					mapper.OutputBits = OutputImageBitDepth;
 					Run(mapper);
 					result = mapper.OutputPhoto;
 				}
