@@ -462,6 +462,7 @@ namespace ZaltaNix
 				else
 				{
 					idxH = new Hashtable();
+					sizeH[itemSize] = idxH;
 				}
 			}
 			else
@@ -730,10 +731,14 @@ namespace ZaltaNix
 							width = (int)Math.Ceiling(width * scaleX);
 							height = (int)Math.Ceiling(height * scaleX);
 						}
+						else if ((scaleY <= (1 - 0.01f)))
+						{
+							height = (int)Math.Ceiling(height * scaleY);
+						}
 					}
 					else
 					{
-						if ((scaleX <= (1 - 0.01f)))
+						if ((scaleX <= (1 - 0.01f)) || (scaleY <= (1 - 0.01f)))
 						{
 							width = (int)Math.Ceiling(width * scaleX);
 							height = (int)Math.Ceiling(height * scaleY);
@@ -766,10 +771,10 @@ namespace ZaltaNix
 
 					// With doTile, every piece in the middle row or middle column is tiled to the
 					// destination size rather than stretched. The tiled bitmap is then drawn with
-					// the piece's own srcRec.
+					// the whole tiled area as its source.
 					if (doTile && ((i % 3 == 1) || (j % 3 == 1)))
 					{
-						g.DrawImage(TilePattern(images[index], destRec.Size), destRec, srcRec, GraphicsUnit.Pixel);
+						g.DrawImage(TilePattern(images[index], destRec.Size), destRec, new Rectangle(new Point(0, 0), destRec.Size), GraphicsUnit.Pixel);
 					}
 					else
 					{
@@ -994,10 +999,11 @@ namespace ZaltaNix
 
 			using (Graphics g = Graphics.FromHwnd(ctrl.Handle))
 			{
-				// moveRight flips the sign. By default the control grows to the left: for example,
+				// moveRight flips the sign of the move only. By default the control grows to the left: for example,
 				// text 30 px wider moves X left by 30 and widens it by 30. X is clamped at 0, and
 				// the width still grows.
-				int deltaW = GetTextSizeDifference(g, ctrl.Font, newText, ctrl.Text) * (moveRight ? -1 : 1);
+				int textDeltaW = GetTextSizeDifference(g, ctrl.Font, newText, ctrl.Text);
+				int deltaW = textDeltaW * (moveRight ? -1 : 1);
 
 				oldLoc.X -= deltaW;
 				if (oldLoc.X < 0)
@@ -1005,7 +1011,7 @@ namespace ZaltaNix
 					oldLoc.X = 0;
 				}
 
-				oldSize.Width += deltaW;
+				oldSize.Width += textDeltaW;
 			}
 			// Measurement uses the old ctrl.Text, so the text must be changed only after deltaW is
 			// computed.
