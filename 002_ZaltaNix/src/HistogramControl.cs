@@ -267,7 +267,7 @@ namespace ZaltaNix
                 Bitmap bmp = new Bitmap((int)(limit * barWidth), (int)h);
                 Graphics graphics = Graphics.FromImage(bmp);
 
-                for (int i = 0; i < limit; i++)
+                for (int i = 0; i < limit && i < values.Length; i++)
                 {
                     int value = values[i];
 
@@ -294,6 +294,7 @@ namespace ZaltaNix
                     0, 0, 
                     bmp.Width, h,    // source width & height
                     GraphicsUnit.Pixel);
+                bmp.Dispose();
 
                 // Draw X scale values
                 if (this.imageValues != null)
