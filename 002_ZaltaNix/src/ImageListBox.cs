@@ -74,7 +74,7 @@ namespace ZaltaNix
                 }
 
 				// Setting the list's index raises SelectedIndexChanged, which refreshes the
-				// preview and fires SelectionChanged. imgIdx is not updated when the user picks an
+				// preview and fires SelectionChanged. imgIdx is also updated when the user picks an
 				// item in the list.
 				this.lbxImages.SelectedIndex = value; 
 			}
@@ -253,6 +253,7 @@ namespace ZaltaNix
         {
             if (inUpdateList == false && this.lbxImages.SelectedIndex >= 0)
             {
+                imgIdx = this.lbxImages.SelectedIndex;
                 RefreshPreviewImage();
                 FireSelectionChanged();
             }
