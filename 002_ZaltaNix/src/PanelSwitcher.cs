@@ -224,7 +224,7 @@ namespace ZaltaNix
       // This runs before the layout fields are set up, so it relies on GetButtonSize returning
       // early while btnList is null.
       IsCenterAlignedInContainer = false;
-      this.isVertical = isVertical;
+      IsVertical = isVertical;
       InitializeComponent();
       tabPages.ListChanged += NewTabPageAdded;
       SelectedIndexChanged += OnSelectedIndexChanged;
@@ -314,6 +314,7 @@ namespace ZaltaNix
 
       if (IsCenterAlignedInContainer)
         x += ((Width) - (FixedTabSize.Width * btnList.Count)) / 2;
+      var baseFt = ft;
 
       for (var i = 0; i < btnList.Count; i++)
       {
@@ -323,7 +324,8 @@ namespace ZaltaNix
         var ind = selectedIndex == i ? 1 : 2;
         // Bold applies only to the selected tab on a dark form, and only when IsSelectedTabBold is
         // set.
-        ft = new Font(ft, selectedIndex == i && !isLightColoured && isSelectedTabBold ? FontStyle.Bold : FontStyle.Regular);
+        if (ft != baseFt) ft.Dispose();
+        ft = new Font(baseFt, selectedIndex == i && !isLightColoured && isSelectedTabBold ? FontStyle.Bold : FontStyle.Regular);
         var imgName = ColorScheme == ECustomControlColorScheme.LightColoured ? bmName : bmName + "_Dark";
         var bmInterim = ControlImages.SliceImage(ControlImages.GetImage(imgName, true, ind));
         // Without a fixed size, each button spans the control width less 8 pixels.
@@ -353,7 +355,7 @@ namespace ZaltaNix
               var diff = widthText - bm.Width;
               // When text is wider than the button, it is shifted left by half the excess so it
               // stays centred. It sits 4 pixels above the button's bottom edge.
-              gr.DrawString(txt, ft, txtBrush, new RectangleF(x - (diff > 0 ? diff / 2 : 0), bm.Height - widthTextMeasure.Height - 4, Math.Max(widthText, bm.Width), rect.Height), frm);
+              gr.DrawString(txt, ft, txtBrush, new RectangleF(x - (diff > 0 ? diff / 2 : 0), y + bm.Height - widthTextMeasure.Height - 4, Math.Max(widthText, bm.Width), rect.Height), frm);
             }
             else
             {
@@ -392,6 +394,10 @@ namespace ZaltaNix
       }
 
       e.Graphics.DrawImage(bmp, Point.Empty);
+      gr.Dispose();
+      bmp.Dispose();
+      if (ft != baseFt) ft.Dispose();
+      ft = baseFt;
       // Captions as last painted, compared at the start of the next paint.
       prevList = new List<string>(btnList);
     }
