@@ -385,6 +385,7 @@ namespace Quarevel.Forms.Batch
 
             // Selecting the set size raises SelectedIndexChanged, which fills the frame list.
             cmbPartialSelectionFrames.SelectedItem = RegistryAccess.BatchSettings.PartialSelFrameSize;
+            SetPartialSelectionChoicesFromString(RegistryAccess.BatchSettings.PartialSelChoice);
 
             MiscUtils.TraceMsg("Selected: " + lstPartialSelectionChoices.SelectedIndices.Count.ToString());
         }
