@@ -23,7 +23,7 @@ namespace Quarevel.Forms.Batch
         /// <summary>
         /// Maps a name prefix to the last number handed out for it. SetCustomSettingsClicked draws
         /// from two keys per method: the localized method name for the row caption and a fixed
-        /// identifier for the xmp file name. ReadStickySettings bumps only the localized key.
+        /// identifier for the xmp file name. ReadStickySettings raises both keys.
         /// </summary>
         private Hashtable uniqueNameCounter = new Hashtable();
         private int defaultSettingsGridWidth;
@@ -214,29 +214,37 @@ namespace Quarevel.Forms.Batch
                                 this.AddSettings(LocalText.TextBatchSettingsTypeCustom, settings);
 
                                 String processingMethod = "";
+                                String fileNamePrefix = "";
 
                                 switch (settings.ProcessingMethod)
                                 {
                                     case (Int32)EProcessingMethod.DetailEnhancer:
                                         processingMethod = LocalText.TextMethodNameDetailsEnhancer;
+                                        fileNamePrefix = "DetailsEnhancer";
                                         break;
                                     case (Int32)EProcessingMethod.ToneCompressor:
                                         processingMethod = LocalText.TextMethodNameToneCompressor;
+                                        fileNamePrefix = "ToneCompressor";
                                         break;
                                     case (Int32)EProcessingMethod.ContrastOptimizer:
                                         processingMethod = LocalText.TextMethodNameContrastOptimizer;
+                                        fileNamePrefix = "ContrastOptimizer";
                                         break;
                                     case (Int32)EProcessingMethod.ToneBalancer:
                                         processingMethod = LocalText.TextMethodNameToneBalancer;
+                                        fileNamePrefix = "ToneBalancer";
                                         break;
                                     case (Int32)EProcessingMethod.BlendingAdjust:
                                         processingMethod = LocalText.TextMethodNameBlendingAdjust;
+                                        fileNamePrefix = "FusionAdjust";
                                         break;
                                     case (Int32)EProcessingMethod.BlendingIntensive:
                                         processingMethod = LocalText.TextMethodNameBlendingIntensive;
+                                        fileNamePrefix = "FusionIntensive";
                                         break;
                                     case (Int32)EProcessingMethod.BlendingRealistic:
                                         processingMethod = LocalText.TextMethodNameBlendingRealistic;
+                                        fileNamePrefix = "FusionRealEstate";
                                         break;
                                     case (Int32)EProcessingMethod.NoProcessing:
                                     case (Int32)EProcessingMethod.Bracket: //not possible
@@ -246,18 +254,13 @@ namespace Quarevel.Forms.Batch
                                         break;
                                 }
 
-                                // Restored custom rows advance the caption counter so new captions
-                                // continue after them. For example, two restored Tone Compressor
-                                // rows leave the counter at 2, and the next one is numbered 03.
+                                // Restored custom rows raise the caption and file-name counters to
+                                // at least the numbers in their names, so new captions and file names
+                                // continue after them. For example, restored Tone Compressor rows 02
+                                // and 03 leave the counters at 3, and the next one is numbered 04.
                                 // Methods outside the switch count under the empty-string key.
-                                if (!uniqueNameCounter.Contains(processingMethod))
-                                {
-                                    uniqueNameCounter.Add(processingMethod, 1);
-                                }
-                                else
-                                {
-                                    uniqueNameCounter[processingMethod] = (Int32)uniqueNameCounter[processingMethod] + 1;
-                                }
+                                RaiseNameCounter(processingMethod, settings.Name);
+                                RaiseNameCounter(fileNamePrefix, settings.CustomSettingsFileName);
                             }
                         }
                     }
@@ -396,7 +399,10 @@ namespace Quarevel.Forms.Batch
                 dgrSettings.FirstDisplayedScrollingRowIndex++;
             }
 
-            scrollVertical.Value = dgrSettings.FirstDisplayedScrollingRowIndex;
+            if (dgrSettings.FirstDisplayedScrollingRowIndex >= 0)
+            {
+                scrollVertical.Value = dgrSettings.FirstDisplayedScrollingRowIndex;
+            }
         }
 
         /// <summary>
@@ -571,6 +577,22 @@ namespace Quarevel.Forms.Batch
             }
 
             return String.Format("{0} {1} {2:D2}", prefix, LocalText.TextBatchSettingsTypeCustom, (Int32)uniqueNameCounter[prefix]);
+        }
+
+        /// <summary>
+        /// Raises the counter of a prefix to the number at the end of a restored name made by
+        /// GenerateSettingsName, or by one for a name of another form.
+        /// </summary>
+        private void RaiseNameCounter(String prefix, String name)
+        {
+            Int32 counter = uniqueNameCounter.Contains(prefix) ? (Int32)uniqueNameCounter[prefix] : 0;
+            Int32 number;
+            String namePrefix = String.Format("{0} {1} ", prefix, LocalText.TextBatchSettingsTypeCustom);
+            if (name.StartsWith(namePrefix) && Int32.TryParse(name.Substring(namePrefix.Length), out number))
+                counter = Math.Max(counter, number);
+            else
+                counter++;
+            uniqueNameCounter[prefix] = counter;
         }
 
 
