@@ -251,10 +251,9 @@ namespace Quarevel.Forms.Batch
                     break;
 
                 case EBatchSetNamingType.FolderName:
-                    // When Folder Name is disabled, the stored choice only re-enables it here. The
-                    // setter then saves the settings while the form is still being built.
+                    // When Folder Name is disabled, First File is selected instead.
                     if (StartWithFolderNameEnabled) this.StartWithFolderName = true;
-                    else this.StartWithFolderNameEnabled = true;
+                    else this.StartWithFileNameOfFirstImageInSet = true;
                     break;                                    
             }
             // The start/end pair is always restored, whatever the naming type, so one of them is
@@ -296,6 +295,8 @@ namespace Quarevel.Forms.Batch
             RegistryAccess.BatchSettings.ConcatenateDifferentiatingPart = !this.DontConcatenateDifferentiatingParts;
 
             RegistryAccess.BatchSettings.ResizeOutput = this.chkResize.Checked;
+            this.ValidateWidth(this, EventArgs.Empty);
+            this.ValidateHeight(this, EventArgs.Empty);
             RegistryAccess.BatchSettings.ResizeOutputWidth = int.Parse(this.txtWidth.Text);
             RegistryAccess.BatchSettings.ResizeOutputHeight = int.Parse(this.txtHeight.Text);
             RegistryAccess.BatchSettings.ResizeOutputProportionally = this.chkResizeShortEdge.Checked;
