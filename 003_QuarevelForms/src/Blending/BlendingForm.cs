@@ -544,7 +544,8 @@ namespace Quarevel.Forms.Blending
             }
             finally
             {
-                Cursor = Cursors.Default;
+                if (!InvokeRequired)
+                    Cursor = Cursors.Default;
             }
         }
 
