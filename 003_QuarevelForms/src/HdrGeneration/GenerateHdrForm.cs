@@ -1276,8 +1276,10 @@ namespace Quarevel.Forms.HdrGeneration {
 					if (valTemperature == -1) {balance = 1;}
 				}
 			// Selecting the index runs WhiteBalanceSelectedIndexChanged, which rewrites
-			// txtTemperature after the text set above.
+			// txtTemperature after the text set above, so a custom value is written again.
 			this.cbxWB.SelectedIndex = balance;
+			if( balance == 7 )
+				this.txtTemperature.Text = valTemperature.ToString();
 		}
 
 		
