@@ -520,7 +520,7 @@ namespace Quarevel.Forms.HdrGeneration
 				
 				if (this.automationHandler.HasProperty("AlignMaxShift"))
 				{
-					this.generator.AligmentMaxShiftProportion = this.automationHandler.IntProperty("AlignMaxShift");
+					this.generator.AligmentMaxShiftProportion = this.automationHandler.IntProperty("AlignMaxShift") / 100.0f;
 				}
 			}
 			this.generator.AlignmentCrop = !this.automationHandler.BoolProperty("AlignNoCrop");
@@ -670,8 +670,8 @@ namespace Quarevel.Forms.HdrGeneration
 
 				// The de-ghosting selection waits for the GenerateHdr thread
 				if (generator.GhostingType == EGhostingType.Selective
-					|| (automationHandler == null && generator.GhostingType == EGhostingType.Standard
-						|| automationHandler != null && automationHandler.BoolProperty("InteractiveHDRGeneration", false)))
+					|| (generator.GhostingType == EGhostingType.Standard
+						&& (automationHandler == null || automationHandler.BoolProperty("InteractiveHDRGeneration", false))))
 				{
 					// Started asynchronously so that Monitor.Wait in WaitForUnghost does not block
 					// the UI thread. The callback calls EndInvoke to complete the call, and it
