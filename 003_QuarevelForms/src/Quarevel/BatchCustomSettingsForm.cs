@@ -245,9 +245,10 @@ namespace Quarevel
                         setting.Settings = xmp;
                         AddSettings(LocalText.TextBatchSettingsTypeCustom, setting);
 
-                        // Each restored custom entry bumps the counter for its method. Example:
-                        // two restored Details Enhancer entries set the counter to 2, so the next
-                        // one is numbered 03. An unmatched method counts under the empty prefix.
+                        // Each restored custom entry raises the counter for its method to at least
+                        // the number in its name. Example: restored Details Enhancer entries 02 and
+                        // 03 set the counter to 3, so the next one is numbered 04. An unmatched
+                        // method counts under the empty prefix.
                         string settingsPrefix = "";
 
                         switch (setting.ProcessingMethod)
@@ -289,14 +290,14 @@ namespace Quarevel
                                 }
                         }
 
-                        if (!uniqueNameCounter.Contains(settingsPrefix))
-                        {
-                            uniqueNameCounter.Add(settingsPrefix, 1);
-                        }
+                        int counter = uniqueNameCounter.Contains(settingsPrefix) ? (int)uniqueNameCounter[settingsPrefix] : 0;
+                        int number;
+                        string namePrefix = String.Format("{0} {1} ", settingsPrefix, LocalText.TextBatchSettingsTypeCustom);
+                        if (setting.Name.StartsWith(namePrefix) && int.TryParse(setting.Name.Substring(namePrefix.Length), out number))
+                            counter = Math.Max(counter, number);
                         else
-                        {
-                            uniqueNameCounter[settingsPrefix] = (int)uniqueNameCounter[settingsPrefix] + 1;
-                        }
+                            counter++;
+                        uniqueNameCounter[settingsPrefix] = counter;
                     }
                 }
             }
