@@ -325,9 +325,9 @@ namespace Quarevel.Forms.ToneMapping
                 // The rounded panel's height becomes the command panel's bottom edge, so it ends
                 // exactly where the commands end.
                 this.roundedPanelMain.Size = new Size(this.roundedPanelMain.Width, this.panelCommand.Bottom);
-                // The form's height is set to the panel height, so formExtraHeight is not added
-                // back here.
-                this.Size = new Size(this.Width, this.roundedPanelMain.Height);
+                // The form's height is set to the panel height plus formExtraHeight, the stored
+                // title-bar and border height.
+                this.Size = new Size(this.Width, this.roundedPanelMain.Height + this.formExtraHeight);
             }
             finally
             {
