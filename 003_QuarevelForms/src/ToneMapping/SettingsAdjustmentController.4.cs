@@ -483,7 +483,7 @@ namespace Quarevel.Forms.ToneMapping
             {
                 SetAdjustmentsPanelPosition();
 
-                if (Screen.FromControl(presetForm).Equals(Screen.FromControl(tmForm))
+                if (presetForm != null && Screen.FromControl(presetForm).Equals(Screen.FromControl(tmForm))
                     && Screen.FromControl(tmForm).Equals(Screen.FromControl(MainForm.Instance)))
                 {
                     SetPresetThmbnailsPosition();
@@ -537,9 +537,9 @@ namespace Quarevel.Forms.ToneMapping
                 Size thumbnailSize = QuarevelLib.GetProportionalSize(lowResInputPhotosImageSize, 80);
                 thumbInputRowSize = thumbnailSize.Width * channels;
 
-                // The thumbnail is created with 3 channels at 8 bits, while its rows are sized by
-                // the input channel count.
-                thumbnailImages[i] = new PhotoImage(thumbnailSize.Width, thumbnailSize.Height, 3, 8);
+                // The thumbnail is created with the input channel count at 8 bits, matching how
+                // its rows are sized.
+                thumbnailImages[i] = new PhotoImage(thumbnailSize.Width, thumbnailSize.Height, channels, 8);
                 thumbnailImages[i].FileName = InputGenerator.InputPhotos[i].FileName;
 
                 PBuffer buffer = MemoryManager.AllocOptimal(thumbInputRowSize * thumbnailSize.Height, false);
