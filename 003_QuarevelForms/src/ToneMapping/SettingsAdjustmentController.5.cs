@@ -211,9 +211,12 @@ namespace Quarevel.Forms.ToneMapping
                 int[] tmpFixedExpoIndex = null;
 				if (processAsBatch)
 				{
-					imBig = MemoryManager.AllocMem((long)w * h * spp * numImages);
-					for (i = 0; i < numImages; i++)
-						InteropPM.pm_downsample(PS_Width, PS_Height, PS_Width*spp, w, h, w*spp, spp, 8, bigIm, i*PS_Width*PS_Height*spp, imBig, i*w*h*spp);
+					if (presetBlender == null)
+					{
+						imBig = MemoryManager.AllocMem((long)w * h * spp * numImages);
+						for (i = 0; i < numImages; i++)
+							InteropPM.pm_downsample(PS_Width, PS_Height, PS_Width*spp, w, h, w*spp, spp, 8, bigIm, i*PS_Width*PS_Height*spp, imBig, i*w*h*spp);
+					}
 					bigIm.Dispose();
 				}
 				else
@@ -394,13 +397,13 @@ namespace Quarevel.Forms.ToneMapping
 			if( ghostMask == null )
 				return null;
 
-			// The allocation covers every image's crop bits, but only one mask plane at 1 bit per
-			// sample is extracted. The buffer is freed if extraction throws, so the caller gets
-			// either a result or an exception.
+			// The allocation covers every image's crop bits, and every mask plane the ghost mask
+			// holds (one per fixed exposure) is extracted at 1 bit per sample. The buffer is freed
+			// if extraction throws, so the caller gets either a result or an exception.
 			PBuffer ghostCropMask = MemoryManager.AllocOptimal(((long)cropWidth * cropHeight) / 8 * InputGenerator.NbImages);
 			try{
 
-				InteropPM.extract_crop( 1, srcWidth, srcHeight, 1, srcWidth, 1, cropWidth, cropHeight, offsetX, offsetY, ghostMask, ghostCropMask );
+				InteropPM.extract_crop( (int)(ghostMask.Length / (((long)srcWidth * srcHeight + 7) / 8)), srcWidth, srcHeight, 1, srcWidth, 1, cropWidth, cropHeight, offsetX, offsetY, ghostMask, ghostCropMask );
 
 				return ghostCropMask;
 			}catch( Exception ){
