@@ -71,7 +71,7 @@ namespace Quarevel.Forms.ToneMapping
 
             #region Verify if curve's present for next steps...
 
-            hasSelectiveAdjustment = previewForm.HasSelectiveAdjustment;
+            hasSelectiveAdjustment = previewForm != null && previewForm.HasSelectiveAdjustment;
 
             #endregion
 
@@ -117,8 +117,8 @@ namespace Quarevel.Forms.ToneMapping
                             // Use the bigger buffer for contrast optimizer if the
                             // preview are different size:
                             bool useBiggerBuffer = isContrastOptimizerMap &&
-                                basePreviewW != basePreviewContrastOptimizerW &&
-                                basePreviewH != basePreviewContrastOptimizerH;
+                                (basePreviewW != basePreviewContrastOptimizerW ||
+                                basePreviewH != basePreviewContrastOptimizerH);
                             tmp.BlendingSourceImages = useBiggerBuffer ?
                                 GetContrastOptimizerBigBuffer() : basePreviewInputBuffer;
                         }
@@ -171,6 +171,10 @@ namespace Quarevel.Forms.ToneMapping
                                     numFloats, inputImage.SamplesPerPixel,
                                     exponentLut, gamma, percentil_white, delta,
                                     inputImage.ImageBuffer, originalImageBuffer);
+                                if (isContrastOptimizerMap)
+                                    inputImage.ImageBuffer.Dispose();
+                                if (tmp.BlendingSourceImages != null)
+                                    tmp.BlendingSourceImages.Dispose();
                                 tmp.BlendingSourceImages = originalImageBuffer;
 
                             }
@@ -349,6 +353,9 @@ namespace Quarevel.Forms.ToneMapping
             {
                 MiscUtils.TraceMsg("Got Crash Exception in Tone Mapping controller:\n{0}", ex);
                 MainForm.ShowCrashErrorMessage(ex.ToString());
+                previewRefreshDone.Set();
+                if (initialPreviewRefreshDone != null)
+                    initialPreviewRefreshDone.Set();
             }
             finally
             {
@@ -409,6 +416,19 @@ namespace Quarevel.Forms.ToneMapping
                     // Signal before throwing, so a thread waiting on previewRefreshDone is not
                     // left blocked by a failed preview.
                     previewRefreshDone.Set();
+                    if (initialPreviewRefreshDone == null)
+                    {
+                        previewUpdateSemaphore.Release();
+                    }
+                    updating = false;
+                    lock (previewUpdateSharedObj)
+                    {
+                        previewUpdatesRunning--;
+                        if (previewUpdatesRunning == 0 && allowGUIcalls && tmForm != null)
+                        {
+                            tmForm.EnableSettings(true);
+                        }
+                    }
                     throw new QuarevelException(String.Format(
                         "Error building preview:\n {0}\n",
                         (process as PhotoProcessor).LastException.ToString()));
@@ -472,8 +492,8 @@ namespace Quarevel.Forms.ToneMapping
                 if (initialPreviewRefreshDone == null)
                 {
                     // Pairs with the WaitOne in ToneMapPreview under the same null check and lets
-                    // the next queued preview thread run. On the failure path above this is
-                    // skipped, and the semaphore stays taken.
+                    // the next queued preview thread run. The failure path above releases it
+                    // itself.
                     previewUpdateSemaphore.Release();
                 }
 
@@ -619,6 +639,11 @@ namespace Quarevel.Forms.ToneMapping
             MiscUtils.TraceMsg("About to apply final tone mapping, really tone mapping: {0}", 
 				IsToneMapping );
             wasCropVisible = crop100Form != null && crop100Form.Visible;
+            bool wasTmVisible = tmForm != null && tmForm.Visible;
+            bool wasPreviewVisible = previewForm != null && previewForm.Visible;
+            bool wasPresetVisible = presetForm != null && presetForm.Visible;
+            bool wasHistoVisible = histoForm != null && histoForm.Visible;
+            bool wasBrushToolVisible = brushToolForm != null && brushToolForm.Visible;
 
             if (tmForm != null)
                 tmForm.Visible = false;
@@ -675,19 +700,28 @@ namespace Quarevel.Forms.ToneMapping
                     }
                     dlgOutput.FileName = modelImage.ShortFileNameNoExt;
                     // A cancelled save dialog aborts the final processing, and the windows hidden
-                    // above stay hidden.
+                    // above are shown again.
                     if (dlgOutput.ShowDialog() != DialogResult.OK)
                     {
+                        dlgOutput.Dispose();
+                        if (wasTmVisible) tmForm.Visible = true;
+                        if (wasPreviewVisible) previewForm.Visible = true;
+                        if (wasCropVisible) crop100Form.Visible = true;
+                        if (wasPresetVisible) presetForm.Visible = true;
+                        if (wasHistoVisible) histoForm.Visible = true;
+                        if (wasBrushToolVisible) brushToolForm.Visible = true;
                         return;
                     }
-                    // Filter index 1 maps to TIFF, index 2 to DNG, and any other index to JPEG.
-                    EImageFormatType outputFormat = ((dlgOutput.FilterIndex == 1) ?
-                        EImageFormatType.tiff : ((dlgOutput.FilterIndex == 2) ?
+                    // Filter index 1 is 16-bit TIFF, 2 is 8-bit TIFF, 4 is DNG, and any other index JPEG.
+                    EImageFormatType outputFormat = ((dlgOutput.FilterIndex == 1 || dlgOutput.FilterIndex == 2) ?
+                        EImageFormatType.tiff : ((dlgOutput.FilterIndex == 4) ?
                         EImageFormatType.dng : EImageFormatType.jpeg ));
 
                     finalMapper = new LargeFileToneMapper(
                         CurrentMapper.Method, modelImage.FileName,
                         dlgOutput.FileName, outputFormat);
+                    if (dlgOutput.FilterIndex == 2)
+                        finalMapper.OutputBits = 8;
 
                     dlgOutput.Dispose();
                 }
