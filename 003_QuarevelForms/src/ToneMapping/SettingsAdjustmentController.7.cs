@@ -62,6 +62,7 @@ namespace Quarevel.Forms.ToneMapping
 						PBuffer fitBuffer = MemoryManager.AllocOptimal(imgSize2);
 
 						PBuffer contrastOptimizerBuffer = null;
+						bool fitBufferOwned = false;
 						try
 						{
 							// This downsample writes packed rows (width * samples per pixel), not
@@ -76,6 +77,7 @@ namespace Quarevel.Forms.ToneMapping
 							basePreviewInput = new PhotoImage(fitSize.Width, fitSize.Height, input.SamplesPerPixel, input.BitsPerSample);
 							basePreviewInput.ImageFormat = input.ImageFormat;
 							basePreviewInput.ImageBuffer = fitBuffer;
+							fitBufferOwned = true;
 
 							bool update = true;
 
@@ -120,9 +122,10 @@ namespace Quarevel.Forms.ToneMapping
 						}
 						catch(Exception e)
 						{
-							// On failure, the buffers allocated in this block are released before
-							// rethrowing, so a partial rebuild does not keep them alive.
-							fitBuffer.Dispose();
+							// On failure, the buffers allocated in this block that no image owns yet
+							// are released before rethrowing, so a partial rebuild does not keep them alive.
+							if (!fitBufferOwned)
+								fitBuffer.Dispose();
 
 							if (contrastOptimizerBuffer != null)
 								contrastOptimizerBuffer.Dispose();
@@ -382,6 +385,7 @@ namespace Quarevel.Forms.ToneMapping
 						PBuffer bufferRestrided = MemoryManager.AllocMem(width * spp * height * (bitsPerSample >> 3), true);
 						InteropPM.copyAndConvertImageRows(width, height, stride, width * spp, spp, bitsPerSample, 0, buffer, 0, bufferRestrided, 0);
 						buffer = bufferRestrided;
+						stride = width * spp;
 					}
 
 					if (this.shouldStop)
@@ -394,7 +398,8 @@ namespace Quarevel.Forms.ToneMapping
 				}
 				catch
 				{
-					this.smoothColorImage.Dispose();
+					if (this.smoothColorImage != null)
+						this.smoothColorImage.Dispose();
 					this.smoothColorImage = null;
 				}
 			}
