@@ -448,7 +448,7 @@ namespace Quarevel.Forms.ToneMapping
                 float Gamma = 0.45f;
                 if(CurrentMapper.CoreRenderedMap != null)
                 {
-                  CurrentMapper.CoreRenderedMap.GetNewRef();
+                  CurrentMapper.CoreRenderedMap.GetNewRef().Dispose();
                 }
   
                 // WhitePoint is a percentage; e.g. 20 gives ExpComp 0.8, then divided by e raised
