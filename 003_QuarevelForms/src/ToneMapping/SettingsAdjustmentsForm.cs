@@ -1555,7 +1555,7 @@ namespace Quarevel.Forms.ToneMapping
                         // by one per repeat, and any other method restarts it at 1. Undo and redo
                         // use a chain length of 1 to tell a real method switch from a repeat.
                         if (methodsList.Count > 2 && methodsList[methodsList.Count - 1].Equals(methodsList[methodsList.Count - 2]))
-                            methodsChainLen.Add((int)methodsChainLen[methodsChainLen.Count - 2] + 1);
+                            methodsChainLen.Add((int)methodsChainLen[methodsChainLen.Count - 1] + 1);
                         else
                             methodsChainLen.Add(1);
                         methodsControlsList.Add(ctrlPreset);
