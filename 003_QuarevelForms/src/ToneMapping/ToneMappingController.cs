@@ -381,6 +381,7 @@ namespace Quarevel.Forms.ToneMapping
 			{
 				MiscUtils.TraceMsg("Got Crash Exception in Tone Mapping controller:\n{0}", e);
 				MainForm.ShowCrashErrorMessage(e.ToString());
+				previewRefreshDone.Set();
 			}
 		}
 
