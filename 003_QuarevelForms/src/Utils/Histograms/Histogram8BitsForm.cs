@@ -106,9 +106,9 @@ namespace Quarevel.Forms.Utils.Histograms
 
             int median = 0;
             int mean = 0;
-            // The original BitsPerSample is passed here, not the bitDepth adjusted above, although
-            // the histogram was built with that adjusted depth.
-            QuarevelLib.CalcMeanAndMedian(hstBrightValues, photo.Width, photo.Height, photo.BitsPerSample, ref mean, ref median);
+            // The bitDepth adjusted above is passed here, matching the depth the histogram was
+            // built with.
+            QuarevelLib.CalcMeanAndMedian(hstBrightValues, photo.Width, photo.Height, bitDepth, ref mean, ref median);
             lblMeanVal.Text = String.Format("{0}", mean);
             lblMedVal.Text = String.Format("{0}", median);
 
