@@ -1018,7 +1018,7 @@ namespace Quarevel.Forms.Utils.PostProcess
 
       this.Height += diff;
       btnReset.Top += diff;
-      btnDone.Top = btnReset.Top;
+      btnDone.Top += diff;
       btnCancel.Top = btnDone.Top;
       this.lineSeparator.Top = this.btnReset.Top - (int)(26 * GraphicsUtils.DpiRatioX);
       this.lineSeparator.BringToFront();
