@@ -103,9 +103,7 @@ namespace Quarevel.Forms.Utils.PostProcess
         private void SaveBeforeClosingCancelled(object sender, EventArgs args)
         {
             // Revert back to origial image in parent
-            parent.Photo.ImageBuffer = this.parent.Photo.BitsPerSample == 16 ? this.imageBuffer16.GetNewRef() : this.originalPhoto.ImageBuffer.GetNewRef();
-            parent.Photo.Width = this.originalPhoto.Width;
-            parent.Photo.Height = this.originalPhoto.Height;
+            this.RestoreSourceImage();
             this.UpdateInputImageForProcess(false);
 
             if (this.wasInStraighteningMode)
@@ -911,11 +909,18 @@ namespace Quarevel.Forms.Utils.PostProcess
         {
             try
             {
-                // The semaphore is not released on failure, so after an error later previews are
-                // skipped by the non-blocking wait; the event is still set so the waiting thread
-                // does not hang.
+                // On failure the semaphore and busy state are released and closing is re-enabled;
+                // the event is still set so the waiting thread does not hang.
                 if (state != EProcessDoneState.Finished)
                 {
+                    previewUpdateSemaphore.Release();
+                    lock (previewUpdateSharedObj)
+                    {
+                        previewUpdatesRunning--;
+                    }
+                    isProcessing = false;
+                    additionalRefreshRequested = false;
+                    postProcessForm.SetAllowClose(true);
                     previewRefreshDone.Set();
                     throw new QuarevelException(String.Format("Error building preview:\n {0}\n", (process as PhotoProcessor).LastException.ToString()));
                 }
@@ -1059,11 +1064,23 @@ namespace Quarevel.Forms.Utils.PostProcess
 
         public void RestoreSourceImage()
         {
-            // In 16-bit mode the parent gets the exact input buffer back; its size is taken from
-            // originalPhoto.
+            // In 16-bit mode the parent gets the input buffer back, cropped when a crop was
+            // applied; its size is taken from originalPhoto.
             if (is16bit)
             {
-                parent.Photo.ImageBuffer = imageBuffer16.GetNewRef();
+                if (cropHandler.IsCropped)
+                {
+                    PhotoImage source16 = new PhotoImage(this.uncroppedPhoto ?? this.originalPhoto);
+                    source16.BitsPerSample = 16;
+                    source16.ImageBuffer = MemoryManager.ClonePBuffer(imageBuffer16);
+                    cropHandler.CropImage(source16, cropHandler.CropRectangle);
+                    parent.Photo.ImageBuffer = source16.ImageBuffer.GetNewRef();
+                    source16.Dispose();
+                }
+                else
+                {
+                    parent.Photo.ImageBuffer = imageBuffer16.GetNewRef();
+                }
                 parent.Photo.BitsPerSample = 16;
             }
             else
