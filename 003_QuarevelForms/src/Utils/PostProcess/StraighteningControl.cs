@@ -144,12 +144,12 @@ namespace Quarevel.Forms.Utils.PostProcess
         {
             try
             {
-                // Only whole integers parse here, so a rotation value such as "+1.5" cancels
-                // validation and keeps focus in the box.
-                int val2 = int.Parse(((TextBox)sender).Text);
+                // Decimal numbers parse here, so a rotation value such as "+1.5" passes
+                // validation.
+                float val2 = float.Parse(((TextBox)sender).Text);
                 if (val2 < -100 || val2 > 100)
                 {
-                    // Out-of-range integers are clamped to -100..100 and rewritten with an
+                    // Out-of-range values are clamped to -100..100 and rewritten with an
                     // explicit sign, so "+250" becomes "+100" and validation still passes.
                     if (val2 < -100)
                         val2 = -100;
@@ -163,7 +163,7 @@ namespace Quarevel.Forms.Utils.PostProcess
             catch (Exception)
             {
                 // Cancelling keeps focus in the text box and skips ValueValidated, so float.Parse
-                // there only sees text that parsed as an integer.
+                // there only sees text that parsed as a number.
                 e.Cancel = true;
             }
         }
