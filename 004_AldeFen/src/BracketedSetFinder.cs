@@ -144,7 +144,7 @@ namespace AldeFen
 
                     // Shots without exposure, aperture or a capture time cannot be placed in a
                     // bracket and are left out of every set.
-                    if (info.Exposure > 0.0 && info.Aperture > 0.0 && info.Timestamp != ExifInfo.MissingDateTime)
+                    if (info.Exposure > 0.0 && !double.IsInfinity(info.Exposure) && info.Aperture > 0.0 && info.Timestamp != ExifInfo.MissingDateTime)
                     {
                         if (tmpSet.Count > 0)
                         {
