@@ -131,7 +131,7 @@ namespace AldeFen
                 {
                     return DateTime.ParseExact(date,
                                                 "yyyy:MM:dd HH:mm:ss",
-                                                System.Globalization.DateTimeFormatInfo.CurrentInfo,
+                                                System.Globalization.CultureInfo.InvariantCulture,
                                                 System.Globalization.DateTimeStyles.AllowWhiteSpaces);
                 }
                 catch (FormatException)
