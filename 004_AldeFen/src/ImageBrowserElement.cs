@@ -149,7 +149,8 @@ namespace AldeFen
 
                     // From here the unmodified HDR copy lives on as preview and ends up as
                     // calcThumb, so it must not be disposed with calc.
-                    preview = calc;
+                    preview = new PhotoImage(calc);
+                    preview.ImageBuffer = calc.GetImageBufferCopy();
                     PhotoImage gammaCalc = ApplyGammaToHdr(calc);
                     calc.Dispose();
                     calc = gammaCalc;
@@ -242,6 +243,8 @@ namespace AldeFen
             {
                 if (calc != null)
                     calc.Dispose();
+                if (preview != null)
+                    preview.Dispose();
                 if (display != null)
                     display.Dispose();
             }
