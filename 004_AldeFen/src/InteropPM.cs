@@ -102,11 +102,11 @@ namespace AldeFen
             public static extern unsafe int GetProfileForDC(int dc, int* lenProfileBuf, byte* nameBuf);
             
             /// <summary>
-            /// The ANSI entry point is used, so the string arguments and the text regions of
-            /// DISPLAY_DEVICE are single-byte. iDevNum is an index, and callers enumerate by
+            /// The wide-character entry point is used, so the string arguments and the text regions of
+            /// DISPLAY_DEVICE are UTF-16. iDevNum is an index, and callers enumerate by
             /// increasing it until the call returns false.
             /// </summary>
-            [DllImport("user32", EntryPoint="EnumDisplayDevicesA")]
+            [DllImport("user32", EntryPoint="EnumDisplayDevicesW", CharSet = CharSet.Unicode)]
             public static extern bool EnumDisplayDevices(string lpDevice, int iDevNum, ref Cms.DISPLAY_DEVICE lpDisplayDevice, int dwFlags);
             
             /// <summary>
