@@ -741,7 +741,6 @@ namespace AldeFen
 
 			if (bps == 32)
 			{
-				var normalizedBuffer = MemoryManager.AllocMem((long)(h * w * 4));
 				// For 32-bit data the image uses the mapped shared memory directly as its buffer,
 				// with no copy. The histogram and pixel dimensions are therefore computed from the
 				// external memory.
@@ -1174,7 +1173,16 @@ namespace AldeFen
 
 				// convert to 8 bit if what the user prefers
 				if (Load16As8 == true)
-					ReduceBitDepth(true, 8);
+				{
+					if (GlobalIndex >= 0)
+						ReduceBitDepth(true, 8);
+					else
+					{
+						// The pixels are still in buf, not in ImageBuffer.
+						InteropPM.from16to8(Width, Height, SamplesPerPixel, Width * SamplesPerPixel * 2, buf, 0L);
+						bps = 8;
+					}
+				}
 				// Enforce buffer/stride size when converting a full size high rez RAW or a global buffer
 				if ((imageFormat == EImageFormatType.FileFormatRaw) && (GlobalIndex < 0)
 					&& (RawConvertFillsRowStride == true) && ((Width % 4) != 0))
@@ -2866,7 +2874,10 @@ namespace AldeFen
 			// In the 8-bit global buffer each slot is half the 16-bit size. For example, index 3
 			// with 8000000 bytes gives offset 12000000.
 			long offset = GlobalIndex * GetBoundedImageBufferSize(isBatch) / 2;
-			InteropPM.from16to8(w, h, spp, lineLength * 2, GlobalImageBuffer, offset);
+			if (GlobalIndex >= 0)
+				InteropPM.from16to8(w, h, spp, lineLength * 2, GlobalImageBuffer, offset);
+			else
+				InteropPM.from16to8(w, h, spp, lineLength * 2, ImageBuffer, 0L);
 
 			bps = newBps;
 		}
@@ -3237,6 +3248,8 @@ namespace AldeFen
 					pixelVal = 0;
 				histogramData[pixelVal]++;
 				j += im_spp;
+				if (((i + 1) % img.Width) == 0)
+					j += img.RowStride - img.Width * im_spp;
 			}
 
 			// Ported lines from imageViewerCtrl (to ensure SS is identical to UI
