@@ -940,6 +940,7 @@ namespace AldeFen.Processing
 			catch (Exception e)
 			{
 				MiscUtils.TraceMsg("({0}) Exception processing photo: {1}", Name, e);
+				throw;
 			}
 			finally
 			{
