@@ -469,7 +469,7 @@ namespace AldeFen.Processing
 					string[] names = new string[Images2Batch[0].Length];
 					for (int i=0; i < Images2Batch[0].Length; i++)
 					{
-						names[i] = Images2Batch[0][i].FileName;
+						names[i] = Images2Batch[0][i]?.FileName;
 					}
 					return names;
 				}
@@ -539,7 +539,8 @@ namespace AldeFen.Processing
 				{
 					foreach (PhotoImage img in set)
 					{
-						allFilenames.Add(img.FileName);
+						if (img != null)
+							allFilenames.Add(img.FileName);
 					}
 				}
 
@@ -636,20 +637,20 @@ namespace AldeFen.Processing
 			int currentBatchSet = 0;
 			foreach (PhotoImage[] set in Images2Batch)
 			{
-				// The preview size comes from the first photo of the set. Every photo in the set
-				// is downsampled to this size, with width and height swapped per photo if its
-				// orientation differs.
-				Size origSize = set[0].Size;
-				Size previewSize = GetSizeForMegaPixels(origSize, 2.7f);
-
-				// A preview is made only when both dimensions shrink. Sources already at or below
-				// about 2.7 MP are loaded at full size, and the original object is used as the
-				// input.
-				bool resizePreview = (previewSize.Width < origSize.Width && previewSize.Height < origSize.Height);
 				bool exceptionCaught = false;
 
 				try
 				{
+					// The preview size comes from the first photo of the set. Every photo in the set
+					// is downsampled to this size, with width and height swapped per photo if its
+					// orientation differs.
+					Size origSize = set[0].Size;
+					Size previewSize = GetSizeForMegaPixels(origSize, 2.7f);
+
+					// A preview is made only when both dimensions shrink. Sources already at or below
+					// about 2.7 MP are loaded at full size, and the original object is used as the
+					// input.
+					bool resizePreview = (previewSize.Width < origSize.Width && previewSize.Height < origSize.Height);
 					List<PhotoImage> inputPhotos = new List<PhotoImage>(set.Length);
 					float blackLevel = 0;
 					bool isRaw = false;
@@ -819,7 +820,7 @@ namespace AldeFen.Processing
 				}
 				catch (Exception exc)
 				{
-					BracketErrors.Add(String.Format(LocalText.TextBatchPreviewErrorProcessingSet, set[0].ShortFileName, exc.Message));
+					BracketErrors.Add(String.Format(LocalText.TextBatchPreviewErrorProcessingSet, (set[0] != null ? set[0].ShortFileName : String.Empty), exc.Message));
 					exceptionCaught = true;
 				}
 
@@ -831,7 +832,8 @@ namespace AldeFen.Processing
 					if (AllPhotoFileNames != null)
 					{
 						foreach (PhotoImage pi in set)
-							AllPhotoFileNames.Remove(pi.FileName);
+							if (pi != null)
+								AllPhotoFileNames.Remove(pi.FileName);
 					}
 
 					if (OneHdrGenerationFailed != null)
