@@ -367,7 +367,7 @@ namespace AldeFen.Processing
 					if (NbImages > 0 && m_inputPhotos[0].ExifBuffer == null)
 						return 0;
 
-					float[] times = GetDelta();
+					float[] times = (float[])GetDelta().Clone();
 					// Keys are the exposure values, so duplicate values keep only the last index
 					// written; equal exposures map to a single photo.
 					Hashtable h = new Hashtable(times.Length);
@@ -377,7 +377,7 @@ namespace AldeFen.Processing
 						h[times[i]] = i;
 					}
 
-					// Sorting happens in place on the array GetDelta returned, and the middle
+					// Sorting happens in place on a copy of the array GetDelta returned, and the middle
 					// value picks the photo. With five photos, times[2] after sorting is the
 					// median exposure.
 					Array.Sort(times);
@@ -551,7 +551,7 @@ namespace AldeFen.Processing
 				{
 					// The source offset is taken from each photo's own bounded size and global
 					// index, because the photos may have been loaded at different sizes.
-					offSetSrc = (long)pi.BoundedSize.Width * pi.BoundedSize.Height * spp * pi.GlobalIndex;
+					offSetSrc = (long)pi.BoundedSize.Width * pi.BoundedSize.Height * spp * (bpsIn >> 3) * pi.GlobalIndex;
 				}
 
 				InteropPM.CropAndMoveImage(
@@ -853,6 +853,7 @@ namespace AldeFen.Processing
 					pi.GlobalImageBuffer = newBuff;
 				}
 
+				imagesBuffer.Dispose();
 				imagesBuffer = newBuff;
 			}
 
@@ -1247,6 +1248,7 @@ namespace AldeFen.Processing
 					PBuffer snap = MemoryManager.AllocMem(dstSize, false);
 					if (snap == null)
 					{
+						newImagesBufferForCrop.Dispose();
 						break;
 					}
 
@@ -1262,6 +1264,7 @@ namespace AldeFen.Processing
 						0, 0,
 						newImagesBufferForCrop,
 						snap);
+					newImagesBufferForCrop.Dispose();
 
 
 
@@ -1273,9 +1276,11 @@ namespace AldeFen.Processing
 							imagesBuffer,
 							iImage * dstSize,
 							dstSize);
+						snap.Dispose();
 					}
 					else
 					{
+						snap.Dispose();
 						break;
 					}
 				}
