@@ -300,6 +300,8 @@ namespace AldeFen.Processing.Settings
         {
             Brightness =
                 Contrast =
+                Darks =
+                Shadows =
                 Magenta =
                 Purple =
                 Blue =
