@@ -198,7 +198,7 @@ namespace AldeFen.Processing.Settings
                                                   {
                                                       ValueEV = relativeEV,
                                                       ExposureSide = side,
-                                                      IndexOrderByIncreasingEV = sortedIndex[i],
+                                                      IndexOrderByIncreasingEV = Array.IndexOf(sortedIndex, i),
                                                       WhiteBalance = new WhiteBalanceValue()
                                                   };
                 photosWB.Add(wb);
