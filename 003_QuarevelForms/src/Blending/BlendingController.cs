@@ -317,8 +317,8 @@ namespace Quarevel.Forms.Blending
 			this.blendingForm = new BlendingForm();
 
 			// The preview blend runs asynchronously. The form's thumbnails and the pano flag need
-			// its result, so this thread blocks until PreviewBuilt signals the handle. If
-			// PreviewBuilt throws before Set, or the blend start fails, this wait never returns.
+			// its result, so this thread blocks until PreviewBuilt signals the handle, which a
+			// failed start or a failing PreviewBuilt signals too.
 			this.BuildPreviewImage(this.CurrentMethod);
 			this.builtPreviewEventHandle.WaitOne();
 
@@ -390,9 +390,9 @@ namespace Quarevel.Forms.Blending
 
 				// generate the thumbnails from the original images
 				Size thumbSize = this.GetPreviewSize(72);
-				// Thumbnails are always 3 samples at 8 bits, whatever the source has. That only
-				// matches the extractor when the source spp is 3.
-				this.thumbImages[k] = new PhotoImage(thumbSize.Width, thumbSize.Height, 3, 8);
+				// Thumbnails have the source's samples per pixel at 8 bits, as the extractor
+				// writes them.
+				this.thumbImages[k] = new PhotoImage(thumbSize.Width, thumbSize.Height, original.SamplesPerPixel, 8);
 				this.thumbImages[k].FileName = original.FileName;
 				this.thumbImages[k].ImageBuffer = this.ExtractPreviewBuf(k, thumbSize, inputsPBuffer, false, true);
 			}
@@ -623,6 +623,7 @@ namespace Quarevel.Forms.Blending
 				lock (this.previewSync)
 					this.previewRunning = false;
 				this.BlenderPreview.LastException = e;
+				this.builtPreviewEventHandle.Set();
 			}
 		}
 
@@ -698,6 +699,7 @@ namespace Quarevel.Forms.Blending
 			catch (Exception e)
 			{
 				MainForm.ShowCrashErrorMessage(e.ToString());
+				this.builtPreviewEventHandle.Set();
 			}
 			finally
 			{
