@@ -3619,8 +3619,8 @@ namespace Quarevel.Forms.Batch
 				int frameLength = a[bracketIndex].Length;
 				for (int frameIndex = 0; frameIndex < frameLength; frameIndex++)
 				{
-					if (a[bracketIndex][frameIndex].FileName 
-							!= b[bracketIndex][frameIndex].FileName)
+					if (a[bracketIndex][frameIndex]?.FileName 
+							!= b[bracketIndex][frameIndex]?.FileName)
 						return false;
 				}
 			}
