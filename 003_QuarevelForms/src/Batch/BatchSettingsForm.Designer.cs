@@ -1083,6 +1083,10 @@ namespace Quarevel.Forms.Batch {
 			}
 
 			cbxWhiteBalance.SelectedIndex = index;
+			// Selecting Custom writes 6500, so a custom value is written again.
+			if (index == 7) {
+				this.txtTemperature.Text = valTemperature.ToString();
+			}
 		}
 
 		private void ButtonPreviewSampleClick(object sender, System.EventArgs e) {
