@@ -183,6 +183,8 @@ namespace Quarevel.Forms.Batch.SingleFile
     protected override void OnClosed(EventArgs e)
     {
       base.OnClosed(e);
+      ValidateWidth(this, EventArgs.Empty);
+      ValidateHeight(this, EventArgs.Empty);
     }
 
 
