@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using AldeFen;
 using AldeFen.Processing;
 using AldeFen.Processing.Batch;
 using AldeFen.Processing.Settings;
+using Quarevel.Forms.Batch;
 using Quarevel.Misc;
 using Xunit;
 
@@ -57,6 +59,33 @@ namespace QuarevelPro.Tests
             Assert.Equal(EProcessDoneState.Success, ProcessingTests.Run(batch));
             using (Bitmap adjusted = new Bitmap(batch.OutputPath + "Set02Adjust.tif"))
                 Assert.Equal(new Size(32, 24), adjusted.Size);
+        }
+
+        [Fact]
+        public void UnevenLastSetOfTheBatchPreviewKeepsEveryPhoto()
+        {
+            string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Brackets");
+            string[] names = Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal).ToArray();
+            // Seven photos grouped by three as the batch preview does: the last set is one photo.
+            MultiBracketController sets3 = new MultiBracketController(names, new MultiBracketController.BatchProcessingOptions { NumberOfImagesPerSet = 3 });
+            Assert.Equal(names, sets3.AllPhotoFileNames);
+        }
+
+        [Fact]
+        public void NamingOptionsClosedWithAWidthThatIsNoNumberKeepTheLastWidthAndSaveTheHeight()
+        {
+            using (new SettingsKeeper(@"Software\Quarevel"))
+            {
+                RegistryAccess.BatchSettings.ResizeOutputWidth = 1600;
+                RegistryAccess.BatchSettings.ResizeOutputHeight = 1000;
+                NamingOptionsForm form = new NamingOptionsForm();
+                form.Show();
+                ((TextBox)UserActions.Find(form, "txtWidth")).Text = "16OO";
+                ((TextBox)UserActions.Find(form, "txtHeight")).Text = "900";
+                form.Close();
+                Assert.Equal(1600, RegistryAccess.BatchSettings.ResizeOutputWidth);
+                Assert.Equal(900, RegistryAccess.BatchSettings.ResizeOutputHeight);
+            }
         }
     }
 }

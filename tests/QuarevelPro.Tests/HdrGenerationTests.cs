@@ -80,6 +80,10 @@ namespace QuarevelPro.Tests
             PhotoImage reopened = new PhotoImage(hdr.FileName);
             Assert.Equal(new Size(W, H), reopened.Size);
             Assert.Equal(Radiance(hdr, 40, 5), Radiance(reopened, 40, 5));
+
+            // Selective deghosting with no region drawn fails, and the run says so.
+            generator.GhostingType = EGhostingType.Selective;
+            Assert.Equal(EProcessDoneState.Error, ProcessingTests.Run(generator));
             foreach (Bitmap shot in shots)
                 shot.Dispose();
         }
