@@ -37,7 +37,7 @@ namespace PluginHost
 
             // Host setting: where QuarevelPro.exe is; the plug-in still checks the file it finds there.
             PluginRegistry.QuarevelProPath = Environment.GetEnvironmentVariable("QUAREVELPRO_DIR")
-                ?? Path.GetFullPath(Path.Combine(hostFolder, "../../../../../005_Quarevel/bin/Debug/net48"));
+                ?? Path.GetFullPath(Path.Combine(hostFolder, "../../../../../Quarevel/bin/Debug/net48"));
 
             PluginAction action = plugin.GetEditingActions(new Dictionary<string, int> { { "variants", files.Length } }).First();
             Console.WriteLine("action: " + action.Name + " (" + action.Id + ")");
