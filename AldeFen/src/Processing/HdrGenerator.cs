@@ -379,7 +379,7 @@ namespace AldeFen.Processing
 
 
 			// Init for the hdr generation
-			float[] mmm = new float[3];
+			float[] minMaxAverage = new float[3];
 			progress = 0;
 			ProgressMeter.SetProgress(LocalText.TextTxtCombiHdr, progress, NumSteps);
 			float[] pParam = new float[60];
@@ -388,15 +388,15 @@ namespace AldeFen.Processing
 
 
 			EExposureInfo eInfo = ExifMissing();
-			int lsteMbv = 0;
+			int returnCode = 0;
 			// EV is guessed from image medians only when the option is on and exposure info
 			// reports EWithEv. The guess overwrites deltaT.
 			if (GuessMultipleEV && eInfo == EExposureInfo.EWithEv)
 			{
 				//if eInfo == EWithEv this means exif info is present, i.e. buffer has been initialize in feed
 				int[] medians = new int[NbImages];
-				lsteMbv = InteropPM.ImageMedian(NbImages, w, h, w * spp, spp, bpsIn, imagesBuffer, medians);
-				lsteMbv = InteropPM.GuessEV(0, NbImages, 0, medians, deltaT);
+				returnCode = InteropPM.ImageMedian(NbImages, w, h, w * spp, spp, bpsIn, imagesBuffer, medians);
+				returnCode = InteropPM.GuessEV(0, NbImages, 0, medians, deltaT);
 			}
 
 
@@ -486,7 +486,7 @@ namespace AldeFen.Processing
 					int iii = 0;
 					for (; iii < NbImages; ++iii) indexFixedExpo[iii] = -1;
 
-					int ppp = 0;
+					int photoIndex = 0;
 
 
 					long inL0 = 0;
@@ -528,7 +528,7 @@ namespace AldeFen.Processing
 							GhostMask = MemoryManager.AllocMem((long)Math.Ceiling((long)w * h / 8.0), false);
 							GhostMask.ForceAllocation();
 							pParam[0] = GhostingStrength;
-							lsteMbv = InteropPM.pm_ghost_detect(pParam, NbImages, w, h, spp, bpsIn, 0, -1, deltaT, imagesBuffer, ghostMask);
+							returnCode = InteropPM.pm_ghost_detect(pParam, NbImages, w, h, spp, bpsIn, 0, -1, deltaT, imagesBuffer, ghostMask);
 						}
 						catch (System.OutOfMemoryException mex)
 						{
@@ -587,20 +587,20 @@ namespace AldeFen.Processing
 							// first appearance. cntExpo counts them.
 							for (ii = 0; ii < coordGhostedRects.Length; ++ii)
 							{
-								ppp = photoAssignedGhostedRects[ii];
+								photoIndex = photoAssignedGhostedRects[ii];
 								if (cntExpo == 0)
 								{
-									indexFixedExpo[0] = ppp;
+									indexFixedExpo[0] = photoIndex;
 									++cntExpo;
 								}
 								else
 								{
 									for (cntImg = 0; cntImg < NbImages; ++cntImg)
-										if (ppp == indexFixedExpo[cntImg]) break;
+										if (photoIndex == indexFixedExpo[cntImg]) break;
 
 									if (cntImg == NbImages)
 									{
-										indexFixedExpo[cntExpo] = ppp;
+										indexFixedExpo[cntExpo] = photoIndex;
 										++cntExpo;
 									}
 								}
@@ -618,9 +618,9 @@ namespace AldeFen.Processing
 							for (ii = 0; ii < coordGhostedRects.Length; ++ii)
 							{
 								byte[] curMask = coordGhostedRects[ii];
-								ppp = photoAssignedGhostedRects[ii];
+								photoIndex = photoAssignedGhostedRects[ii];
 								for (cntImg = 0; cntImg < cntExpo; ++cntImg)
-									if (ppp == indexFixedExpo[cntImg]) break;
+									if (photoIndex == indexFixedExpo[cntImg]) break;
 								inL0 = 0;
 								// Each rectangle's mask is ORed into the slot of its photo, with
 								// the bit offset converted to bytes by shifting right 3.
@@ -662,12 +662,12 @@ namespace AldeFen.Processing
 								throw new System.OutOfMemoryException(LocalText.TextMsgOutOfMemoryDeghosting, mex);
 							}
 
-							float[] nTmrg = new float[1 << bpsIn];
+							float[] linearisationCurve = new float[1 << bpsIn];
 							MiscUtils.TraceMsg("About to call pm_hdr_merge for blending: k={0}, w={1}, h={2}, spp={3}, bps={4}", NbImages, w, h, spp, bpsIn);
-							lsteMbv = InteropPM.pm_hdr_merge(HandleCallBack, 0, (int)NbImages, w, h, spp, bpsIn,  0, nTmrg, -1, deltaT, imagesBuffer, mmm, tempBuffer, cntExpo * fullL0);
-							MiscUtils.TraceMsg("pm_hdr_merge returned: {0}", lsteMbv);
+							returnCode = InteropPM.pm_hdr_merge(HandleCallBack, 0, (int)NbImages, w, h, spp, bpsIn,  0, linearisationCurve, -1, deltaT, imagesBuffer, minMaxAverage, tempBuffer, cntExpo * fullL0);
+							MiscUtils.TraceMsg("pm_hdr_merge returned: {0}", returnCode);
 
-							nTmrg = null;
+							linearisationCurve = null;
 
 							GC.Collect();
 
@@ -717,7 +717,7 @@ namespace AldeFen.Processing
 								// 1 and does not run.
 								for (iii = NbImages / 2 > 0 ? NbImages / 2 : 1; iii < NbImages; iii++)
 								{
-									lsteMbv = InteropWrapper.EnhanceRawConvertedImage(
+									returnCode = InteropWrapper.EnhanceRawConvertedImage(
 											nbProc,
 											w,
 											h,
@@ -733,7 +733,7 @@ namespace AldeFen.Processing
 
 							RemoveImagesBuffer(null);
 
-							MiscUtils.TraceMsg("About to call pm_deghost: cntExpo={0}(+1) w={1}, h={2}, lenPyram={3}\nindexFixedExpo={4}\nnormExpos={5}\nmmm={6}", cntExpo, w, h, cnt, MiscUtils.DumpArray(indexFixedExpo), MiscUtils.DumpArray(normExpos), MiscUtils.DumpArray(mmm));
+							MiscUtils.TraceMsg("About to call pm_deghost: cntExpo={0}(+1) w={1}, h={2}, lenPyram={3}\nindexFixedExpo={4}\nnormExpos={5}\nmmm={6}", cntExpo, w, h, cnt, MiscUtils.DumpArray(indexFixedExpo), MiscUtils.DumpArray(normExpos), MiscUtils.DumpArray(minMaxAverage));
 							InteropPMStructs.optim_param_struct prm;
 							prm.nbProc = nbProc;
 							prm.readFromDisk = 0;
@@ -745,7 +745,7 @@ namespace AldeFen.Processing
 							prm.tempFile3 = null;
 							prm.tempFile4 = null;
 							prm.tempFile5 = null;
-							lsteMbv = InteropPM.pm_deghost(
+							returnCode = InteropPM.pm_deghost(
 								prm,
 								HandleCallBack,
 								pParam,
@@ -763,7 +763,7 @@ namespace AldeFen.Processing
 								tempBuffer,
 								indexFixedExpo,
 								ghostMask,
-								mmm,
+								minMaxAverage,
 								this.IsPreview ? hdrBuf : imagesBuffer
 							);
 							// The full-size deghost writes into imagesBuffer. It is then copied
@@ -774,17 +774,17 @@ namespace AldeFen.Processing
 								imagesBuffer.Dispose();
 								imagesBuffer = null;
 							}
-							MiscUtils.TraceMsg("pm_deghost returned: {0}", lsteMbv);
+							MiscUtils.TraceMsg("pm_deghost returned: {0}", returnCode);
 
 							// The smart_ret_out_of_memory code is mapped to a dedicated exception.
 							// Any other negative return is treated as a processing error.
-							if (lsteMbv == (int)EErrorCode.smart_ret_out_of_memory)
+							if (returnCode == (int)EErrorCode.smart_ret_out_of_memory)
 							{
 								throw new Quarevel.Misc.Exceptions.OutOfMemoryHdrGenerationDeghost();
 							}
-							else if (lsteMbv < 0)
+							else if (returnCode < 0)
 							{
-								throw new Quarevel.Misc.Exceptions.ProcessException(lsteMbv);
+								throw new Quarevel.Misc.Exceptions.ProcessException(returnCode);
 							}
 						}
 						finally
@@ -809,10 +809,10 @@ namespace AldeFen.Processing
 				{
 					MiscUtils.TraceMsg("({0}) About to merge to HDR", this.Name);
 					// Finally we generate the HDR image
-					float[] tmfs = new float[1 << bpsIn];
+					float[] linearisationCurve = new float[1 << bpsIn];
 					try
 					{
-						lsteMbv = InteropPM.pm_hdr_merge(HandleCallBack, 0, (int)NbImages, w, h, spp, bpsIn, 0, tmfs, -1, deltaT, imagesBuffer, mmm, hdrBuf, 0L);
+						returnCode = InteropPM.pm_hdr_merge(HandleCallBack, 0, (int)NbImages, w, h, spp, bpsIn, 0, linearisationCurve, -1, deltaT, imagesBuffer, minMaxAverage, hdrBuf, 0L);
 					}
 					catch (System.OutOfMemoryException mex)
 					{
@@ -827,13 +827,13 @@ namespace AldeFen.Processing
 					}
 
 				ProgressMeter.SetProgress(1, 1);
-					tmfs = null;
+					linearisationCurve = null;
 
 					GC.Collect();
 
-				if (lsteMbv < 0)
+				if (returnCode < 0)
 				{
-					throw new QuarevelException(string.Format("Error while merging to HDR: {0}", lsteMbv));
+					throw new QuarevelException(string.Format("Error while merging to HDR: {0}", returnCode));
 				}
 
 				if (InputPhoto.IsRaw && !InputPhoto.Info.IsNonRawDNG)
@@ -847,7 +847,7 @@ namespace AldeFen.Processing
 					InteropPM.fClassementCroissant((int)NbImages, normDt, ordre);
 					for (iii = NbImages / 2 > 0 ? NbImages / 2 : 1; iii < NbImages; iii++)
 					{
-						lsteMbv = InteropWrapper.EnhanceRawConvertedImage(nbProc,
+						returnCode = InteropWrapper.EnhanceRawConvertedImage(nbProc,
 								w,
 								h,
 								(w * spp),
@@ -866,7 +866,7 @@ namespace AldeFen.Processing
 
 				MiscUtils.TraceMsg("({0}) Creating results HDR image", this.Name);
 				PhotoImage result = new PhotoImage((int)w, (int)h, 3, 32, EImageFormatType.EHDR, EPhotoImageType.EHDRImage);
-				result.PixelDimensions = mmm;
+				result.PixelDimensions = minMaxAverage;
 				//setting the image buffer of the result
 				result.ImageBuffer = PBuffer.GetNewRef(hdrBuf);
 				// Raws that were not flipped on load are rotated here, with width and height
@@ -903,9 +903,9 @@ namespace AldeFen.Processing
 
 				// Generate HDR result
 				MiscUtils.TraceMsg("({0}) Finalizing HDR image", this.Name);
-				result.PixelMin = mmm[0];
-				result.PixelMax = mmm[1];
-				result.PixelAverage = mmm[2];
+				result.PixelMin = minMaxAverage[0];
+				result.PixelMax = minMaxAverage[1];
+				result.PixelAverage = minMaxAverage[2];
 				result.SetHdrPixelDimensions();
 
 				result.SetHdrHistogram();
