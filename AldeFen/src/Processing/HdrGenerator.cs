@@ -549,7 +549,7 @@ namespace AldeFen.Processing
 							// deltaT itself.
 							float[] dt = new float[deltaT.Length];
 							for (iii = 0; iii < deltaT.Length; ++iii) dt[iii] = deltaT[iii];
-							InteropPM.fClassementCroissant((int)NbImages, dt, ordre);
+							InteropPM.fClassementCroissant(NbImages, dt, ordre);
 							indexFixedExpo[0] = ordre[NbImages / 2];
 						}
 
@@ -563,7 +563,7 @@ namespace AldeFen.Processing
 							int[] photoList = null;
 							byte[][] maskList = null;
 							int maskCount;
-							bool maskRead = InteropWrapper.GetGhostMaskBitmaps(GhostingMaskFile, (int)w, (int)h, out maskCount, out photoList, out maskList);
+							bool maskRead = InteropWrapper.GetGhostMaskBitmaps(GhostingMaskFile, w, h, out maskCount, out photoList, out maskList);
 							if (maskRead) // successfully read ghosting mask info
 							{
 								MiscUtils.TraceMsg("HdrGenerator: Ghost mask file {0} read", GhostingMaskFile);
@@ -664,7 +664,7 @@ namespace AldeFen.Processing
 
 							float[] linearisationCurve = new float[1 << bpsIn];
 							MiscUtils.TraceMsg("About to call pm_hdr_merge for blending: k={0}, w={1}, h={2}, spp={3}, bps={4}", NbImages, w, h, spp, bpsIn);
-							returnCode = InteropPM.pm_hdr_merge(HandleCallBack, 0, (int)NbImages, w, h, spp, bpsIn,  0, linearisationCurve, -1, deltaT, imagesBuffer, minMaxAverage, tempBuffer, cntExpo * fullL0);
+							returnCode = InteropPM.pm_hdr_merge(HandleCallBack, 0, NbImages, w, h, spp, bpsIn,  0, linearisationCurve, -1, deltaT, imagesBuffer, minMaxAverage, tempBuffer, cntExpo * fullL0);
 							MiscUtils.TraceMsg("pm_hdr_merge returned: {0}", returnCode);
 
 							linearisationCurve = null;
@@ -673,7 +673,7 @@ namespace AldeFen.Processing
 
 							float[] normDt = new float[deltaT.Length];
 							for (iii = 0; iii < deltaT.Length; ++iii) normDt[iii] = deltaT[iii];
-							InteropPM.fClassementCroissant((int)NbImages, normDt, ordre);
+							InteropPM.fClassementCroissant(NbImages, normDt, ordre);
 
 							float[] normExpos = new float[NbImages];
 							outL0 = 0;
@@ -812,7 +812,7 @@ namespace AldeFen.Processing
 					float[] linearisationCurve = new float[1 << bpsIn];
 					try
 					{
-						returnCode = InteropPM.pm_hdr_merge(HandleCallBack, 0, (int)NbImages, w, h, spp, bpsIn, 0, linearisationCurve, -1, deltaT, imagesBuffer, minMaxAverage, hdrBuf, 0L);
+						returnCode = InteropPM.pm_hdr_merge(HandleCallBack, 0, NbImages, w, h, spp, bpsIn, 0, linearisationCurve, -1, deltaT, imagesBuffer, minMaxAverage, hdrBuf, 0L);
 					}
 					catch (System.OutOfMemoryException mex)
 					{
@@ -844,7 +844,7 @@ namespace AldeFen.Processing
 					float[] normDt = new float[deltaT.Length];
 					int iii;
 					for (iii = 0; iii < deltaT.Length; ++iii) normDt[iii] = deltaT[iii];
-					InteropPM.fClassementCroissant((int)NbImages, normDt, ordre);
+					InteropPM.fClassementCroissant(NbImages, normDt, ordre);
 					for (iii = NbImages / 2 > 0 ? NbImages / 2 : 1; iii < NbImages; iii++)
 					{
 						returnCode = InteropWrapper.EnhanceRawConvertedImage(nbProc,
@@ -865,7 +865,7 @@ namespace AldeFen.Processing
 				}
 
 				MiscUtils.TraceMsg("({0}) Creating results HDR image", this.Name);
-				PhotoImage result = new PhotoImage((int)w, (int)h, 3, 32, EImageFormatType.EHDR, EPhotoImageType.EHDRImage);
+				PhotoImage result = new PhotoImage(w, h, 3, 32, EImageFormatType.EHDR, EPhotoImageType.EHDRImage);
 				result.PixelDimensions = minMaxAverage;
 				//setting the image buffer of the result
 				result.ImageBuffer = PBuffer.GetNewRef(hdrBuf);
