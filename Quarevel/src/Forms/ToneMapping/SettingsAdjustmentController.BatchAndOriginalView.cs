@@ -80,11 +80,10 @@ namespace Quarevel.Forms.ToneMapping
             for(int i = 0; i < tmpImags.Length; i++)
               tmpImags[i] = new PhotoImage(currentSet.PreviewSize.Width, currentSet.PreviewSize.Height, 3, 8);
             
-            foreach(var b in this.blenders)
+            foreach(var blender in this.blenders)
             {
-              var pp = (PhotoProcessor)b;
-              pp.InputPhotos = tmpImags;
-              pp.InputPhotosBuffer = BracketController.GetCurrentBigBuffer().GetNewRef();
+              blender.InputPhotos = tmpImags;
+              blender.InputPhotosBuffer = BracketController.GetCurrentBigBuffer().GetNewRef();
             }
           }
           // The contrast optimizer was built from the old input; dropping it forces a rebuild for
@@ -387,9 +386,9 @@ namespace Quarevel.Forms.ToneMapping
           // Exposure order is computed once and cached in orderedPhotos.
           if(orderedPhotos == null)
           {
-            var pi = InputGenerator.GetDelta();
+            var deltas = InputGenerator.GetDelta();
             orderedPhotos = new int[exposureCount];
-            InteropPM.fClassementCroissant(exposureCount, pi, orderedPhotos);
+            InteropPM.fClassementCroissant(exposureCount, deltas, orderedPhotos);
           }
           // Middle of the sorted list; e.g. with 5 exposures index 2 is used. An out-of-range
           // value falls back to the first exposure.

@@ -467,11 +467,11 @@ namespace Quarevel.Forms.ToneMapping
 			bool applyBlendingOnly = false;
 			if (isInBrushMode)
 			{
-				SharedProcessingSettings sharedProcessingSettings = null;
-				SharedProcessingSettings sharedProcessingSettings2 = null;
-				sharedProcessingSettings2 = ((!IsToneMapping) ? tmForm.GetSliderSettings() : tmForm.CurrentToneMappingControl.CurrentSettings);
-				sharedProcessingSettings = ((!isInColorMode) ? sharedProcessingSettings2.GetBlendingSettings() : sharedProcessingSettings2.GetColorSettings());
-				previewForm.SetCurrentLocalAdjustmentSettings(sharedProcessingSettings);
+				SharedProcessingSettings localAdjustmentSettings = null;
+				SharedProcessingSettings sliderSettings = null;
+				sliderSettings = ((!IsToneMapping) ? tmForm.GetSliderSettings() : tmForm.CurrentToneMappingControl.CurrentSettings);
+				localAdjustmentSettings = ((!isInColorMode) ? sliderSettings.GetBlendingSettings() : sliderSettings.GetColorSettings());
+				previewForm.SetCurrentLocalAdjustmentSettings(localAdjustmentSettings);
 			}
 			else
 			{
@@ -500,10 +500,10 @@ namespace Quarevel.Forms.ToneMapping
 				// if they are equal, nothing else changed.
 				if (((SharedProcessingSettings)xmpSettings).BlendOpacity != ((SharedProcessingSettings)previousUpdateSettings).BlendOpacity)
 				{
-					SharedProcessingSettings sharedProcessingSettings3 = (SharedProcessingSettings)(object)xmpSettings.GetCopy();
-					SharedProcessingSettings sharedProcessingSettings4 = (SharedProcessingSettings)(object)previousUpdateSettings.GetCopy();
-					sharedProcessingSettings3.BlendOpacity = sharedProcessingSettings4.BlendOpacity;
-					if (((object)sharedProcessingSettings3).Equals((object)sharedProcessingSettings4))
+					SharedProcessingSettings currentCopy = (SharedProcessingSettings)xmpSettings.GetCopy();
+					SharedProcessingSettings previousCopy = (SharedProcessingSettings)previousUpdateSettings.GetCopy();
+					currentCopy.BlendOpacity = previousCopy.BlendOpacity;
+					if (currentCopy.Equals(previousCopy))
 					{
 						applyBlendingOnly = true;
 					}

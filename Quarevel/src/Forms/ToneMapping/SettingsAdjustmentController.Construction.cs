@@ -243,23 +243,23 @@ namespace Quarevel.Forms.ToneMapping
 
             // In unified fit-to-window mode the fit calculation sets the zoom level. Otherwise the
             // stored level is clamped to the preview's minimum and maximum zoom.
-            int num = RegistryAccess.ToneMappingPreviewZoomLevel;
+            int zoomLevel = RegistryAccess.ToneMappingPreviewZoomLevel;
             if (RegistryAccess.PreviewSizeFitToWindow && RegistryAccess.IsUnifiedMode)
             {
-                float num3 ;
-                this.CalculatePreviewFitSize(out num, out num3);
+                float fitZoomFactor ;
+                this.CalculatePreviewFitSize(out zoomLevel, out fitZoomFactor);
             }
             else
             {
-                if (num > previewForm.MaximumZoomLevel)
+                if (zoomLevel > previewForm.MaximumZoomLevel)
                 {
-                    num = previewForm.MaximumZoomLevel;
+                    zoomLevel = previewForm.MaximumZoomLevel;
                 }
-                else if (num < previewForm.MinimumZoomLevel)
+                else if (zoomLevel < previewForm.MinimumZoomLevel)
                 {
-                    num = previewForm.MinimumZoomLevel;
+                    zoomLevel = previewForm.MinimumZoomLevel;
                 }
-                previewZoomLevel = num;
+                previewZoomLevel = zoomLevel;
             }
             // The ratio is worked out again from the final zoom level before the first preview is
             // built.
@@ -484,7 +484,7 @@ namespace Quarevel.Forms.ToneMapping
             {
                 this.FitPreview(null, new EventArgs());
             }
-            previewForm.SetZoomLevel(num);
+            previewForm.SetZoomLevel(zoomLevel);
             // If the preview's minimum width plus the settings panel does not fit the main client
             // area, a smaller minimum width is used.
             if (previewForm.MinimumSize.Width + tmForm.Width > MainForm.Instance.RealClientSize.Width)

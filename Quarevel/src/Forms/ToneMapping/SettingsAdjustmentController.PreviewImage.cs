@@ -675,13 +675,13 @@ namespace Quarevel.Forms.ToneMapping
 								InteropWrapper.GetExpLut(lut);
 
 								// need to destandardize
-								float gamma = 1;
-								float gammapow = 0.45f;
-								// For example, a white point of 2 gives a black point of 0.98.
-								float blackpoint = (100.0f - CurrentMapper.CurrentSettings.WhitePoint) / (100.0f);
-								gamma = blackpoint / (float)Math.Exp((double)this.percentileWhitePoint);
+								float scale = 1;
+								float gamma = 0.45f;
+								// For example, a white point of 2 gives a clip value of 0.98.
+								float clip = (100.0f - CurrentMapper.CurrentSettings.WhitePoint) / (100.0f);
+								scale = clip / (float)Math.Exp((double)this.percentileWhitePoint);
 
-								InteropPM.generateOriginalFromHDR(modelImage.Width, modelImage.Height, rowStrideUnpadded, modelImage.SamplesPerPixel, lut, gammapow, blackpoint, gamma, modelImage.ImageBuffer, restrided);
+								InteropPM.generateOriginalFromHDR(modelImage.Width, modelImage.Height, rowStrideUnpadded, modelImage.SamplesPerPixel, lut, gamma, clip, scale, modelImage.ImageBuffer, restrided);
 
 								srcout = restrided;
 							}
@@ -768,10 +768,10 @@ namespace Quarevel.Forms.ToneMapping
 				else if (!CurrentMapper.NeedsBlending)
 					crop.BlendingSourceImages = null;
 
-				bool re = previewForm.HasSelectiveAdjustment;
-				crop.HasSelectiveAdjustment = re;
+				bool hasSelectiveAdjustment = previewForm.HasSelectiveAdjustment;
+				crop.HasSelectiveAdjustment = hasSelectiveAdjustment;
 
-				if (re)
+				if (hasSelectiveAdjustment)
 				{
 					if (crop.LocalAdjustmentMap != null)
 						crop.LocalAdjustmentMap.Dispose();

@@ -29,7 +29,7 @@ namespace Quarevel.Forms.ToneMapping
             bool isToneMapping = IsToneMapping;
 
             AldeFen.Processing.ToneMapper tmp = null;
-            AldeFen.Processing.Blender bnp = null;
+            AldeFen.Processing.Blender blender = null;
             bool hasSelectiveAdjustment;
 
             #endregion
@@ -64,7 +64,7 @@ namespace Quarevel.Forms.ToneMapping
             }
             else
             {
-                bnp = blenders[nCurIdx];
+                blender = blenders[nCurIdx];
             }
 
             #endregion
@@ -275,71 +275,71 @@ namespace Quarevel.Forms.ToneMapping
                     }
                     else
                     {
-                        previousUpdateSettings = (BlendingSettings)bnp.CurrentSettings.Clone();
+                        previousUpdateSettings = (BlendingSettings)blender.CurrentSettings.Clone();
 
                         // A non-positive dynamic range falls back to 5000.
                         if (InputGenerator.OutputPhoto.DynamicRange > 0)
-                            bnp.DynamicRange = (long)InputGenerator.OutputPhoto.DynamicRange;
+                            blender.DynamicRange = (long)InputGenerator.OutputPhoto.DynamicRange;
                         else
-                            bnp.DynamicRange = 5000;
+                            blender.DynamicRange = 5000;
 
                         // Set the local adjustment mask, if any
-                        bnp.HasSelectiveAdjustment = hasSelectiveAdjustment;
+                        blender.HasSelectiveAdjustment = hasSelectiveAdjustment;
                         if (hasSelectiveAdjustment)
                         {
-                            bnp.LocalAdjustmentMap = previewForm.LocalAdjustmentMap;
-                            bnp.SelectionParametersList = previewForm.SelectionParametersList;
+                            blender.LocalAdjustmentMap = previewForm.LocalAdjustmentMap;
+                            blender.SelectionParametersList = previewForm.SelectionParametersList;
                         }
                         else
                         {
-                            bnp.LocalAdjustmentMap = null;
-                            bnp.SelectionParametersList = null;
+                            blender.LocalAdjustmentMap = null;
+                            blender.SelectionParametersList = null;
                         }
 
-                        bnp.OnlyReplacement = onlyReplacement;
+                        blender.OnlyReplacement = onlyReplacement;
 
                         // This is the preview-to-source scale. For example, a 1000-pixel-wide
                         // preview of a 4000-pixel-wide source gives 0.25. A zero-width model gives
                         // 1.
-                        float previewFactor =
+                        float previewToSourceRatio =
                             modelImage.Width > 0 ?
                             ((float)CurrentBasePreviewSize.Width / modelImage.Width) : 1.0f;
-                        bnp.IsIntegre = false;
-                        bnp.IsPreview = true;
-                        bnp.IsLoupe = false;
-                        bnp.PreviewToSourceRatio = previewFactor;
+                        blender.IsIntegre = false;
+                        blender.IsPreview = true;
+                        blender.IsLoupe = false;
+                        blender.PreviewToSourceRatio = previewToSourceRatio;
 
-                        bnp.RelativeEV = relativeEvArr;
+                        blender.RelativeEV = relativeEvArr;
 
                         // This parameters tells the core to replace a portion of the image
                         // with the previous processed image without processing the rest.
                         // Used when adjusting a little bit during a GnS
                         if (onlyReplacement)
-                            bnp.SavedProcessedBuffer = PBuffer.GetNewRef(savedTonemapBuffer);
+                            blender.SavedProcessedBuffer = PBuffer.GetNewRef(savedTonemapBuffer);
 
-                        bnp.IsBrushStrokeDrawing = this.isBrushDrawing;
-                        bnp.BrushStrokeRectCoords = Rectangle.Empty;
+                        blender.IsBrushStrokeDrawing = this.isBrushDrawing;
+                        blender.BrushStrokeRectCoords = Rectangle.Empty;
 
                         if (isBrushDrawing)
                         {
                             Rectangle rect = previewForm.GetLastBrushStrokeCoords();
                             if (rect.IsEmpty)
                             {
-                                bnp.IsBrushStrokeDrawing = false;
+                                blender.IsBrushStrokeDrawing = false;
                             }
                             else
                             {
-                                bnp.BrushStrokeRectCoords = rect;
-                                bnp.RenderedPreviewImage = this.savedTonemapBuffer;
+                                blender.BrushStrokeRectCoords = rect;
+                                blender.RenderedPreviewImage = this.savedTonemapBuffer;
                             }
                             this.isBrushDrawing = false;
                         }
                         if (allowGUIcalls)
-                            bnp.StartProcess(new ProcessingDoneHandler(PreviewToneMapped));
+                            blender.StartProcess(new ProcessingDoneHandler(PreviewToneMapped));
                         else
                         {
-                            bnp.ExecuteProcess();
-                            PreviewToneMapped(bnp, EProcessDoneState.Success);
+                            blender.ExecuteProcess();
+                            PreviewToneMapped(blender, EProcessDoneState.Success);
                         }
                     }
                     // Saving parameters for undo-redo...
