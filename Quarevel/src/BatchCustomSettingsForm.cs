@@ -10,7 +10,6 @@ using ZaltaNix;
 using Quarevel.Forms;
 using Quarevel.Forms.Batch;
 using Quarevel.Forms.ToneMapping;
-using Fastening = Quarevel.Misc.EProcessingMethod;
 using Quarevel.Forms.CustomizedTitleBars;
 using AldeFen;
 using AldeFen.Processing.Batch;
@@ -196,12 +195,12 @@ namespace Quarevel
 
                     if (setting.Name == LocalText.TextPresetThumbnailsFusionAuto)
                     {
-                        setting.ProcessingMethod = (int)Fastening.Fusion;
+                        setting.ProcessingMethod = (int)EProcessingMethod.Fusion;
                     }
                     else
                         if (setting.Name == LocalText.TextFileBatchAve)
                         {
-                            setting.ProcessingMethod = (int)Fastening.Average;
+                            setting.ProcessingMethod = (int)EProcessingMethod.Average;
                         }
                     else
                     {
@@ -253,37 +252,37 @@ namespace Quarevel
 
                         switch (setting.ProcessingMethod)
                         {
-                            case (int)Fastening.DetailsEnhancer:
+                            case (int)EProcessingMethod.DetailsEnhancer:
                                 {
                                     settingsPrefix = LocalText.TextMethodNameDetailsEnhancer;
                                     break;
                                 }
 
-                            case (int)Fastening.ToneCompressor:
+                            case (int)EProcessingMethod.ToneCompressor:
                                 {
                                     settingsPrefix = LocalText.TextMethodNameToneCompressor;
                                     break;
                                 }
 
-                            case (int)Fastening.ContrastOptimizer:
+                            case (int)EProcessingMethod.ContrastOptimizer:
                                 {
                                     settingsPrefix = LocalText.TextMethodNameContrastOptimizer;
                                     break;
                                 }
 
-                            case (int)Fastening.BlendingAdjust:
+                            case (int)EProcessingMethod.BlendingAdjust:
                                 {
                                     settingsPrefix = LocalText.TextMethodNameBlendingAdjust;
                                     break;
                                 }
 
-                            case (int)Fastening.BlendingIntensive:
+                            case (int)EProcessingMethod.BlendingIntensive:
                                 {
                                     settingsPrefix = LocalText.TextMethodNameBlendingIntensive;
                                     break;
                                 }
 
-                            case (int)Fastening.BlendingRealistic:
+                            case (int)EProcessingMethod.BlendingRealistic:
                                 {
                                     settingsPrefix = LocalText.TextMethodNameBlendingRealistic;
                                     break;
@@ -477,7 +476,7 @@ namespace Quarevel
 
                         setting.Settings = (XmpSettings)frmDetailsEnhancer.DetailsEnhancerUserControl.CurrentSettings.Clone();
                         setting.Name = GenerateSettingsName(LocalText.TextMethodNameDetailsEnhancer);
-                        setting.ProcessingMethod = (int)Fastening.DetailsEnhancer;
+                        setting.ProcessingMethod = (int)EProcessingMethod.DetailsEnhancer;
 
                         break;
                     }
@@ -489,7 +488,7 @@ namespace Quarevel
 
                         setting.Settings = (XmpSettings)frmContrastOptimizer.ContrastOptimizerUserControl.CurrentSettings.Clone();
                         setting.Name = GenerateSettingsName(LocalText.TextMethodNameContrastOptimizer);
-                        setting.ProcessingMethod = (int)Fastening.ContrastOptimizer;
+                        setting.ProcessingMethod = (int)EProcessingMethod.ContrastOptimizer;
                         break;
                     }
 
@@ -500,7 +499,7 @@ namespace Quarevel
 
                         setting.Settings = (XmpSettings)frmToneCompressor.ToneCompressorUserControl.CurrentSettings.Clone();
                         setting.Name = GenerateSettingsName(LocalText.TextMethodNameToneCompressor);
-                        setting.ProcessingMethod = (int)Fastening.ToneCompressor;
+                        setting.ProcessingMethod = (int)EProcessingMethod.ToneCompressor;
                         break;
                     }
 
@@ -511,7 +510,7 @@ namespace Quarevel
 
                         setting.Settings = (XmpSettings)frmAdjust.AdjustUserControl.CurrentSettings.Clone();
                         setting.Name = GenerateSettingsName(LocalText.TextMethodNameBlendingAdjust);
-                        setting.ProcessingMethod = (int)Fastening.BlendingAdjust;
+                        setting.ProcessingMethod = (int)EProcessingMethod.BlendingAdjust;
                         break;
                     }
 
@@ -521,7 +520,7 @@ namespace Quarevel
                         this.frmRealistic.ShowDialog();
                         setting.Settings = (XmpSettings)frmRealistic.RealisticUserControl.CurrentSettings.Clone();
                         setting.Name = GenerateSettingsName(LocalText.TextMethodNameBlendingRealistic);
-                        setting.ProcessingMethod = (int)Fastening.BlendingRealistic;
+                        setting.ProcessingMethod = (int)EProcessingMethod.BlendingRealistic;
                         break;
                     }
 
@@ -532,7 +531,7 @@ namespace Quarevel
 
                         setting.Settings = (XmpSettings)frmIntensive.IntensiveUserControl.CurrentSettings.Clone();
                         setting.Name = GenerateSettingsName(LocalText.TextMethodNameBlendingIntensive);
-                        setting.ProcessingMethod = (int)Fastening.BlendingIntensive;
+                        setting.ProcessingMethod = (int)EProcessingMethod.BlendingIntensive;
                         break;
                     }
             }
@@ -631,7 +630,7 @@ namespace Quarevel
 
             switch (key)
             {
-                case (int)Fastening.DetailsEnhancer:
+                case (int)EProcessingMethod.DetailsEnhancer:
                     {
                         this.frmDetailsEnhancer.SetDefault();
                         this.frmDetailsEnhancer.DetailsEnhancerUserControl.CurrentSettings = (ToneMappingSettings)customSettingsValue;
@@ -650,7 +649,7 @@ namespace Quarevel
                         break;
                     }
 
-                case (int)Fastening.ToneCompressor:
+                case (int)EProcessingMethod.ToneCompressor:
                     {
                         this.frmToneCompressor.SetDefault();
                         this.frmToneCompressor.ToneCompressorUserControl.CurrentSettings = (ToneMappingSettings)customSettingsValue;
@@ -669,7 +668,7 @@ namespace Quarevel
                         break;
                     }
 
-                case (int)Fastening.ContrastOptimizer:
+                case (int)EProcessingMethod.ContrastOptimizer:
                     {
                         this.frmContrastOptimizer.SetDefault();
                         this.frmContrastOptimizer.ContrastOptimizerUserControl.CurrentSettings = (ToneMappingSettings)customSettingsValue;
@@ -688,7 +687,7 @@ namespace Quarevel
                         break;
                     }
 
-                case (int)Fastening.BlendingAdjust:
+                case (int)EProcessingMethod.BlendingAdjust:
                     {
                         this.frmAdjust.SetDefault();
                         this.frmAdjust.AdjustUserControl.CurrentSettings = (BlendingSettings)customSettingsValue;
@@ -707,7 +706,7 @@ namespace Quarevel
                         break;
                     }
 
-                case (int)Fastening.BlendingIntensive:
+                case (int)EProcessingMethod.BlendingIntensive:
                     {
                         this.frmIntensive.SetDefault();
                         this.frmIntensive.IntensiveUserControl.CurrentSettings = (BlendingSettings)customSettingsValue;
@@ -726,7 +725,7 @@ namespace Quarevel
                         break;
                     }
 
-                case (int)Fastening.BlendingRealistic:
+                case (int)EProcessingMethod.BlendingRealistic:
                     {
                         this.frmRealistic.SetDefault();
                         this.frmRealistic.RealisticUserControl.CurrentSettings = (BlendingSettings)customSettingsValue;

@@ -10,7 +10,6 @@ using Quarevel.Utils;
 using Quarevel.Forms.Utils;
 using Quarevel.Forms.Utils.PostProcess;
 using Quarevel.Forms.Notifications;
-using Pjx = ZaltaNix.Utils.ThreadSafeAccess;
 
 namespace Quarevel.Forms.HdrGeneration
 {
