@@ -1780,8 +1780,7 @@ namespace AldeFen
 		/// <param name="compress"></param>
 		public bool SaveAsExr(bool compress)
 		{
-			bool ok = (InteropWrapper.WriteExr(photoFileName, w, h, compress ? 4 : 3, ImageBuffer)>0);
-			return ok;
+			return InteropWrapper.WriteExr(photoFileName, w, h, compress ? 4 : 3, ImageBuffer)>0;
 		}
 
 		/// <summary>
@@ -1790,8 +1789,7 @@ namespace AldeFen
 		/// <returns></returns>
 		public bool SaveAsFloatingPointTiff()
 		{
-			bool ok = (InteropWrapper.WriteFloatingPointTiff(photoFileName, w, h, 1, ImageBuffer)>0);
-			return ok;
+			return InteropWrapper.WriteFloatingPointTiff(photoFileName, w, h, 1, ImageBuffer)>0;
 		}
 
 		/// <summary>

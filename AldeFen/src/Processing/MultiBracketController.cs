@@ -410,9 +410,7 @@ namespace AldeFen.Processing
 
 		public PBuffer GetCurrentBigBuffer()
 		{
-			BracketedSet bs = GetCurrentBracketedSet();
-			PBuffer buf = bs.PreviewBigBuffer;
-			return buf;
+			return GetCurrentBracketedSet().PreviewBigBuffer;
 		}
 
 		public BracketedSet GetBracketedSetForIndex(int setIdx)

@@ -417,7 +417,7 @@ namespace Quarevel.Forms.ToneMapping
 			previewForm.EnableZoomButtons = true;
 			tmForm.EnableSettings(value: true);
 			previewForm.SetPhoto(previewLdr.GetNewRef(), previewFactor);
-			((DisplayableImageControl)previewForm.DisplayImage).ZoomFactor = previewFactor;
+			previewForm.DisplayImage.ZoomFactor = previewFactor;
 			if (histoForm != null)
 			{
 				histoForm.SetHistogram();
@@ -685,7 +685,7 @@ namespace Quarevel.Forms.ToneMapping
 			SettingsAdjustmentsForm settingsAdjustmentsForm = null;
 			Screen screen = Screen.FromControl(previewForm);
 			bool presetsAdjacent = presetsDocked || previewForm.Right == presetForm.Left || previewForm.Left == presetForm.Right || presetForm.Left == 0 || presetForm.Right == screen.WorkingArea.Right;
-			bool settingsAdjacent = settingsDockType != 0 || previewForm.Left == tmForm.Right || previewForm.Right == tmForm.Left || tmForm.Left == 0 || tmForm.Right == screen.WorkingArea.Right;
+			bool settingsAdjacent = settingsDockType != SettingsDockType.None || previewForm.Left == tmForm.Right || previewForm.Right == tmForm.Left || tmForm.Left == 0 || tmForm.Right == screen.WorkingArea.Right;
 			if (presetForm.Visible && Screen.FromControl(presetForm).Equals(screen) && presetsAdjacent)
 			{
 				presetThumbnails = presetForm;

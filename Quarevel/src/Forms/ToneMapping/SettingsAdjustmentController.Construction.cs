@@ -280,7 +280,7 @@ namespace Quarevel.Forms.ToneMapping
             SetMaxAndMinZoomLevels();
             previewForm.CropRectangle = new Rectangle(new Point(0, 0), CalculateCropSize());
             previewForm.DisplayImage.DrawingMode = ZaltaNix.DisplayableImageControl.EDrawingMode.Free;
-            previewForm.DownsizeSourcePhotosForPreview((int)prevSize.Width, (int)prevSize.Height, 1f);
+            previewForm.DownsizeSourcePhotosForPreview(prevSize.Width, prevSize.Height, 1f);
             // A hidden main form is still maximized, so its client size stays usable for laying
             // out the other windows.
             if (this.automationHandler != null && this.automationHandler.HideMainForm)

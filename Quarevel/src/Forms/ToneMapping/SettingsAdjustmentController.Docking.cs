@@ -217,7 +217,7 @@ namespace Quarevel.Forms.ToneMapping
                 displayShift = 0; //jump to the left margin
             }
 
-            ((DisplayableImageControl)previewForm.DisplayImage).ImageOffset = new Point(displayShift, 0);
+            previewForm.DisplayImage.ImageOffset = new Point(displayShift, 0);
 
             // the preview window may be displaced later when non-tone mapping options are changed, let's make room for that
             newPreviewClientSize.Height = newPreviewClientSize.Height + (previewForm.ClientSize.Height - previewForm.MaxPreviewImageRectangle.Bottom);
@@ -262,7 +262,7 @@ namespace Quarevel.Forms.ToneMapping
                 }
             }
 
-            ((DisplayableImageControl)previewForm.DisplayImage).CenterImageVertical = previewForm.Height == previewForm.MinimumSize.Height;
+            previewForm.DisplayImage.CenterImageVertical = previewForm.Height == previewForm.MinimumSize.Height;
         }
 
         private void SetPreviewFormSize()
@@ -288,8 +288,7 @@ namespace Quarevel.Forms.ToneMapping
 
         private void SetPreviewFormPosition()
         {
-            Rectangle availableBounds = MaximumPreviewFormBounds;
-            previewForm.LocationInParent = availableBounds.Location;
+            previewForm.LocationInParent = MaximumPreviewFormBounds.Location;
         }
 
         /// <summary>

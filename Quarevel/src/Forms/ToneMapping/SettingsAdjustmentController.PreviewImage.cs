@@ -194,17 +194,16 @@ namespace Quarevel.Forms.ToneMapping
 
 							foreach (Imaging.Processing.Blender blender in this.blenders)
 							{
-								Imaging.Processing.PhotoProcessor p = (Imaging.Processing.PhotoProcessor)blender;
-								p.InputPhotos = srcs;
+								blender.InputPhotos = srcs;
 								// Each blender gets its own reference to the preview mask rather
 								// than the shared PBuffer itself.
-								p.GhostMask = PBuffer.GetNewRef(previewMask);
-								p.IndexFixedExpo = InputGenerator.IndexFixedExpo;
-								p.CheckIntegrity();
+								blender.GhostMask = PBuffer.GetNewRef(previewMask);
+								blender.IndexFixedExpo = InputGenerator.IndexFixedExpo;
+								blender.CheckIntegrity();
 
 								// This is assigned after CheckIntegrity, which therefore runs
 								// against the new photos and mask with the big buffer not yet set.
-								p.InputPhotosBuffer = basePreviewInputBuffer;
+								blender.InputPhotosBuffer = basePreviewInputBuffer;
 							}
 
 							// Crop Input Photos
@@ -212,8 +211,8 @@ namespace Quarevel.Forms.ToneMapping
 							for (int i=0 ; i < srcs.Length ; i++)
 								cropSrcs[i] = new PhotoImage(CropSize, CropSize, modelImage.SamplesPerPixel, 8);
 
-							((Imaging.Processing.PhotoProcessor)this.cropBlender).InputPhotos = cropSrcs;
-							((Imaging.Processing.PhotoProcessor)this.cropBlender).IndexFixedExpo = InputGenerator.IndexFixedExpo;
+							this.cropBlender.InputPhotos = cropSrcs;
+							this.cropBlender.IndexFixedExpo = InputGenerator.IndexFixedExpo;
 						}
 					}
 
@@ -696,7 +695,7 @@ namespace Quarevel.Forms.ToneMapping
 
 							if (nbImages == 1)
 							{
-								concatBuffer = MemoryManager.AllocMem(((long)nbImages * (long)cropSize1));
+								concatBuffer = MemoryManager.AllocMem(((long)nbImages * cropSize1));
 
 								PBuffer buff = null;
 
@@ -753,16 +752,16 @@ namespace Quarevel.Forms.ToneMapping
 							else
 								crop.BlendingSourceImages = concatBuffer;
 
-							((Imaging.Processing.PhotoProcessor)crop).RelativeEV = ((Imaging.Processing.PhotoProcessor)CurrentMapper).RelativeEV;
+							crop.RelativeEV = CurrentMapper.RelativeEV;
 						}
 						else
 							return;
 					}
 					else
 					{
-						((Imaging.Processing.PhotoProcessor)crop).CoordGhostedRects = null;
-						((Imaging.Processing.PhotoProcessor)crop).PhotoAssignedGhostedRects = null;
-						((Imaging.Processing.PhotoProcessor)crop).InputPhotosBuffer = null;
+						crop.CoordGhostedRects = null;
+						crop.PhotoAssignedGhostedRects = null;
+						crop.InputPhotosBuffer = null;
 					}
 				}
 				else if (!CurrentMapper.NeedsBlending)

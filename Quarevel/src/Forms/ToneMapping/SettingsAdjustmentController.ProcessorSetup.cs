@@ -25,7 +25,7 @@ namespace Quarevel.Forms.ToneMapping
 
 			// This is an integer division, so the rounding count is truncated. The preview ratio
 			// must be nonzero, or it throws.
-			int roundings = minRatioToOriginal / (int)convertSizeTypeToRatio( this.previewSizeType );
+			int roundings = minRatioToOriginal / convertSizeTypeToRatio( this.previewSizeType );
 			Size szPrevThumb1st = AldeFen.QuarevelLib.GetBasePreviewSize(modelImage.Size, roundings);
 
 			int w = szPrevThumb1st.Width, h = szPrevThumb1st.Height;
@@ -608,7 +608,7 @@ namespace Quarevel.Forms.ToneMapping
 				previewFormInitSize = previewForm.DisplayImage.Size;
 
 			Size initPrevFormImageSize = AldeFen.QuarevelLib.GetProportionalSize(modelImage.Size, previewForm.DisplayImage.Size);
-			int initDimension = modelImage.IsVertical ? (int)initPrevFormImageSize.Height : (int)initPrevFormImageSize.Width;
+			int initDimension = modelImage.IsVertical ? initPrevFormImageSize.Height : initPrevFormImageSize.Width;
 			initPreviewDimension = initPrevFormImageSize;
 
 			// For vertical images the reference size is 0.75 of the height, and the limits below

@@ -471,13 +471,13 @@ namespace Quarevel.Forms.ToneMapping
                         {
                             MemoryManager.CopyPBuffer(
                                 processor.SavedProcessedBuffer, 0, savedTonemapBuffer, 0,
-                                (long)processor.SavedProcessedBuffer.Length);
+                                processor.SavedProcessedBuffer.Length);
                         }
                         else
                         {
                             MemoryManager.CopyPBuffer(
                                 processor.SavedProcessedBuffer, 0, savedTonemapBuffer, 0,
-                                (long)processor.SavedProcessedBuffer.Length);
+                                processor.SavedProcessedBuffer.Length);
                         }
                     }
                     processor.SavedProcessedBuffer = null;
@@ -525,11 +525,7 @@ namespace Quarevel.Forms.ToneMapping
                             zoomChangeRequested = false;
                         }
                         settingsChanged = false;
-                        Rectangle brushStrokeRc = Rectangle.Empty;
-
-                        brushStrokeRc = processor.BrushStrokeRectCoords;
-
-                        previewForm.SetPhoto(previewLdr.GetNewRef(), previewFactor, brushStrokeRc);
+                        previewForm.SetPhoto(previewLdr.GetNewRef(), previewFactor, processor.BrushStrokeRectCoords);
                     }
                 }
 
@@ -539,7 +535,7 @@ namespace Quarevel.Forms.ToneMapping
                 }
                 if (histoForm != null)
                 {
-                    histoForm.CurrentProcessor = (PhotoProcessor)processor;
+                    histoForm.CurrentProcessor = processor;
                     if (allowGUIcalls)
                         histoForm.SetHistogram();
                 }

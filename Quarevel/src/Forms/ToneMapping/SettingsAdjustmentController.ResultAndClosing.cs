@@ -706,12 +706,12 @@ namespace Quarevel.Forms.ToneMapping
 
                 tmForm.Invoke((MethodInvoker)delegate { tmForm.SetSelectedPresetControl(); });
 
-                // special treatment for 12=Auto, 14=Average and 13=2 image fusion, 
+                // special treatment for Auto, Average and 2 image fusion, 
                 // since ApplySettings does not take them into consideration
-                bool settingsCombo = (previousUpdateSettings.MethodNumber == 12
-                    || previousUpdateSettings.MethodNumber == 14
-                    || previousUpdateSettings.MethodNumber == 13);
-                // Identical settings skip the re-render. Methods 12, 13 and 14 always re-render
+                bool settingsCombo = (previousUpdateSettings.MethodNumber == (int)EBlendingType.Auto
+                    || previousUpdateSettings.MethodNumber == (int)EBlendingType.Average
+                    || previousUpdateSettings.MethodNumber == (int)EBlendingType.TwoImages);
+                // Identical settings skip the re-render. These three methods always re-render
                 // because Equals does not cover what makes them differ.
                 if (previousUpdateSettings != null &&
                     previousUpdateSettings.Equals(settings)
@@ -837,14 +837,14 @@ namespace Quarevel.Forms.ToneMapping
 
         void CheckSameCoreHdrParam(int methodNumber)
         {
-            // Methods 1, 3, 4, 10, 11 and 15 share a core HDR render that can be reused. For any
+            // These methods share a core HDR render that can be reused. For any
             // other method the cached map is dropped and only the settings are recorded.
-            if (!(methodNumber == 1
-                || methodNumber == 3
-                || methodNumber == 4
-                || methodNumber == 10
-                || methodNumber == 11
-                || methodNumber == 15))
+            if (!(methodNumber == (int)EToneMappingMethod.DetailsEnhancer
+                || methodNumber == (int)EToneMappingMethod.ContrastOptimizer
+                || methodNumber == (int)EToneMappingMethod.ToneBalancer
+                || methodNumber == (int)EBlendingType.Adjust
+                || methodNumber == (int)EBlendingType.Intensive
+                || methodNumber == (int)EBlendingType.Realistic))
             {
                 CurrentProcessor.CoreRenderedMap = null;
 

@@ -476,9 +476,7 @@ namespace Quarevel.Forms.ToneMapping
         /// </summary>
         IWin32Window GetWindowFromHost(int hwnd)
         {
-            IntPtr windowHandle = new IntPtr(hwnd);
-            Control control = Control.FromChildHandle(windowHandle);
-            return control;
+            return Control.FromChildHandle(new IntPtr(hwnd));
         }
 
         private int NumMethods
