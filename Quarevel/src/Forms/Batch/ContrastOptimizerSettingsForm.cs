@@ -165,8 +165,8 @@ namespace Quarevel.Forms.Batch
 			{
 				int controlWidth = SettingsAdjustmentsForm.DefaultSettingsWidth;
 				int sliderWidth = SettingsAdjustmentsForm.DefaultSliderSize;
-				// Sliders sit at the left edge at sliderWidth; the other child controls shift
-				// right by half the spare width. Example: 400 and 300 give an offset of 50.
+				// Sliders are sized to sliderWidth, and every child control, sliders included, is
+				// placed at half the spare width. Example: 400 and 300 give an offset of 50.
 				int halfWidthDiff = (controlWidth - sliderWidth) / 2;
 
 				this.ctrlContrastOptimizer.Location = Point.Empty;
