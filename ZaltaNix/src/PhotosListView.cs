@@ -480,27 +480,30 @@ namespace ZaltaNix
 		{
 			get
 			{				
-				// With invalid exposure data, photos are rearranged by each row's Order value and
-				// the field itself is replaced.
+				// With invalid exposure data, photos are listed by each row's Order value, the
+				// place of row i's photo. Row i stays the row of photos[i].
+				PhotoImage[] newPhotos = photos;
+				DataRow[] rows = new DataRow[photos.Length];
+				for (int i = 0; i < photos.Length; i++)
+					rows[i] = dt.Rows[i];
 				if (exposureInvalidType != EExposureInfo.EI_OK)
 				{
-					PhotoImage[] newPhotos = new PhotoImage[photos.Length];
+					newPhotos = new PhotoImage[photos.Length];
 
 					for (int i = 0; i < photos.Length; i++)
 					{
 						int index = (int)dt.Rows[i][colOrder];
-						newPhotos[i] = photos[index];
+						newPhotos[index] = photos[i];
+						rows[index] = dt.Rows[i];
 					}
-
-					photos = newPhotos;
 				}
 
 				System.Collections.Generic.List<PhotoImage> list = new System.Collections.Generic.List<PhotoImage>();
 
 				for (int i = 0; i < photos.Length; i++)
 				{
-					if ((bool)dt.Rows[i][colCheckBox])
-						list.Add(photos[i]);
+					if ((bool)rows[i][colCheckBox])
+						list.Add(newPhotos[i]);
 				}
 
 				return list;

@@ -1,10 +1,15 @@
 using System;
+using System.Data;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using AldeFen;
 using AldeFen.Processing;
+using Quarevel.Forms;
 using Quarevel.Misc;
+using ZaltaNix;
 using Xunit;
 
 namespace QuarevelPro.Tests
@@ -86,6 +91,40 @@ namespace QuarevelPro.Tests
             Assert.Equal(EProcessDoneState.Error, ProcessingTests.Run(generator));
             foreach (Bitmap shot in shots)
                 shot.Dispose();
+        }
+
+        [Fact]
+        public void PhotosUncheckedInTheChooserStayOutAndTheOthersComeInExposureOrderWithTheirOwnEv()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "hdr-chooser-test");
+            Directory.CreateDirectory(dir);
+            // Listed as mid, dark, bright: the guessed order, brightest first, is 2, 0, 1.
+            string[] names = { "mid", "dark", "bright" };
+            int[] levels = { 110, 40, 220 };
+            string[] files = new string[names.Length];
+            for (int k = 0; k < files.Length; k++)
+            {
+                files[k] = Path.Combine(dir, names[k] + ".jpg");
+                using (Bitmap bitmap = new Bitmap(W, H))
+                {
+                    using (Graphics graphics = Graphics.FromImage(bitmap))
+                        graphics.Clear(Color.FromArgb(levels[k], levels[k], levels[k]));
+                    bitmap.Save(files[k], ImageFormat.Jpeg);
+                }
+            }
+
+            using (SourceChooserForm chooser = new SourceChooserForm(null, files, true))
+            {
+                chooser.Show();
+                PhotosListView list = UserActions.All(chooser).OfType<PhotosListView>().Single();
+                DataView rows = (DataView)UserActions.All(list).OfType<DataGrid>().Single().DataSource;
+                rows[2].Row["Checkbox"] = false;
+                Assert.Equal(2, list.SelectedPhotos.Count);
+                UserActions.All(chooser).OfType<Button>().Single(b => b.Text == LocalText.TextContinueButtonText).PerformClick();
+                PhotoImage[] chosen = chooser.FinalSourcePhotos;
+                Assert.Equal(new[] { files[2], files[0] }, chosen.Select(photo => photo.FileName));
+                Assert.True(chosen[0].ExifBuffer[4] > chosen[1].ExifBuffer[4]);
+            }
         }
 
         private static double Srgb(double linear)
