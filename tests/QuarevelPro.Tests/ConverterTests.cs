@@ -2,8 +2,10 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Threading;
+using System.Windows.Forms;
 using AldeFen.Processing.Batch;
 using AldeFen.Processing.Settings;
+using Quarevel.Forms.Batch.SingleFile;
 using Quarevel.Misc;
 using Xunit;
 
@@ -58,6 +60,34 @@ namespace QuarevelPro.Tests
             converter.InputImages = new[] { output };
             Run(converter);
             Assert.Empty(converter.OutputImages);
+        }
+
+        [Fact]
+        public void PseudoHdrConversionStoppedInItsFirstPhaseGivesTheRunButtonBackAndKeepsTheFolder()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "converter-stop-test");
+            if (Directory.Exists(dir))
+                Directory.Delete(dir, true);
+            string output = Path.Combine(dir, "out");
+            Directory.CreateDirectory(output);
+            File.WriteAllText(Path.Combine(output, "notes.txt"), "kept");
+            using (Bitmap bitmap = new Bitmap(64, 48))
+                bitmap.Save(Path.Combine(dir, "IMG_3.dng"), ImageFormat.Tiff);
+
+            using (new SettingsKeeper(@"Software\Quarevel"))
+            {
+                ConversionForm form = new ConversionForm();
+                form.Show();
+                form.SourcePath = dir;
+                ((CheckBox)UserActions.Find(form, "chkPseudoHdr")).Checked = true;
+                ((RadioButton)UserActions.Find(form, "rbnCustomLocation")).Checked = true;
+                form.DestinationPath = output;
+                ((Button)UserActions.Find(form, "btnRun")).PerformClick();
+                ((Button)UserActions.Find(form, "btnStop")).PerformClick();
+                UserActions.Until(() => UserActions.Find(form, "btnRun").Visible);
+                Assert.Equal(new[] { Path.Combine(output, "notes.txt") }, Directory.GetFiles(output));
+                form.Close();
+            }
         }
 
         private static void Run(Converter converter)

@@ -2049,24 +2049,18 @@ namespace Quarevel.Forms.Batch.SingleFile
 			else
 			{
 				// Finishing phase one leaves ConversionType at Raw2Hdr. Phase two sets Raw2Ldr, so
-				// its own finish goes to the else branch and restores the UI only once.
-				if (TwoPhaseConversion && converter.ConversionType == EConvertType.Raw2Hdr)
+				// its own finish goes to the else branch and restores the UI only once. A stopped
+				// phase one also goes there, once its partial HDR outputs are removed.
+				if (TwoPhaseConversion && converter.ConversionType == EConvertType.Raw2Hdr && !cancelled)
 				{
-					if (cancelled)
-					{
-						this.DeleteFiles(converter.OutputImages);
-						// Directory.Delete without the recursive flag throws if the folder still
-						// holds files, so the partial HDR outputs are removed first.
-						Directory.Delete(converter.OutputPath);
-					}
-					else
-					{
-						SetBatchProperties(TwoPhaseConversionType.PhaseTwoOfTwo);
-						converter.StartBatch();
-					}
+					SetBatchProperties(TwoPhaseConversionType.PhaseTwoOfTwo);
+					converter.StartBatch();
 				}
 				else
 				{
+					if (cancelled && TwoPhaseConversion && converter.ConversionType == EConvertType.Raw2Hdr)
+						this.DeleteFiles(converter.OutputImages);
+
 					// A run that wrote nothing leaves no empty result folder behind.
 					if (FileUtils.DirectoryIsEmpty(converter.OutputPath))
 					{
