@@ -464,10 +464,9 @@ namespace ZaltaNix
         if (image.IsLdr)
         {
           croped = InteropWrapper.GetCroppedImage(image, rect);
+          image.Width = rect.Width; image.Height = rect.Height;
+          image.ImageBuffer = croped;
         }
-        // Width and height are set even for non-LDR images, whose buffer then becomes null.
-        image.Width = rect.Width; image.Height = rect.Height;
-        image.ImageBuffer = croped;
       }
       catch (Exception)
       {

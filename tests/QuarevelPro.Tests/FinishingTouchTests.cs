@@ -57,6 +57,16 @@ namespace QuarevelPro.Tests
             main.Close();
         }
 
+        [Fact]
+        public void CropLeavesAnHdrImageWholeWithItsPixels()
+        {
+            var hdr = new PhotoImage(W, H, 3, 32, EImageFormatType.EHDR, EPhotoImageType.EHDRImage);
+            hdr.ImageBuffer = MemoryManager.AllocMem(W * H * 4);
+            new ZaltaNix.CropController(null).CropImage(hdr, new System.Drawing.Rectangle(10, 10, 40, 30));
+            Assert.Equal(new System.Drawing.Size(W, H), hdr.Size);
+            Assert.Equal(W * H * 4, hdr.ImageBuffer.Length);
+        }
+
         private static byte Pixel(PhotoImage image, int x, int y)
         {
             return ((byte*)image.ImageBuffer.Address)[(long)y * image.RowStride + x * 3 + 1];
