@@ -200,18 +200,18 @@ namespace AldeFen
         public static extern unsafe int GetIptcData(string chemin, int iptcLen, int iptcOffset, byte* iptcBuf);
 
         /// <summary>
-        /// With LPStruct the native side receives a pointer to the struct data, not a copy on the
+        /// Passed by ref, the native side receives a pointer to the struct data, not a copy on the
         /// stack. Cdecl must match the native export, or the stack is left unbalanced after the
         /// call.
         /// </summary>
         [DllImport(QuarevelLib3Name, CallingConvention = CallingConvention.Cdecl)]
-        public static extern void init_optim_param([MarshalAs(UnmanagedType.LPStruct)]optim_param_struct optimParam);
+        public static extern void init_optim_param(ref optim_param_struct optimParam);
 
         /// <summary>
         /// Same convention as init_optim_param: a pointer to dim_param_struct, Cdecl.
         /// </summary>
         [DllImport(QuarevelLib3Name, CallingConvention = CallingConvention.Cdecl)]
-        public static extern void init_dim_param([MarshalAs(UnmanagedType.LPStruct)] dim_param_struct dimParam);
+        public static extern void init_dim_param(ref dim_param_struct dimParam);
 
         /*************** Denoise *******************/
         public static int Denoise2([MarshalAs(UnmanagedType.I4)]Int32 wOrig, [MarshalAs(UnmanagedType.I4)] Int32 hOrig, [MarshalAs(UnmanagedType.I4)] Int32 sppIn, [MarshalAs(UnmanagedType.I4)] Int32 rowStride,
