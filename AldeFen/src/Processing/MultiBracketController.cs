@@ -791,10 +791,12 @@ namespace AldeFen.Processing
 						// copies can be released right after.
 						sets[currentBatchSet].SetCurrentSet(set.Length, setGenerator.OutputPhoto, setGenerator.InputPhotosBuffer, deltaT);
 
-						// Once a first generator is kept, later outputs exist only on disk. The
-						// first set's output photo stays alive with that generator.
+						// Once a first generator is kept, later outputs exist only on disk, and
+						// their slot in resultPhotos is cleared. The first set's output photo
+						// stays alive with that generator.
 						if (FirstSetGenerator != null)
 						{
+							resultPhotos[resultPhotos.Count - 1] = null;
 							setGenerator.OutputPhoto.Dispose();
 							setGenerator.OutputPhoto = null;
 						}
