@@ -92,6 +92,12 @@ namespace AldeFen
 
         public int IptcLen { get { return IptcBuffer == null ? 0 : IptcBuffer.Length; } }
 
+        /// <summary>A copy holding the same arrays; disposing it leaves this info as it is.</summary>
+        public ImageInfo Copy()
+        {
+            return (ImageInfo)MemberwiseClone();
+        }
+
         public void Dispose()
         {
             exifBuffer = null;

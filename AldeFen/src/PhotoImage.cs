@@ -2361,7 +2361,8 @@ namespace AldeFen
 				tn.Size = new Size(tn.Height, tn.Width);
 			}
 
-			tn.Info = Info;
+			// The preview gets its own copy of the info, as disposing it disposes its info.
+			tn.Info = Info == null ? null : Info.Copy();
 			tn.IccProfile = IccProfile;
 			tn.ProfileLen = ProfileLen;
 
