@@ -234,8 +234,8 @@ namespace ZaltaNix
     }
 
     /// <summary>
-    /// Panels with empty Text get no caption. If no panel has text, the previous ButtonList is
-    /// kept.
+    /// Panels with empty Text get an empty caption, so that caption i stays panel i. If no panel
+    /// has text, the previous ButtonList is kept.
     /// </summary>
     private void NewTabPageAdded(object sender, ListChangedEventArgs e)
     {
@@ -244,10 +244,10 @@ namespace ZaltaNix
       {
         var panel = tabPages[i];
         panel.Visible = SelectedIndex == i;
-        if (panel.Text.Length > 0) lst.Add(panel.Text);
+        lst.Add(panel.Text);
       }
 
-      if (lst.Count > 0) ButtonList = lst;
+      if (lst.Exists(text => text.Length > 0)) ButtonList = lst;
     }
 
     /// <summary>
