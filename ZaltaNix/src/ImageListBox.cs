@@ -133,9 +133,9 @@ namespace ZaltaNix
 
 		public ImageListBox(PhotoImage[] images, int idx) : this()
 		{
-			// The images are only stored, not added to the list box, and idx is not applied; the
-			// Images setter is what fills the list.
-			this.images = images;
+			// The Images setter fills the list, then idx is selected.
+			this.Images = images;
+			this.SelectedImageIndex = idx;
 		}
 
 		public ImageListBox(PhotoImage[] images) : this(images, 0)
