@@ -71,8 +71,8 @@ namespace QuarevelPro.Tests
             string output = Path.Combine(dir, "out");
             Directory.CreateDirectory(output);
             File.WriteAllText(Path.Combine(output, "notes.txt"), "kept");
-            using (Bitmap bitmap = new Bitmap(64, 48))
-                bitmap.Save(Path.Combine(dir, "IMG_3.dng"), ImageFormat.Tiff);
+            // A raw file of the list that does not convert: the first phase writes nothing.
+            File.WriteAllText(Path.Combine(dir, "IMG_3.dng"), "no sensor data");
 
             using (new SettingsKeeper(@"Software\Quarevel"))
             {
