@@ -2051,14 +2051,15 @@ namespace Quarevel.Forms.Batch.SingleFile
 				// Finishing phase one leaves ConversionType at Raw2Hdr. Phase two sets Raw2Ldr, so
 				// its own finish goes to the else branch and restores the UI only once. A stopped
 				// phase one also goes there, once its partial HDR outputs are removed.
-				if (TwoPhaseConversion && converter.ConversionType == EConvertType.Raw2Hdr && !cancelled)
+				bool phaseOneEnded = TwoPhaseConversion && converter.ConversionType == EConvertType.Raw2Hdr;
+				if (phaseOneEnded && !cancelled)
 				{
 					SetBatchProperties(TwoPhaseConversionType.PhaseTwoOfTwo);
 					converter.StartBatch();
 				}
 				else
 				{
-					if (cancelled && TwoPhaseConversion && converter.ConversionType == EConvertType.Raw2Hdr)
+					if (phaseOneEnded && cancelled)
 						this.DeleteFiles(converter.OutputImages);
 
 					// A run that wrote nothing leaves no empty result folder behind.
